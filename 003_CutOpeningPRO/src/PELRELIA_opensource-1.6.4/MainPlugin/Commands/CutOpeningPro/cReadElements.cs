@@ -1,0 +1,53 @@
+using System.Linq;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Tallenex.CyveNex.CutOpeningPro;
+using System.Windows.Forms;
+using Tallenex.CyveNex.CutOpeningPro.Factories;
+using Tallenex.CyveNex.Extentions.ExceptionHandle;
+using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions;
+using TeldaNex.ElementUtils;
+using Tallenex.CyveNex.Extentions.CutOpening;
+using Tallenex.CyveNex.Extentions;
+using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions.Contexts;
+using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions.Manager;
+
+namespace Tallenex.CyveNex.CutOpeningPro.Commands
+{
+    #region Commad CutOpeningPro
+
+    /// <summary>
+    /// External command entry point invoked from the Revit interface
+    /// THE  COMMAND  CutOpeningPro
+    /// </summary>
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class cReadElements : IExternalCommand, IExternalCommandAvailability, Tallenex.AppApi.Controllers.Interfaces.ISmartRevitAppWithResult
+    {
+        #region IExternalCommand Members
+
+        public Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            return Start(commandData.Application);
+        }
+        #endregion  
+  
+        public Autodesk.Revit.UI.Result Start(Autodesk.Revit.UI.UIApplication UiApp)
+        {
+            Core core = new Core();
+            core.uiApp = UiApp;
+            core.action = "commandReadElements";
+            core.actionParam = string.Empty;
+            core.Start();
+            return core.Result;
+        }
+
+        public bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories)
+        {
+            return true;
+        }
+    }
+    #endregion
+
+
+}
