@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using rece = Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms
 {

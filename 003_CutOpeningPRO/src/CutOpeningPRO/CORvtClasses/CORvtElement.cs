@@ -1,8 +1,6 @@
 namespace WelvoDex
 {
-    using TeldaNex.MepUtils;
     using Autodesk.Revit.DB;
-    using Autodesk.Revit.DB.Architecture;
     using Autodesk.Revit.DB.Structure;
     using Autodesk.Revit.UI;
     using System.Collections.Generic;

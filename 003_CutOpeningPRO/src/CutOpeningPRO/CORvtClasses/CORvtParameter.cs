@@ -1,11 +1,8 @@
 namespace WelvoDex
 {
-    using TeldaNex.MepUtils;
     using Tallenex.CyveNex.Extentions.Utilities;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.UI;
-    using CutOpeningPro.CORvtClasses.RevitApi.Enum;
-    using Debug;
     using System.IO;
     using System.Linq;
     using System.Text;

@@ -1,10 +1,7 @@
 namespace WelvoDex
 {
-    using TeldaNex.MepUtils;
-    using CutOpeningPro.CORvtClasses.RevitApi.Enum;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.UI;
-    using Debug;
     using System;
     using System.Collections.Generic;
     using System.IO;

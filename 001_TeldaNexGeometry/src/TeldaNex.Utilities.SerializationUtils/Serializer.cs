@@ -1,0 +1,26 @@
+using System.IO;
+using System.Text;
+using System.Xml.Serialization;
+
+namespace TeldaNex.Utilities.SerializationUtils
+{
+    public class Serializer
+    {
+        public static void SerializeXMLToFile(object serializationObject, string fileName, XmlSerializer serializer)
+        {
+            using (StreamWriter writer = new StreamWriter(fileName, false, Encoding.UTF8))
+            {
+                serializer.Serialize(writer, serializationObject);
+            }
+        }
+
+        public static string SerializeXmlToString(object serializationObject, XmlSerializer serializer)
+        {
+            using (StringWriter writer = new StringWriter())
+            {
+                serializer.Serialize(writer, serializationObject);
+                return writer.ToString();
+            }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for Autodesk Revit's API: the session-level application and its creation object.
+using System.IO;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    public class Application
+    {
+        private DefinitionFile _sharedParameterFile;
+
+        public Creation.Application Create { get; } = new Creation.Application();
+        public string VersionNumber { get; set; } = "2022";
+        public string SharedParametersFilename { get; set; } = string.Empty;
+
+        /// <summary>Opens the shared parameter file that SharedParametersFilename names; null when there is none.</summary>
+        public DefinitionFile OpenSharedParameterFile()
+        {
+            if (string.IsNullOrEmpty(SharedParametersFilename) || !File.Exists(SharedParametersFilename))
+            {
+                return null;
+            }
+            if (_sharedParameterFile == null || _sharedParameterFile.Filename != SharedParametersFilename)
+            {
+                _sharedParameterFile = new DefinitionFile(SharedParametersFilename);
+            }
+            return _sharedParameterFile;
+        }
+    }
+}
+
+namespace Autodesk.Revit.Creation
+{
+    public class Application
+    {
+        public InstanceBinding NewInstanceBinding(CategorySet categorySet) { return new InstanceBinding(categorySet); }
+    }
+}

@@ -1,0 +1,51 @@
+// Stand-in for Autodesk Revit's API: an in-memory model that holds its elements by id.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Document
+    {
+        private readonly SortedDictionary<int, Element> _elements = new SortedDictionary<int, Element>();
+        private int _nextId = 100000;
+
+        public Document(string title = "Project1") { Title = title; }
+
+        public string Title { get; set; }
+        public string PathName { get; set; } = string.Empty;
+        public Settings Settings { get; } = new Settings();
+        public BindingMap ParameterBindings { get; } = new BindingMap();
+        public bool IsModifiable => OpenTransactions > 0;
+
+        internal int OpenTransactions { get; set; }
+
+        internal ElementId Register(Element element)
+        {
+            ElementId id = new ElementId(_nextId++);
+            _elements[id.IntegerValue] = element;
+            return id;
+        }
+
+        internal IEnumerable<Element> AllElements => _elements.Values.ToList();
+
+        public Element GetElement(ElementId id)
+        {
+            return id != null && _elements.TryGetValue(id.IntegerValue, out Element element) ? element : null;
+        }
+
+        public Element GetElement(string uniqueId)
+        {
+            return _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
+        }
+
+        public ICollection<ElementId> Delete(ElementId id)
+        {
+            List<ElementId> deleted = new List<ElementId>();
+            if (_elements.Remove(id.IntegerValue))
+            {
+                deleted.Add(id);
+            }
+            return deleted;
+        }
+    }
+}

@@ -1,0 +1,172 @@
+// Stand-in for Autodesk Revit's API: elements held in memory by their Document, with ids, categories and parameters.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Element
+    {
+        private readonly List<Parameter> _parameters = new List<Parameter>();
+        private ElementId _typeId = ElementId.InvalidElementId;
+
+        public Element(Document document)
+        {
+            Document = document;
+            Id = document.Register(this);
+            UniqueId = Guid.NewGuid().ToString();
+        }
+
+        public Document Document { get; }
+        public ElementId Id { get; }
+        public string UniqueId { get; }
+        public virtual string Name { get; set; } = string.Empty;
+        public Category Category { get; set; }
+        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
+        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
+        public virtual Location Location { get; set; }
+        public IList<Parameter> Parameters => _parameters;
+        public bool IsValidObject => Document.GetElement(Id) == this;
+
+        public ElementId GetTypeId() { return _typeId; }
+
+        public virtual ElementId ChangeTypeId(ElementId typeId)
+        {
+            _typeId = typeId;
+            return typeId;
+        }
+
+        public Parameter get_Parameter(BuiltInParameter parameterId)
+        {
+            return _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
+        }
+
+        public Parameter LookupParameter(string name)
+        {
+            return _parameters.FirstOrDefault(p => p.Definition.Name == name);
+        }
+
+        /// <summary>Stand-in only: gives the element a parameter (Revit's elements come with theirs).</summary>
+        public Parameter AddParameter(string name, StorageType storageType, BuiltInParameter builtInParameter = BuiltInParameter.INVALID)
+        {
+            Parameter parameter = builtInParameter == BuiltInParameter.INVALID ? LookupParameter(name) : get_Parameter(builtInParameter);
+            if (parameter == null)
+            {
+                Definition definition = builtInParameter == BuiltInParameter.INVALID ? (Definition)new ExternalDefinition(name) : new InternalDefinition(name, builtInParameter);
+                parameter = new Parameter(this, definition, storageType);
+                _parameters.Add(parameter);
+            }
+            return parameter;
+        }
+    }
+
+    public class Category
+    {
+        internal Category(BuiltInCategory builtInCategory, string name)
+        {
+            Id = new ElementId(builtInCategory);
+            Name = name;
+        }
+
+        public ElementId Id { get; }
+        public string Name { get; }
+
+        public static Category GetCategory(Document document, BuiltInCategory categoryId)
+        {
+            return document.Settings.Categories.get_Item(categoryId);
+        }
+    }
+
+    public class Categories : IEnumerable<Category>
+    {
+        private readonly Dictionary<BuiltInCategory, Category> _categories = new Dictionary<BuiltInCategory, Category>();
+
+        public Category get_Item(BuiltInCategory categoryId)
+        {
+            if (!_categories.TryGetValue(categoryId, out Category category))
+            {
+                string name = categoryId.ToString().Replace("OST_", string.Empty);
+                category = new Category(categoryId, name);
+                _categories[categoryId] = category;
+            }
+            return category;
+        }
+
+        public IEnumerator<Category> GetEnumerator() { return _categories.Values.GetEnumerator(); }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public class Settings
+    {
+        public Categories Categories { get; } = new Categories();
+    }
+
+    public class CategorySet : HashSet<Category>
+    {
+        public bool Insert(Category category) { return Add(category); }
+    }
+
+    public abstract class Location
+    {
+    }
+
+    public class LocationPoint : Location
+    {
+        public LocationPoint(XYZ point) { Point = point; }
+        public XYZ Point { get; set; }
+        public double Rotation { get; set; }
+    }
+
+    public class LocationCurve : Location
+    {
+        public LocationCurve(Curve curve) { Curve = curve; }
+        public Curve Curve { get; set; }
+    }
+
+    public class ElementType : Element
+    {
+        public ElementType(Document document) : base(document) { }
+        public string FamilyName { get; set; } = string.Empty;
+    }
+
+    public class Family : Element
+    {
+        public Family(Document document) : base(document) { }
+    }
+
+    public class FamilySymbol : ElementType
+    {
+        public FamilySymbol(Document document, Family family) : base(document)
+        {
+            Family = family;
+            FamilyName = family?.Name ?? string.Empty;
+        }
+
+        public Family Family { get; }
+        public bool IsActive { get; private set; }
+        public void Activate() { IsActive = true; }
+    }
+
+    public abstract class Instance : Element
+    {
+        protected Instance(Document document) : base(document) { }
+    }
+
+    public class FamilyInstance : Instance
+    {
+        public FamilyInstance(Document document, FamilySymbol symbol) : base(document)
+        {
+            Symbol = symbol;
+            if (symbol != null)
+            {
+                ChangeTypeId(symbol.Id);
+                Category = symbol.Category;
+                Name = symbol.Name;
+            }
+        }
+
+        public FamilySymbol Symbol { get; }
+        public Element Host { get; set; }
+        public Mechanical.Space Space { get; set; }
+    }
+}

@@ -1,0 +1,56 @@
+// Stand-in for Autodesk Revit's API: the enumerations this add-in names, with the numeric values it casts.
+namespace Autodesk.Revit.DB
+{
+    public enum BuiltInCategory
+    {
+        INVALID = -1,
+        OST_Walls = -2000011,
+        OST_Floors = -2000032,
+        OST_Roofs = -2000035,
+        OST_Ceilings = -2000038,
+        OST_GenericModel = -2000151,
+        OST_StructuralFraming = -2001320,
+        OST_StructuralColumns = -2001330,
+        OST_StructuralFoundation = -2001300,
+        OST_RvtLinks = -2001352,
+        OST_ProjectInformation = -2003101,
+        OST_DuctCurves = -2008000,
+        OST_FlexDuctCurves = -2008020,
+        OST_PipeInsulations = -2008034,
+        OST_PipeCurves = -2008044,
+        OST_DuctInsulations = -2008123,
+        OST_CableTray = -2008130,
+        OST_Conduit = -2008132,
+    }
+
+    public enum BuiltInParameter
+    {
+        INVALID = -1,
+        ELEM_CATEGORY_PARAM_MT = -1140362,
+        ELEM_FAMILY_PARAM = -1002051,
+        ELEM_TYPE_PARAM = -1002050,
+        GEOM_THICKNESS_PARAM = -1001601,
+        IFC_GUID = -1002500,
+        INSTANCE_ELEVATION_PARAM = -1001364,
+        SCHEDULE_LEVEL_PARAM = -1001210,
+        WALL_ATTR_WIDTH_PARAM = -1004005,
+        ROOF_ATTR_THICKNESS_PARAM = -1001902,
+        STRUCTURAL_FLOOR_CORE_THICKNESS = -1005361,
+        RBS_CABLETRAY_HEIGHT_PARAM = -1140167,
+        RBS_CABLETRAY_WIDTH_PARAM = -1140166,
+        RBS_CALCULATED_SIZE = -1140209,
+        RBS_PIPE_INNER_DIAM_PARAM = -1140216,
+        RBS_PIPE_OUTER_DIAMETER = -1140238,
+        RBS_PIPE_INSULATION_THICKNESS = -1140212,
+        RBS_REFERENCE_INSULATION_THICKNESS = -1150430,
+        RBS_REFERENCE_INSULATION_TYPE = -1150431,
+        RBS_SYSTEM_CLASSIFICATION_PARAM = -1140325,
+        RBS_SYSTEM_NAME_PARAM = -1140324,
+    }
+
+    public enum StorageType { None, Integer, Double, String, ElementId }
+
+    public enum ParameterType { Invalid, Text, Integer, Number, Length, Area, Volume, YesNo }
+
+    public enum SetComparisonResult { Disjoint, Overlap, Subset, Superset, Equal, LeftEmpty, RightEmpty, BothEmpty }
+}
