@@ -6,7 +6,6 @@ using Autodesk.Revit.Attributes;
 using Tallenex.AppApi.Controllers.Interfaces;
 using Tallenex.Mui;
 using Tallenex.Mui.Utils;
-using Tallenex.CyveNex.Common;
 using Tallenex.CyveNex.Extentions.Common;
 using Tallenex.CyveNex.Extentions.Licencing;
 using Tallenex.Products.Licence;

@@ -2,7 +2,6 @@ using System;
 using Tallenex;
 using Tallenex.Products;
 using Tallenex.Products.Licence;
-using Tallenex.CyveNex.Common;
 using Tallenex.CyveNex.Extentions.Licencing;
 using System.Reflection;
 

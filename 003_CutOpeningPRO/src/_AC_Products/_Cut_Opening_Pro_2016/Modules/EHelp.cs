@@ -6,7 +6,6 @@ using Tallenex.AppApi.Controllers.Interfaces;
 using Tallenex.Gui.Controls;
 using Tallenex.CyveNex.Extentions.Common;
 using Tallenex.CyveNex.Extentions.Common.Openings;
-using Tallenex.CyveNex.Common;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Commands
 {

@@ -1,0 +1,7 @@
+namespace Tallenex.AppApi.Models.Menu
+{
+    public class DocableMenuGroupDefinition
+    {
+        public string Text { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Tallenex.CyveNex.Extentions.Common.Openings
+{
+    public class GlobalParametersOpenings
+    {
+        #region Edition
+
+        /// <summary>The PRO edition: openings form, configuration, join / unjoin, check for deleted, fire dampers.</summary>
+        public static bool PRO = true;
+
+        /// <summary>The LIGHT edition of the PRO tools, offered the upgrade to PRO.</summary>
+        public static bool LIGHT = false;
+
+        /// <summary>The Cut Opening LT application, on the ribbon tab of its own.</summary>
+        public static bool AppCutLT = false;
+
+        #endregion
+    }
+}

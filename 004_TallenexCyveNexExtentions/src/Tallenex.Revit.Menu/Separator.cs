@@ -1,0 +1,6 @@
+namespace Tallenex.Revit.Menu
+{
+    public class Separator : MenuEntry
+    {
+    }
+}
