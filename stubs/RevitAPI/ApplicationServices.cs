@@ -9,6 +9,7 @@ namespace Autodesk.Revit.ApplicationServices
         private DefinitionFile _sharedParameterFile;
 
         public Creation.Application Create { get; } = new Creation.Application();
+        public DocumentSet Documents { get; } = new DocumentSet();
         public string VersionNumber { get; set; } = "2022";
         public string SharedParametersFilename { get; set; } = string.Empty;
 
@@ -25,6 +26,15 @@ namespace Autodesk.Revit.ApplicationServices
             }
             return _sharedParameterFile;
         }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public class DocumentSet : System.Collections.Generic.List<Document>
+    {
+        public int Size => Count;
+        public bool Insert(Document document) { if (Contains(document)) { return false; } Add(document); return true; }
     }
 }
 

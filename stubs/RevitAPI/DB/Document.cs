@@ -9,7 +9,29 @@ namespace Autodesk.Revit.DB
         private readonly SortedDictionary<int, Element> _elements = new SortedDictionary<int, Element>();
         private int _nextId = 100000;
 
-        public Document(string title = "Project1") { Title = title; }
+        private Units _units = new Units(UnitSystem.Metric);
+
+        /// <summary>Stand-in: a document opened in the given session (a new one when none), which lists it among its documents.</summary>
+        public Document(string title = "Project1", ApplicationServices.Application application = null)
+        {
+            Title = title;
+            Application = application ?? new ApplicationServices.Application();
+            Application.Documents.Insert(this);
+        }
+
+        public ApplicationServices.Application Application { get; }
+        public bool IsLinked { get; internal set; }
+        public Units GetUnits() { return _units; }
+        public void SetUnits(Units units) { _units = units; }
+
+        public DisplayUnit DisplayUnitSystem
+        {
+            get
+            {
+                DisplayUnitType length = _units.GetFormatOptions(UnitType.UT_Length).DisplayUnits;
+                return length >= DisplayUnitType.DUT_DECIMAL_FEET ? DisplayUnit.IMPERIAL : DisplayUnit.METRIC;
+            }
+        }
 
         public string Title { get; set; }
         public string PathName { get; set; } = string.Empty;

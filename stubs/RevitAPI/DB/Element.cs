@@ -30,6 +30,15 @@ namespace Autodesk.Revit.DB
 
         public ElementId GetTypeId() { return _typeId; }
 
+        public GeometryElement get_Geometry(Options options)
+        {
+            Solid solid = GetSolid();
+            return solid == null ? null : new GeometryElement(new GeometryObject[] { solid });
+        }
+
+        /// <summary>Stand-in only: the solid the element's geometry holds; none unless the element has a shape.</summary>
+        internal virtual Solid GetSolid() { return null; }
+
         public virtual ElementId ChangeTypeId(ElementId typeId)
         {
             _typeId = typeId;
@@ -152,6 +161,31 @@ namespace Autodesk.Revit.DB
         protected Instance(Document document) : base(document) { }
     }
 
+    public class RevitLinkType : ElementType
+    {
+        public RevitLinkType(Document document, string name) : base(document)
+        {
+            Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_RvtLinks);
+            Name = name;
+        }
+    }
+
+    /// <summary>Stand-in: an instance of a linked model; the stand-in's constructor marks the linked document as linked.</summary>
+    public class RevitLinkInstance : Instance
+    {
+        private readonly Document _linkDocument;
+
+        public RevitLinkInstance(Document document, RevitLinkType type, Document linkDocument) : base(document)
+        {
+            Category = type.Category;
+            ChangeTypeId(type.Id);
+            _linkDocument = linkDocument;
+            linkDocument.IsLinked = true;
+        }
+
+        public Document GetLinkDocument() { return _linkDocument; }
+    }
+
     public class FamilyInstance : Instance
     {
         public FamilyInstance(Document document, FamilySymbol symbol) : base(document)
@@ -167,6 +201,8 @@ namespace Autodesk.Revit.DB
 
         public FamilySymbol Symbol { get; }
         public Element Host { get; set; }
+        public MEPModel MEPModel => _mepModel ?? (_mepModel = new MEPModel(this));
+        private MEPModel _mepModel;
         public Mechanical.Space Space { get; set; }
     }
 }

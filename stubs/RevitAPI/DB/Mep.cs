@@ -1,20 +1,83 @@
-// Stand-in for Autodesk Revit's API: MEP curves (pipes, ducts, cable trays) and spaces.
+// Stand-in for Autodesk Revit's API: MEP curves (pipes, ducts, cable trays) with their sizes and end connectors, and spaces.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
+    public enum ConnectorProfileType { Invalid = -1, Round = 0, Rectangular = 1, Oval = 2 }
+
+    public class Connector
+    {
+        private readonly HashSet<Connector> _connected = new HashSet<Connector>();
+
+        /// <summary>Stand-in only: Revit's connectors come with their element.</summary>
+        public Connector(Element owner, XYZ origin, ConnectorProfileType shape, double width, double height)
+        {
+            Owner = owner;
+            Origin = origin;
+            Shape = shape;
+            Width = width;
+            Height = height;
+        }
+
+        public Element Owner { get; }
+        public XYZ Origin { get; set; }
+        public ConnectorProfileType Shape { get; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+        public double Radius { get => Width / 2; set => Width = Height = value * 2; }
+        public bool IsConnected => _connected.Count > 0;
+        public ConnectorSet AllRefs => new ConnectorSet(_connected);
+
+        public bool IsConnectedTo(Connector other) { return _connected.Contains(other); }
+        public void ConnectTo(Connector other) { _connected.Add(other); other._connected.Add(this); }
+    }
+
+    public class ConnectorSet : List<Connector>
+    {
+        public ConnectorSet() { }
+        public ConnectorSet(IEnumerable<Connector> connectors) : base(connectors) { }
+        public int Size => Count;
+        public bool IsEmpty => Count == 0;
+    }
+
+    public class ConnectorManager
+    {
+        public ConnectorManager(Element owner) { Owner = owner; }
+        public Element Owner { get; }
+        public ConnectorSet Connectors { get; } = new ConnectorSet();
+    }
+
+    public class MEPModel
+    {
+        public MEPModel(Element owner) { ConnectorManager = new ConnectorManager(owner); }
+        public ConnectorManager ConnectorManager { get; }
+    }
+
+    /// <summary>Stand-in: a straight MEP curve of a round (diameter) or rectangular (width, height) profile, with a connector at each end.</summary>
     public abstract class MEPCurve : Element
     {
-        protected MEPCurve(Document document, BuiltInCategory category, Line line) : base(document)
+        protected MEPCurve(Document document, BuiltInCategory category, Line line, ConnectorProfileType shape, double width, double height) : base(document)
         {
             Category = document.Settings.Categories.get_Item(category);
             Location = new LocationCurve(line);
+            ConnectorManager = new ConnectorManager(this);
+            ConnectorManager.Connectors.Add(new Connector(this, line.GetEndPoint(0), shape, width, height));
+            ConnectorManager.Connectors.Add(new Connector(this, line.GetEndPoint(1), shape, width, height));
         }
+
+        public ConnectorManager ConnectorManager { get; }
+        private Connector End => ConnectorManager.Connectors.First();
+        public double Diameter => End.Shape == ConnectorProfileType.Round ? End.Width : throw new Exceptions.InvalidOperationException("The curve is not round.");
+        public double Width => End.Shape == ConnectorProfileType.Round ? throw new Exceptions.InvalidOperationException("The curve is round.") : End.Width;
+        public double Height => End.Shape == ConnectorProfileType.Round ? throw new Exceptions.InvalidOperationException("The curve is round.") : End.Height;
     }
 
     namespace Electrical
     {
         public class CableTray : MEPCurve
         {
-            public CableTray(Document document, Line line) : base(document, BuiltInCategory.OST_CableTray, line) { }
+            public CableTray(Document document, Line line, double width, double height) : base(document, BuiltInCategory.OST_CableTray, line, ConnectorProfileType.Rectangular, width, height) { }
         }
     }
 
@@ -22,7 +85,8 @@ namespace Autodesk.Revit.DB
     {
         public class Duct : MEPCurve
         {
-            public Duct(Document document, Line line) : base(document, BuiltInCategory.OST_DuctCurves, line) { }
+            public Duct(Document document, Line line, double width, double height) : base(document, BuiltInCategory.OST_DuctCurves, line, ConnectorProfileType.Rectangular, width, height) { }
+            public Duct(Document document, Line line, double diameter) : base(document, BuiltInCategory.OST_DuctCurves, line, ConnectorProfileType.Round, diameter, diameter) { }
         }
 
         public class Space : Element
@@ -35,7 +99,7 @@ namespace Autodesk.Revit.DB
     {
         public class Pipe : MEPCurve
         {
-            public Pipe(Document document, Line line) : base(document, BuiltInCategory.OST_PipeCurves, line) { }
+            public Pipe(Document document, Line line, double diameter) : base(document, BuiltInCategory.OST_PipeCurves, line, ConnectorProfileType.Round, diameter, diameter) { }
         }
     }
 }

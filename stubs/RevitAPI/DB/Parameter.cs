@@ -40,6 +40,11 @@ namespace Autodesk.Revit.DB
         public bool IsReadOnly { get; set; }
         public bool HasValue => _value != null;
 
+        /// <summary>Stand-in: every double parameter is a length, shown in the document's length unit.</summary>
+        public DisplayUnitType DisplayUnitType => StorageType == StorageType.Double
+            ? Element.Document.GetUnits().GetFormatOptions(UnitType.UT_Length).DisplayUnits
+            : throw new Exceptions.InvalidOperationException("The parameter has no unit.");
+
         public double AsDouble() { return _value is double d ? d : 0.0; }
         public int AsInteger() { return _value is int i ? i : 0; }
         public string AsString() { return _value as string; }
@@ -70,6 +75,13 @@ namespace Autodesk.Revit.DB
             _value = value;
             return true;
         }
+    }
+
+    public class ParameterSet : List<Parameter>
+    {
+        public ParameterSet(IEnumerable<Parameter> parameters) : base(parameters) { }
+        public int Size => Count;
+        public bool IsEmpty => Count == 0;
     }
 
     public class DefinitionFile

@@ -33,6 +33,7 @@ namespace Autodesk.Revit.UI
         public Document Document { get; }
         public Selection.Selection Selection { get; }
         public void RefreshActiveView() { }
+        public void ShowElements(ICollection<ElementId> elementIds) { }
     }
 
     public class ExternalCommandData

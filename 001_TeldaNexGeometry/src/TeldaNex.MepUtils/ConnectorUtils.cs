@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace TeldaNex.MepUtils
+{
+    public class ConnectorUtils
+    {
+        #region Connectors
+
+        /// <summary>
+        /// The connectors of an MEP curve or of an MEP family instance; none for other elements.
+        /// </summary>
+        public static List<Connector> GetConnectors(Element element)
+        {
+            ConnectorManager manager = (element as MEPCurve)?.ConnectorManager ?? (element as FamilyInstance)?.MEPModel?.ConnectorManager;
+            return manager == null ? new List<Connector>() : manager.Connectors.Cast<Connector>().ToList();
+        }
+
+        /// <summary>
+        /// The element's connector nearest to the point.
+        /// </summary>
+        public static Connector GetConnectorNearest(Element element, XYZ point)
+        {
+            return GetConnectors(element).OrderBy(c => c.Origin.DistanceTo(point)).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The connector of the list farthest from the point.
+        /// </summary>
+        public static Connector GetConnectorFarthest(List<Connector> connectors, XYZ point)
+        {
+            return connectors.OrderByDescending(c => c.Origin.DistanceTo(point)).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The connector of the list with the largest cross-section.
+        /// </summary>
+        public static Connector GetBiggestConnectorByArea(List<Connector> connectors)
+        {
+            return connectors.OrderByDescending(GetArea).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The profile of the symbol's connectors, read off a placed instance of it; Invalid when none is placed.
+        /// </summary>
+        public static ConnectorProfileType GetShape(FamilySymbol symbol)
+        {
+            FamilyInstance instance = new FilteredElementCollector(symbol.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .FirstOrDefault(i => i.Symbol?.Id == symbol.Id && GetConnectors(i).Count > 0);
+            return instance == null ? ConnectorProfileType.Invalid : GetBiggestConnectorByArea(GetConnectors(instance)).Shape;
+        }
+
+        private static double GetArea(Connector connector)
+        {
+            return connector.Shape == ConnectorProfileType.Round ? System.Math.PI * connector.Radius * connector.Radius : connector.Width * connector.Height;
+        }
+
+        #endregion
+
+        #region Connected elements
+
+        /// <summary>
+        /// The elements connected to the connector; only those of the category when one is given.
+        /// </summary>
+        public static List<Element> GetConnectedElements(Connector connector, BuiltInCategory? category)
+        {
+            return GetConnectedOwners(connector)
+                .Where(e => category == null || (e.Category != null && e.Category.Id.IntegerValue == (int)category.Value)).ToList();
+        }
+
+        /// <summary>
+        /// The elements connected to the connector, but for those of the unique ids.
+        /// </summary>
+        public static List<Element> GetConnectedElements(Connector connector, HashSet<string> excludedUniqueIds)
+        {
+            return GetConnectedOwners(connector).Where(e => !excludedUniqueIds.Contains(e.UniqueId)).ToList();
+        }
+
+        private static IEnumerable<Element> GetConnectedOwners(Connector connector)
+        {
+            return connector.AllRefs.Cast<Connector>().Select(c => c.Owner).Where(o => o != null && o.Id != connector.Owner.Id).Distinct();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,172 @@
+// Stand-in for Autodesk Revit's API: levels and the host objects openings cut (walls, floors, ceilings, roofs), each a box-shaped solid.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public enum WallKind { Unknown = -1, Basic, Curtain, Stacked }
+
+    public enum MaterialFunctionAssignment { None, Structure, Substrate, Insulation, Finish1, Finish2, Membrane, StructuralDeck }
+
+    public class Level : Element
+    {
+        public Level(Document document, double elevation) : base(document)
+        {
+            Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Levels);
+            Elevation = elevation;
+        }
+
+        public double Elevation { get; set; }
+        public double ProjectElevation => Elevation;
+    }
+
+    public class CompoundStructureLayer
+    {
+        public CompoundStructureLayer(double width, MaterialFunctionAssignment function, ElementId materialId)
+        {
+            Width = width;
+            Function = function;
+            MaterialId = materialId;
+        }
+
+        public double Width { get; set; }
+        public MaterialFunctionAssignment Function { get; set; }
+        public ElementId MaterialId { get; set; }
+    }
+
+    public class CompoundStructure
+    {
+        private readonly List<CompoundStructureLayer> _layers;
+        private CompoundStructure(IEnumerable<CompoundStructureLayer> layers) { _layers = layers.ToList(); }
+
+        public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers) { return new CompoundStructure(layers); }
+        public IList<CompoundStructureLayer> GetLayers() { return _layers.ToList(); }
+        public double GetWidth() { return _layers.Sum(l => l.Width); }
+    }
+
+    /// <summary>Stand-in: a host type holds its layers; the stand-in's constructors take them and set the thickness parameter Revit derives from them.</summary>
+    public class HostObjAttributes : ElementType
+    {
+        private CompoundStructure _structure;
+
+        protected HostObjAttributes(Document document, BuiltInCategory category, string name, IList<CompoundStructureLayer> layers, BuiltInParameter thicknessParameter)
+            : base(document)
+        {
+            Category = document.Settings.Categories.get_Item(category);
+            Name = name;
+            SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(layers));
+            Parameter thickness = AddParameter(thicknessParameter.ToString(), StorageType.Double, thicknessParameter);
+            thickness.Set(_structure.GetWidth());
+            thickness.IsReadOnly = true;
+        }
+
+        public CompoundStructure GetCompoundStructure() { return _structure; }
+        public void SetCompoundStructure(CompoundStructure structure) { _structure = structure; }
+    }
+
+    public class WallType : HostObjAttributes
+    {
+        public WallType(Document document, string name, IList<CompoundStructureLayer> layers, WallKind kind = WallKind.Basic)
+            : base(document, BuiltInCategory.OST_Walls, name, layers, BuiltInParameter.WALL_ATTR_WIDTH_PARAM)
+        {
+            Kind = kind;
+        }
+
+        public WallKind Kind { get; }
+        public double Width => GetCompoundStructure().GetWidth();
+    }
+
+    public class FloorType : HostObjAttributes
+    {
+        public FloorType(Document document, string name, IList<CompoundStructureLayer> layers)
+            : base(document, BuiltInCategory.OST_Floors, name, layers, BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM) { }
+    }
+
+    public class CeilingType : HostObjAttributes
+    {
+        public CeilingType(Document document, string name, IList<CompoundStructureLayer> layers)
+            : base(document, BuiltInCategory.OST_Ceilings, name, layers, BuiltInParameter.CEILING_THICKNESS) { }
+    }
+
+    public class RoofType : HostObjAttributes
+    {
+        public RoofType(Document document, string name, IList<CompoundStructureLayer> layers)
+            : base(document, BuiltInCategory.OST_Roofs, name, layers, BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM) { }
+    }
+
+    /// <summary>Stand-in: a host object of a type, on a level, whose solid is a box.</summary>
+    public abstract class HostObject : Element
+    {
+        private Solid _solid;
+
+        protected HostObject(Document document, HostObjAttributes type, Level level) : base(document)
+        {
+            Category = type.Category;
+            ChangeTypeId(type.Id);
+            LevelId = level?.Id ?? ElementId.InvalidElementId;
+        }
+
+        protected double Thickness => ((HostObjAttributes)Document.GetElement(GetTypeId())).GetCompoundStructure().GetWidth();
+        internal override Solid GetSolid() { return _solid; }
+
+        /// <summary>Stand-in only: the box of a slab over the plan rectangle min..max, from bottom up by the type's thickness.</summary>
+        protected void SetSlab(XYZ min, XYZ max, double bottom)
+        {
+            _solid = Solid.CreateBox(new XYZ(min.X, min.Y, bottom), XYZ.BasisX, XYZ.BasisY, max.X - min.X, max.Y - min.Y, Thickness);
+        }
+
+        protected void SetSolid(Solid solid) { _solid = solid; }
+    }
+
+    public class Wall : HostObject
+    {
+        /// <summary>Stand-in only: a straight wall centred on its location line, from the line's height up by height.</summary>
+        public Wall(Document document, Line locationLine, WallType type, Level level, double height) : base(document, type, level)
+        {
+            Location = new LocationCurve(locationLine);
+            XYZ start = locationLine.GetEndPoint(0);
+            SetSolid(Solid.CreateBox(start - Orientation * (Width / 2), locationLine.Direction, Orientation, locationLine.Length, Width, height));
+        }
+
+        public WallType WallType => (WallType)Document.GetElement(GetTypeId());
+        public double Width => WallType.Width;
+        public bool Flipped => false;
+        public XYZ Orientation => ((Line)((LocationCurve)Location).Curve).Direction.CrossProduct(XYZ.BasisZ).Normalize();
+    }
+
+    public class CeilingAndFloor : HostObject
+    {
+        protected CeilingAndFloor(Document document, HostObjAttributes type, Level level) : base(document, type, level) { }
+    }
+
+    public class Floor : CeilingAndFloor
+    {
+        /// <summary>Stand-in only: a floor over the plan rectangle min..max whose top lies at its level.</summary>
+        public Floor(Document document, FloorType type, Level level, XYZ min, XYZ max) : base(document, type, level)
+        {
+            SetSlab(min, max, level.Elevation - Thickness);
+        }
+
+        public FloorType FloorType => (FloorType)Document.GetElement(GetTypeId());
+    }
+
+    public class Ceiling : CeilingAndFloor
+    {
+        /// <summary>Stand-in only: a ceiling over the plan rectangle min..max whose underside lies heightOffset above its level.</summary>
+        public Ceiling(Document document, CeilingType type, Level level, XYZ min, XYZ max, double heightOffset) : base(document, type, level)
+        {
+            SetSlab(min, max, level.Elevation + heightOffset);
+        }
+    }
+
+    public class RoofBase : HostObject
+    {
+        /// <summary>Stand-in only: a flat roof over the plan rectangle min..max whose underside lies at its level.</summary>
+        public RoofBase(Document document, RoofType type, Level level, XYZ min, XYZ max) : base(document, type, level)
+        {
+            SetSlab(min, max, level.Elevation);
+        }
+
+        public RoofType RoofType => (RoofType)Document.GetElement(GetTypeId());
+    }
+}

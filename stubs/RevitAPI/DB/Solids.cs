@@ -1,0 +1,176 @@
+// Stand-in for Autodesk Revit's API: planes, box-shaped solids and their planar faces, which answer Intersect(curve) with the real crossing point.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Plane : GeometryObject
+    {
+        private Plane(XYZ origin, XYZ xVec, XYZ yVec)
+        {
+            Origin = origin;
+            XVec = xVec.Normalize();
+            YVec = yVec.Normalize();
+            Normal = XVec.CrossProduct(YVec).Normalize();
+        }
+
+        public XYZ Origin { get; }
+        public XYZ XVec { get; }
+        public XYZ YVec { get; }
+        public XYZ Normal { get; }
+
+        public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY) { return new Plane(origin, basisX, basisY); }
+
+        public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin)
+        {
+            XYZ n = normal.Normalize();
+            XYZ x = Math.Abs(n.Z) < 0.9 ? XYZ.BasisZ.CrossProduct(n) : XYZ.BasisX.CrossProduct(n);
+            return new Plane(origin, x, n.CrossProduct(x));
+        }
+    }
+
+    public class Options
+    {
+        public bool ComputeReferences { get; set; }
+        public ViewDetailLevel DetailLevel { get; set; }
+    }
+
+    public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
+
+    public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
+    {
+        private readonly List<GeometryObject> _objects;
+        public GeometryElement(IEnumerable<GeometryObject> objects) { _objects = objects.ToList(); }
+        public IEnumerator<GeometryObject> GetEnumerator() { return _objects.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public abstract class Face : GeometryObject
+    {
+        public abstract double Area { get; }
+        public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
+        public abstract IntersectionResult Project(XYZ point);
+    }
+
+    /// <summary>Stand-in: a rectangular planar face, its corner at Origin, spanned by XVector * width and YVector * height.</summary>
+    public class PlanarFace : Face
+    {
+        private readonly double _width;
+        private readonly double _height;
+
+        public PlanarFace(XYZ origin, XYZ xVector, XYZ yVector, double width, double height)
+        {
+            Origin = origin;
+            XVector = xVector.Normalize();
+            YVector = yVector.Normalize();
+            FaceNormal = XVector.CrossProduct(YVector).Normalize();
+            _width = width;
+            _height = height;
+        }
+
+        public XYZ Origin { get; }
+        public XYZ XVector { get; }
+        public XYZ YVector { get; }
+        public XYZ FaceNormal { get; }
+        public override double Area => _width * _height;
+
+        public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        {
+            results = null;
+            Line line = curve as Line;
+            double along = line == null ? 0 : line.Direction.DotProduct(FaceNormal);
+            if (line == null || Math.Abs(along) < 1.0e-12)
+            {
+                return SetComparisonResult.Disjoint;
+            }
+            double t = (Origin - line.Origin).DotProduct(FaceNormal) / along;
+            XYZ point = line.PointAt(t);
+            if (!line.Contains(t, 1.0e-9) || !Inside(point))
+            {
+                return SetComparisonResult.Disjoint;
+            }
+            results = new IntersectionResultArray();
+            results.Append(new IntersectionResult(point, t));
+            return SetComparisonResult.Overlap;
+        }
+
+        public override IntersectionResult Project(XYZ point)
+        {
+            XYZ projected = point - FaceNormal * (point - Origin).DotProduct(FaceNormal);
+            return Inside(projected) ? new IntersectionResult(projected, point.DistanceTo(projected)) : null;
+        }
+
+        private bool Inside(XYZ point)
+        {
+            const double tolerance = 1.0e-9;
+            double u = (point - Origin).DotProduct(XVector), v = (point - Origin).DotProduct(YVector);
+            return u >= -tolerance && u <= _width + tolerance && v >= -tolerance && v <= _height + tolerance;
+        }
+    }
+
+    public class FaceArray : List<Face>
+    {
+        public int Size => Count;
+        public bool IsEmpty => Count == 0;
+        public Face get_Item(int index) { return this[index]; }
+    }
+
+    public class Solid : GeometryObject
+    {
+        public FaceArray Faces { get; } = new FaceArray();
+        public double Volume { get; internal set; }
+
+        /// <summary>Stand-in only: the box over a base rectangle (corner, along, across) from its bottom up to height.</summary>
+        internal static Solid CreateBox(XYZ corner, XYZ along, XYZ across, double length, double width, double height)
+        {
+            XYZ x = along.Normalize(), y = across.Normalize(), z = XYZ.BasisZ;
+            XYZ far = corner + x * length + y * width + z * height;
+            Solid solid = new Solid { Volume = length * width * height };
+            solid.Faces.Add(new PlanarFace(corner, y, x, width, length));             // bottom, normal down
+            solid.Faces.Add(new PlanarFace(far, -x, -y, length, width));              // top, normal up
+            solid.Faces.Add(new PlanarFace(corner, x, z, length, height));            // side, normal -y
+            solid.Faces.Add(new PlanarFace(far, -z, -x, height, length));             // side, normal +y
+            solid.Faces.Add(new PlanarFace(corner, z, y, height, width));             // end, normal -x
+            solid.Faces.Add(new PlanarFace(far, -y, -z, width, height));              // end, normal +x
+            return solid;
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public class Transform
+    {
+        public Transform(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ)
+        {
+            Origin = origin;
+            BasisX = basisX;
+            BasisY = basisY;
+            BasisZ = basisZ;
+        }
+
+        public static Transform Identity => new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
+        public static Transform CreateTranslation(XYZ vector) { return new Transform(vector, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); }
+
+        public XYZ Origin { get; }
+        public XYZ BasisX { get; }
+        public XYZ BasisY { get; }
+        public XYZ BasisZ { get; }
+
+        public XYZ OfVector(XYZ vector) { return BasisX * vector.X + BasisY * vector.Y + BasisZ * vector.Z; }
+        public XYZ OfPoint(XYZ point) { return Origin + OfVector(point); }
+
+        /// <summary>The inverse of this transform, whose bases are orthonormal (a rotation and a translation).</summary>
+        public Transform Inverse
+        {
+            get
+            {
+                XYZ x = new XYZ(BasisX.X, BasisY.X, BasisZ.X), y = new XYZ(BasisX.Y, BasisY.Y, BasisZ.Y), z = new XYZ(BasisX.Z, BasisY.Z, BasisZ.Z);
+                Transform rotation = new Transform(XYZ.Zero, x, y, z);
+                return new Transform(-rotation.OfVector(Origin), x, y, z);
+            }
+        }
+    }
+}
