@@ -33,7 +33,6 @@ namespace Autodesk.Revit.DB
 {
     public class DocumentSet : System.Collections.Generic.List<Document>
     {
-        public int Size => Count;
         public bool Insert(Document document) { if (Contains(document)) { return false; } Add(document); return true; }
     }
 }

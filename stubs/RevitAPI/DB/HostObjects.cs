@@ -17,7 +17,6 @@ namespace Autodesk.Revit.DB
         }
 
         public double Elevation { get; set; }
-        public double ProjectElevation => Elevation;
     }
 
     public class CompoundStructureLayer
@@ -130,7 +129,6 @@ namespace Autodesk.Revit.DB
 
         public WallType WallType => (WallType)Document.GetElement(GetTypeId());
         public double Width => WallType.Width;
-        public bool Flipped => false;
         public XYZ Orientation => ((Line)((LocationCurve)Location).Curve).Direction.CrossProduct(XYZ.BasisZ).Normalize();
     }
 

@@ -21,15 +21,13 @@ namespace Autodesk.Revit.DB
         }
 
         public Element Owner { get; }
-        public XYZ Origin { get; set; }
+        public XYZ Origin { get; }
         public ConnectorProfileType Shape { get; }
-        public double Width { get; set; }
-        public double Height { get; set; }
-        public double Radius { get => Width / 2; set => Width = Height = value * 2; }
-        public bool IsConnected => _connected.Count > 0;
+        public double Width { get; }
+        public double Height { get; }
+        public double Radius => Width / 2;
         public ConnectorSet AllRefs => new ConnectorSet(_connected);
 
-        public bool IsConnectedTo(Connector other) { return _connected.Contains(other); }
         public void ConnectTo(Connector other) { _connected.Add(other); other._connected.Add(this); }
     }
 
@@ -37,8 +35,6 @@ namespace Autodesk.Revit.DB
     {
         public ConnectorSet() { }
         public ConnectorSet(IEnumerable<Connector> connectors) : base(connectors) { }
-        public int Size => Count;
-        public bool IsEmpty => Count == 0;
     }
 
     public class ConnectorManager

@@ -81,7 +81,6 @@ namespace Autodesk.Revit.DB
     {
         public ParameterSet(IEnumerable<Parameter> parameters) : base(parameters) { }
         public int Size => Count;
-        public bool IsEmpty => Count == 0;
     }
 
     public class DefinitionFile

@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB
 {
     public class Plane : GeometryObject
     {
-        private Plane(XYZ origin, XYZ xVec, XYZ yVec)
+        internal Plane(XYZ origin, XYZ xVec, XYZ yVec)
         {
             Origin = origin;
             XVec = xVec.Normalize();
@@ -20,24 +20,12 @@ namespace Autodesk.Revit.DB
         public XYZ XVec { get; }
         public XYZ YVec { get; }
         public XYZ Normal { get; }
-
-        public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY) { return new Plane(origin, basisX, basisY); }
-
-        public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin)
-        {
-            XYZ n = normal.Normalize();
-            XYZ x = Math.Abs(n.Z) < 0.9 ? XYZ.BasisZ.CrossProduct(n) : XYZ.BasisX.CrossProduct(n);
-            return new Plane(origin, x, n.CrossProduct(x));
-        }
     }
 
     public class Options
     {
         public bool ComputeReferences { get; set; }
-        public ViewDetailLevel DetailLevel { get; set; }
     }
-
-    public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
 
     public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
     {
@@ -49,7 +37,6 @@ namespace Autodesk.Revit.DB
 
     public abstract class Face : GeometryObject
     {
-        public abstract double Area { get; }
         public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
         public abstract IntersectionResult Project(XYZ point);
     }
@@ -74,7 +61,6 @@ namespace Autodesk.Revit.DB
         public XYZ XVector { get; }
         public XYZ YVector { get; }
         public XYZ FaceNormal { get; }
-        public override double Area => _width * _height;
 
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {
@@ -112,22 +98,18 @@ namespace Autodesk.Revit.DB
 
     public class FaceArray : List<Face>
     {
-        public int Size => Count;
-        public bool IsEmpty => Count == 0;
-        public Face get_Item(int index) { return this[index]; }
     }
 
     public class Solid : GeometryObject
     {
         public FaceArray Faces { get; } = new FaceArray();
-        public double Volume { get; internal set; }
 
         /// <summary>Stand-in only: the box over a base rectangle (corner, along, across) from its bottom up to height.</summary>
         internal static Solid CreateBox(XYZ corner, XYZ along, XYZ across, double length, double width, double height)
         {
             XYZ x = along.Normalize(), y = across.Normalize(), z = XYZ.BasisZ;
             XYZ far = corner + x * length + y * width + z * height;
-            Solid solid = new Solid { Volume = length * width * height };
+            Solid solid = new Solid();
             solid.Faces.Add(new PlanarFace(corner, y, x, width, length));             // bottom, normal down
             solid.Faces.Add(new PlanarFace(far, -x, -y, length, width));              // top, normal up
             solid.Faces.Add(new PlanarFace(corner, x, z, length, height));            // side, normal -y
@@ -150,9 +132,6 @@ namespace Autodesk.Revit.DB
             BasisY = basisY;
             BasisZ = basisZ;
         }
-
-        public static Transform Identity => new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
-        public static Transform CreateTranslation(XYZ vector) { return new Transform(vector, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ); }
 
         public XYZ Origin { get; }
         public XYZ BasisX { get; }
