@@ -14,5 +14,8 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
         public static bool AppCutLT = false;
 
         #endregion
+
+        /// <summary>The column (and grouping field) of an opening's or damper's change type.</summary>
+        public static string ChangeTypeOpeningFiledName = "ChangeType";
     }
 }

@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
+{
+    /// <summary>
+    /// The menu commands every element browser shares, wired to the browser's grid context menu; the forms' controllers
+    /// add their own in InitalizeMenuCommands and enable them in cmGrid_Opening.
+    /// </summary>
+    public class Modify2CommonCommandsCntroller : BidBrowserControler, IModifyElementsController2
+    {
+        protected ElementBrowserModify2 _elementBrowser;
+
+        protected ContextMenuStrip GridContextMenu
+        {
+            get { return _elementBrowser.bidBrowser.cmGrid; }
+        }
+
+        public void InitController(ref ElementBrowserModify2 elementBrowser)
+        {
+            _elementBrowser = elementBrowser;
+            DataTable = elementBrowser._dataTable;
+            InitalizeMenuCommands();
+        }
+
+        public virtual void InitalizeMenuCommands()
+        {
+            AddCopyValueItemAfterItem(_elementBrowser.bidBrowser.menuItemChangeValue);
+            GridContextMenu.Opening += cmGrid_Opening;
+        }
+
+        /// <summary>Enables the commands for the selection: change value and select column for cells of one column, delete for any rows.</summary>
+        public virtual void cmGrid_Opening(object sender, EventArgs e)
+        {
+            BidBrowser browser = _elementBrowser.bidBrowser;
+            bool oneColumn = browser.GetSelectedColumns().Count == 1;
+            browser.menuItemChangeValue.Enabled = oneColumn;
+            browser.menuItemSelectColumn.Enabled = oneColumn;
+            browser.menuItemDeleteRows.Enabled = browser.dataGridView.SelectedCells.Count > 0;
+        }
+
+        /// <summary>Adds "copy value" (the current cell's value into the other selected cells) after the item, if the browser includes it.</summary>
+        protected void AddCopyValueItemAfterItem(ToolStripItem item)
+        {
+            if (!_elementBrowser.IncludeCopyValue)
+            {
+                return;
+            }
+            ToolStripMenuItem menuItemCopyValue = new ToolStripMenuItem { Name = "menuItemCopyValue", Text = Tallenex.Mui.Localization.GetString("menuItemCopyValue") };
+            menuItemCopyValue.Click += (s, e) => CopyCurrentValue();
+            GridContextMenu.Items.Insert(GridContextMenu.Items.IndexOf(item) + 1, menuItemCopyValue);
+        }
+
+        private void CopyCurrentValue()
+        {
+            DataGridView grid = _elementBrowser.bidBrowser.dataGridView;
+            object value = grid.CurrentCell.Value;
+            foreach (DataGridViewCell cell in grid.SelectedCells.Cast<DataGridViewCell>().Where(c => !c.ReadOnly && c.OwningColumn == grid.CurrentCell.OwningColumn))
+            {
+                cell.Value = value;
+            }
+        }
+
+        /// <summary>Removes the separators that stand first, last or next to another one.</summary>
+        protected void RemoveDoubleSeparators()
+        {
+            ToolStripItemCollection items = GridContextMenu.Items;
+            for (int i = items.Count - 1; i >= 0; i--)
+            {
+                if (items[i] is ToolStripSeparator && (i == 0 || i == items.Count - 1 || items[i - 1] is ToolStripSeparator))
+                {
+                    items.RemoveAt(i);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Classes;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Interfaces;
+
+namespace Tallenex.CyveNex.Extentions.Common.Controls
+{
+    /// <summary>
+    /// The browser of the modify forms: its rows relate to one another (ElementRelations: UNIQUE_ID joins JoinsToElementID)
+    /// and carry additional information (AdditionalInfo, by UNIQUE_ID); a tree controller, when given, builds the tree.
+    /// </summary>
+    public class BidBrowserModify2 : BidBrowser
+    {
+        public DataTable ElementRelations = NewTable(GlobalConstantsBid.ColumnName_UNIQUE_ID, GlobalConstantsBid.ColumnName_JoinsToElementID);
+        public DataTable AdditionalInfo = NewTable(GlobalConstantsBid.ColumnName_UNIQUE_ID);
+        public ITreeViewController treeViewController;
+        public object _displayDTController;
+
+        private static DataTable NewTable(params string[] columns)
+        {
+            DataTable table = new DataTable();
+            foreach (string column in columns)
+            {
+                table.Columns.Add(column, typeof(string));
+            }
+            return table;
+        }
+
+        public override void UpdateTree()
+        {
+            if (treeViewController != null)
+            {
+                treeViewController.UpdateTree(GroupFields);
+            }
+            else
+            {
+                base.UpdateTree();
+            }
+        }
+
+        #region rows by unique id
+
+        public DataRow GetDataRowUniqueID(DataTable table, string uniqueID)
+        {
+            return table.AsEnumerable().FirstOrDefault(r => r.RowState != DataRowState.Deleted && Convert.ToString(r[GlobalConstantsBid.ColumnName_UNIQUE_ID]) == uniqueID);
+        }
+
+        public DataRow GetAditionalInfoDataRowUniqueID(DataTable table, string uniqueID)
+        {
+            return GetDataRowUniqueID(table, uniqueID);
+        }
+
+        public DataRow GetAditionalInfoDataRowUniqueIDREFACTORED(DataTable table, string uniqueID)
+        {
+            return GetDataRowUniqueID(table, uniqueID);
+        }
+
+        /// <summary>The rows of the table that the element joins to.</summary>
+        public List<DataRow> GetRelatedRowsREFACTORED(string uniqueID, DataTable table)
+        {
+            return RelatedRows(table, GlobalConstantsBid.ColumnName_UNIQUE_ID, uniqueID, GlobalConstantsBid.ColumnName_JoinsToElementID);
+        }
+
+        /// <summary>The rows of the table that join to the element.</summary>
+        public List<DataRow> GetRelatedRowsFormJoinsTo(string uniqueID, DataTable table)
+        {
+            return RelatedRows(table, GlobalConstantsBid.ColumnName_JoinsToElementID, uniqueID, GlobalConstantsBid.ColumnName_UNIQUE_ID);
+        }
+
+        private List<DataRow> RelatedRows(DataTable table, string byColumn, string uniqueID, string relatedColumn)
+        {
+            return ElementRelations.AsEnumerable().Where(r => Convert.ToString(r[byColumn]) == uniqueID)
+                .Select(r => GetDataRowUniqueID(table, Convert.ToString(r[relatedColumn]))).Where(r => r != null).ToList();
+        }
+
+        #endregion
+
+        #region change nodes
+
+        /// <summary>Under the parent, the node of each of the fields' values in the additional info row in turn, made where missing; the last one.</summary>
+        public TreeNode FindCreteChangeRow(TreeNode parent, DataRow additionalInfoRow, List<string> fields)
+        {
+            foreach (string field in fields.Where(f => additionalInfoRow.Table.Columns.Contains(f)))
+            {
+                object value = additionalInfoRow[field];
+                TreeNode match = parent.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Tag is TreeViewTag && ((TreeViewTag)n.Tag).FieldName == field && Equals(((TreeViewTag)n.Tag).FieldValue, value));
+                if (match == null)
+                {
+                    match = parent.Nodes.Add(value.ToString());
+                    match.Tag = new TreeViewTag(field, value, value.ToString());
+                }
+                parent = match;
+            }
+            return parent;
+        }
+
+        public TreeNode FindCreateChangeRowDamper(TreeNode parent, DataRow additionalInfoRow, List<string> fields)
+        {
+            return FindCreteChangeRow(parent, additionalInfoRow, fields);
+        }
+
+        #endregion
+
+        #region sorted column
+
+        /// <summary>Before values of a sorted grid change: remembers the sort and the selected cells, and unsorts, so that rows keep their places.</summary>
+        public static void IfColumnSortedBeforeChange(DataGridView grid, ref string columnSorted, ref List<Tuple<DataRow, string>> selectedCells)
+        {
+            DataView view = grid.DataSource as DataView;
+            if (view == null || string.IsNullOrEmpty(view.Sort))
+            {
+                return;
+            }
+            columnSorted = view.Sort;
+            selectedCells = grid.SelectedCells.Cast<DataGridViewCell>().Select(c => Tuple.Create(((DataRowView)c.OwningRow.DataBoundItem).Row, c.OwningColumn.Name)).ToList();
+            view.Sort = "";
+        }
+
+        /// <summary>After the change: sorts again and selects the same cells.</summary>
+        public static void IfColumnSortedAfterChange(DataGridView grid, string columnSorted, List<Tuple<DataRow, string>> selectedCells)
+        {
+            if (string.IsNullOrEmpty(columnSorted))
+            {
+                return;
+            }
+            ((DataView)grid.DataSource).Sort = columnSorted;
+            grid.ClearSelection();
+            foreach (DataGridViewRow row in grid.Rows)
+            {
+                foreach (Tuple<DataRow, string> cell in selectedCells.Where(c => c.Item1 == ((DataRowView)row.DataBoundItem).Row))
+                {
+                    row.Cells[cell.Item2].Selected = true;
+                }
+            }
+        }
+
+        #endregion
+    }
+}

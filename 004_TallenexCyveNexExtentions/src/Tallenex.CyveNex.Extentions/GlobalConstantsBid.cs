@@ -1,0 +1,20 @@
+namespace Tallenex.CyveNex.Extentions
+{
+    /// <summary>
+    /// The names of the element browser's own columns and of its default grouping fields.
+    /// </summary>
+    public class GlobalConstantsBid
+    {
+        public static string ColumnName_UNIQUE_ID = "UNIQUE_ID";
+        public static string ColumnName_JoinsToElementID = "JoinsToElementID";
+        public static string ColumnName_IS_VIRTUAL_ROW = "IS_VIRTUAL_ROW";
+        public static string VIRTUAL_ROW = "VIRTUAL_ROW";
+        public static string BidBrowserField_AGAElementHid = "AGAElementHid";
+
+        public static string GroupingParameter_Category = "Category";
+        public static string GroupingParameter_Level = "Level";
+        public static string GroupingParameter_Family = "Family";
+        public static string GroupingParameter_Type = "Type";
+        public static string GroupingParameter_DamperUID = "DamperUID";
+    }
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Tallenex.CyveNex.Extentions;
+using Tallenex.CyveNex.Extentions.Common.Controls;
+using Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
+using Xunit;
+
+namespace CutOpeningPro.Tests
+{
+    public class ElementBrowserTests
+    {
+        private readonly string _groupingFile = Guid.NewGuid() + ".xml";
+
+        private static DataTable Rows()
+        {
+            DataTable table = new DataTable();
+            foreach (string column in new[] { GlobalConstantsBid.ColumnName_UNIQUE_ID, "Category", "Level", "Mark" })
+            {
+                table.Columns.Add(column);
+            }
+            table.Rows.Add("p1", "Pipes", "L1", "a");
+            table.Rows.Add("d1", "Ducts", "L1", "b");
+            table.Rows.Add("p2", "Pipes", "L2", "c");
+            table.Rows.Add("p3", "Pipes", "L1", "d");
+            return table;
+        }
+
+        /// <summary>An element browser on a shown form, its rows grouped by the fields stored for its controller.</summary>
+        private ElementBrowserModify2 Browser(Form form, Modify2CommonCommandsCntroller controller, params string[] groupFields)
+        {
+            controller.serializationName = _groupingFile;
+            new ElementFilter { SerializationName = _groupingFile }.SerializeSelected(new ElementFilterSelected { Fields = groupFields.ToList() });
+            ElementBrowserModify2 browser = new ElementBrowserModify2 { Dock = DockStyle.Fill, controler = controller };
+            form.Controls.Add(browser);
+            form.Show();
+            browser.bidBrowser.Init(null, Rows(), controller);
+            Application.DoEvents();
+            return browser;
+        }
+
+        private static List<string> SelectedMarks(BidBrowser browser)
+        {
+            return browser.dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => (string)c.OwningRow.Cells["Mark"].Value).Distinct().OrderBy(m => m).ToList();
+        }
+
+        [Fact]
+        public void The_tree_groups_the_rows_by_the_chosen_fields_and_a_node_selects_its_rows()
+        {
+            using (Form form = new Form())
+            {
+                BidBrowserModify2 browser = Browser(form, new Modify2CommonCommandsCntroller(), "Category", "Level").bidBrowser;
+                TreeNode root = browser.treeView.Nodes.Cast<TreeNode>().Single();
+                Assert.Equal(new[] { "Pipes", "Ducts" }, root.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                TreeNode pipes = root.Nodes[0];
+                Assert.Equal(new[] { "L1", "L2" }, pipes.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { "a", "d" }, browser._treeRows[pipes.Nodes[0]].Select(r => (string)r["Mark"]));
+
+                browser.treeView.SelectedNode = pipes;
+                Assert.Equal(new[] { "a", "c", "d" }, SelectedMarks(browser));
+                browser.treeView.SelectedNode = root.Nodes[1];
+                Assert.Equal(new[] { "b" }, SelectedMarks(browser));
+
+                browser.SelectAllRowsAfterTreeViewSelectionChanged = false;
+                browser.treeView.SelectedNode = pipes.Nodes[0];
+                Assert.Single(browser.dataGridView.SelectedCells.Cast<DataGridViewCell>());
+                Assert.Equal("a", browser.dataGridView.CurrentRow.Cells["Mark"].Value);
+            }
+        }
+
+        [Fact]
+        public void The_controller_wires_its_commands_to_the_grid_menu_and_they_act_on_the_selected_rows()
+        {
+            using (Form form = new Form())
+            {
+                ElementBrowserModify2 browser = Browser(form, new Modify2CommonCommandsCntroller(), "Category");
+                ((Modify2CommonCommandsCntroller)browser.controler).InitController(ref browser);
+                BidBrowserModify2 bid = browser.bidBrowser;
+                ToolStripItemCollection items = bid.cmGrid.Items;
+                Assert.Equal(items.IndexOf(bid.menuItemChangeValue) + 1, items.IndexOfKey("menuItemCopyValue"));
+
+                bid.treeView.SelectedNode = bid.treeView.Nodes[0].Nodes[0];
+                Assert.Equal(new[] { "a", "c", "d" }, SelectedMarks(bid));
+                bid.dataGridView.ClearSelection();
+                bid.dataGridView.CurrentCell = bid.dataGridView.Rows[0].Cells["Mark"];
+                bid.dataGridView.Rows[2].Cells["Mark"].Selected = true;
+                bid.dataGridView.Rows[1].Cells["Level"].Selected = true;
+                ((ToolStripMenuItem)items["menuItemCopyValue"]).PerformClick();
+                Assert.Equal(new[] { "a", "b", "a", "d" }, browser._dataTable.Rows.Cast<DataRow>().Select(r => (string)r["Mark"]));
+                Assert.Equal("L1", browser._dataTable.Rows[1]["Level"]);
+
+                bid.dataGridView.ClearSelection();
+                bid.dataGridView.Rows[1].Cells["Mark"].Selected = true;
+                bid.dataGridView.Rows[0].Cells["Level"].Selected = true;
+                ((Modify2CommonCommandsCntroller)browser.controler).cmGrid_Opening(bid.cmGrid, EventArgs.Empty);
+                Assert.False(bid.menuItemChangeValue.Enabled);
+                bid.dataGridView.Rows[0].Cells["Level"].Selected = false;
+                ((Modify2CommonCommandsCntroller)browser.controler).cmGrid_Opening(bid.cmGrid, EventArgs.Empty);
+                Assert.True(bid.menuItemChangeValue.Enabled && bid.menuItemDeleteRows.Enabled);
+                bid.menuItemDeleteRows.PerformClick();
+                Assert.Equal(new[] { "p1", "p2", "p3" }, browser._dataTable.Rows.Cast<DataRow>().Select(r => (string)r[0]));
+                Assert.Equal(new[] { "Pipes" }, bid.treeView.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+            }
+        }
+
+        [Fact]
+        public void The_element_filter_keeps_the_fields_it_selects_and_the_controller_offers_the_table_columns()
+        {
+            ElementFilter filter = new ElementFilter { SerializationName = _groupingFile };
+            Assert.Null(filter.DeserializeSelected());
+            filter.SerializeSelected(new ElementFilterSelected { Fields = { "Level", "Category" }, Groups = { "MechanicalGrouping" }, Indexes = { 2, 1 } });
+            ElementFilterSelected stored = filter.DeserializeSelected();
+            Assert.Equal(new[] { "Level", "Category" }, stored.Fields);
+            Assert.Equal(new[] { "MechanicalGrouping" }, stored.Groups);
+
+            BidBrowserControler controler = new BidBrowserControler { serializationName = _groupingFile, DataTable = Rows() };
+            controler.GetFilter(out ElementFilter offered, out ElementFilterSelected selected);
+            Assert.Equal(new[] { GlobalConstantsBid.ColumnName_UNIQUE_ID, "Category", "Level", "Mark" }, offered.Fields.Select(f => f.Name));
+            Assert.Equal("Mark", offered.GetField("Mark").Name);
+            Assert.Equal(new[] { "Level", "Category" }, selected.Fields);
+        }
+
+        [Fact]
+        public void Related_rows_follow_the_element_relations_and_change_nodes_are_made_once()
+        {
+            BidBrowserModify2 browser = new BidBrowserModify2();
+            DataTable rows = Rows();
+            browser.ElementRelations.Rows.Add("p1", "d1");
+            browser.ElementRelations.Rows.Add("p3", "d1");
+            Assert.Equal(new[] { "d1" }, browser.GetRelatedRowsREFACTORED("p1", rows).Select(r => (string)r[0]));
+            Assert.Equal(new[] { "p1", "p3" }, browser.GetRelatedRowsFormJoinsTo("d1", rows).Select(r => (string)r[0]));
+            Assert.Empty(browser.GetRelatedRowsREFACTORED("p2", rows));
+
+            browser.AdditionalInfo.Columns.Add("ChangeType");
+            DataRow changed = browser.AdditionalInfo.Rows.Add("p1", "Moved");
+            TreeNode root = new TreeNode("root");
+            List<string> fields = new List<string> { "ChangeType", "NotThere" };
+            TreeNode node = browser.FindCreteChangeRow(root, changed, fields);
+            Assert.Same(node, browser.FindCreateChangeRowDamper(root, browser.GetAditionalInfoDataRowUniqueIDREFACTORED(browser.AdditionalInfo, "p1"), fields));
+            Assert.Equal("Moved", node.Text);
+            Assert.Single(root.Nodes.Cast<TreeNode>());
+        }
+    }
+}
