@@ -20,4 +20,14 @@ namespace Autodesk.Revit.Exceptions
     {
         public ArgumentsInconsistentException(string message) : base(message) { }
     }
+
+    public class OperationCanceledException : ApplicationException
+    {
+        public OperationCanceledException(string message) : base(message) { }
+    }
+
+    public class ModificationOutsideTransactionException : InvalidOperationException
+    {
+        public ModificationOutsideTransactionException(string message) : base(message) { }
+    }
 }

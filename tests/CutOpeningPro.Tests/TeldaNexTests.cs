@@ -121,5 +121,35 @@ namespace CutOpeningPro.Tests
             Assert.Equal(new[] { linked, _doc }, DocumentManager.GetAllDocuments(_doc));
             Assert.Equal(new[] { _doc, linked }, DocumentUtils.GetAllDocuments(_doc, true));
         }
+
+        [Fact]
+        public void Host_thickness_and_origin_come_from_the_layers_and_the_face_an_opening_is_placed_on()
+        {
+            Ceiling ceiling = new Ceiling(_doc, new CeilingType(_doc, "Ceiling", new[] { Layer(0.1), Layer(0.2) }), new Level(_doc, 0), XYZ.Zero, new XYZ(4, 4, 0), 8);
+            Assert.Equal(1.0, FloorUtils.GetFloorThickness(_floor));
+            Assert.Equal(0.3, FloorUtils.GetCeilingThickness(ceiling), 9);
+            Assert.Equal(10.0, HostObjectUtilities.GetHostObjectOriginIncludingCeiling(_floor).Z);
+            Assert.Equal(8.0, HostObjectUtilities.GetHostObjectOriginIncludingCeiling(ceiling).Z);
+            Assert.True(HostObjectUtilities.GetHostObjectOriginIncludingCeiling(_wall).IsAlmostEqualTo(XYZ.Zero));
+        }
+
+        [Fact]
+        public void A_pick_takes_only_an_element_of_the_filters_categories_and_its_host_data_is_read()
+        {
+            FamilySymbol symbol = new FamilySymbol(_doc, new Family(_doc)) { Category = Category.GetCategory(_doc, BuiltInCategory.OST_GenericModel) };
+            FamilyInstance opening = new FamilyInstance(_doc, symbol) { Host = _wall };
+            _wall.AddParameter("Mark", StorageType.String, BuiltInParameter.ALL_MODEL_MARK).Set("W-1");
+            var filter = new TeldaNex.ElementUtils.SelectionFilter.ElementCategoryFilter(new[] { BuiltInCategory.OST_GenericModel }, true);
+            var element = Autodesk.Revit.UI.Selection.ObjectType.Element;
+            UIDocument uiDoc = new UIDocument(_doc);
+
+            SelectionUtils.SelectElements(uiDoc, new List<Element> { _wall, opening }, false);
+            Assert.Same(opening, SelectionUtils.PromptUserToSelectInModel(new UIDocument(_doc), element, filter, "pick", true));
+            Assert.Equal("W-1", ElementInfoCS.GetHostData(opening).HostMark);
+
+            SelectionUtils.SelectElements(uiDoc, new List<Element> { _wall }, false);
+            Assert.Null(SelectionUtils.PromptUserToSelectInModel(uiDoc, element, filter, "pick", true));
+            Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() => SelectionUtils.PromptUserToSelectInModel(uiDoc, element, filter, "pick", false));
+        }
     }
 }

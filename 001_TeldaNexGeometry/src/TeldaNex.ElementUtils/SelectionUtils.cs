@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
 
 namespace TeldaNex.ElementUtils
 {
@@ -35,6 +36,22 @@ namespace TeldaNex.ElementUtils
             if (showElements && ids.Count > 0)
             {
                 uiDoc.ShowElements(ids);
+            }
+        }
+
+        /// <summary>
+        /// Asks the user to pick one object in the model that the filter allows, with the prompt in the status bar; the picked element,
+        /// or null when the user cancels and cancelling is allowed (otherwise the cancel goes on to the caller).
+        /// </summary>
+        public static Element PromptUserToSelectInModel(UIDocument uiDoc, ObjectType objectType, ISelectionFilter filter, string prompt, bool allowCancel)
+        {
+            try
+            {
+                return uiDoc.Document.GetElement(uiDoc.Selection.PickObject(objectType, filter, prompt).ElementId);
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException) when (allowCancel)
+            {
+                return null;
             }
         }
     }

@@ -51,6 +51,45 @@ namespace TeldaNex.MepUtils
             return instance == null ? ConnectorProfileType.Invalid : GetBiggestConnectorByArea(GetConnectors(instance)).Shape;
         }
 
+        /// <summary>
+        /// Whether every connector of the list has the size of the MEP curve's connector (its radius, or its width and height).
+        /// </summary>
+        public static bool AreDimentionsEqualByMepCurveConnector(Connector mepCurveConnector, List<Connector> connectors)
+        {
+            const double tolerance = 1.0e-6;
+            return connectors.All(c => mepCurveConnector.Shape == ConnectorProfileType.Round
+                ? System.Math.Abs(c.Radius - mepCurveConnector.Radius) < tolerance
+                : System.Math.Abs(c.Width - mepCurveConnector.Width) < tolerance && System.Math.Abs(c.Height - mepCurveConnector.Height) < tolerance);
+        }
+
+        /// <summary>
+        /// Gives every connector of the list the size of the MEP curve's connector; whether they all have it afterwards.
+        /// </summary>
+        public static bool SetDimmensionsByMepCurveConnector(Connector mepCurveConnector, List<Connector> connectors)
+        {
+            foreach (Connector connector in connectors)
+            {
+                if (mepCurveConnector.Shape == ConnectorProfileType.Round)
+                {
+                    connector.Radius = mepCurveConnector.Radius;
+                }
+                else
+                {
+                    connector.Width = mepCurveConnector.Width;
+                    connector.Height = mepCurveConnector.Height;
+                }
+            }
+            return AreDimentionsEqualByMepCurveConnector(mepCurveConnector, connectors);
+        }
+
+        /// <summary>
+        /// Gives the connectors of the family instance the size of the MEP curve's connector.
+        /// </summary>
+        public static void SetDimentionsByMepCurveConnector(FamilyInstance instance, Connector mepCurveConnector)
+        {
+            SetDimmensionsByMepCurveConnector(mepCurveConnector, GetConnectors(instance));
+        }
+
         private static double GetArea(Connector connector)
         {
             return connector.Shape == ConnectorProfileType.Round ? System.Math.PI * connector.Radius * connector.Radius : connector.Width * connector.Height;
@@ -75,6 +114,14 @@ namespace TeldaNex.MepUtils
         public static List<Element> GetConnectedElements(Connector connector, HashSet<string> excludedUniqueIds)
         {
             return GetConnectedOwners(connector).Where(e => !excludedUniqueIds.Contains(e.UniqueId)).ToList();
+        }
+
+        /// <summary>
+        /// The elements connected to the element's connectors, each with the point where it connects.
+        /// </summary>
+        public static List<PointConnectorElement> GetConnectedElementsByPointConnectorElement(Element element)
+        {
+            return GetConnectors(element).SelectMany(c => GetConnectedOwners(c).Select(o => new PointConnectorElement(c.Origin, o))).ToList();
         }
 
         private static IEnumerable<Element> GetConnectedOwners(Connector connector)

@@ -26,6 +26,13 @@ namespace Autodesk.Revit.DB
         public override bool PassesElement(Element element) { return element.Category != null && element.Category.Id == _categoryId; }
     }
 
+    public class LogicalOrFilter : ElementFilter
+    {
+        private readonly List<ElementFilter> _filters;
+        public LogicalOrFilter(IList<ElementFilter> filters) { _filters = filters.ToList(); }
+        public override bool PassesElement(Element element) { return _filters.Any(f => f.PassesElement(element)); }
+    }
+
     public class FilteredElementCollector : IEnumerable<Element>
     {
         private IEnumerable<Element> _elements;

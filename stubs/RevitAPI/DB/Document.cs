@@ -20,6 +20,7 @@ namespace Autodesk.Revit.DB
         }
 
         public ApplicationServices.Application Application { get; }
+        public Creation.Document Create => new Creation.Document(this);
         public bool IsLinked { get; internal set; }
         public Units GetUnits() { return _units; }
         public void SetUnits(Units units) { _units = units; }
@@ -60,6 +61,15 @@ namespace Autodesk.Revit.DB
             return _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
         }
 
+        /// <summary>Stand-in: the model's geometry is always current; Revit allows regenerating only inside a transaction.</summary>
+        public void Regenerate()
+        {
+            if (!IsModifiable)
+            {
+                throw new Exceptions.ModificationOutsideTransactionException("The document has no open transaction.");
+            }
+        }
+
         public ICollection<ElementId> Delete(ElementId id)
         {
             List<ElementId> deleted = new List<ElementId>();
@@ -69,5 +79,16 @@ namespace Autodesk.Revit.DB
             }
             return deleted;
         }
+    }
+}
+
+namespace Autodesk.Revit.Creation
+{
+    public class Document
+    {
+        private readonly DB.Document _document;
+        internal Document(DB.Document document) { _document = document; }
+
+        public DB.ModelCurve NewModelCurve(DB.Curve curve, DB.SketchPlane sketchPlane) { return new DB.ModelCurve(_document, curve, sketchPlane); }
     }
 }

@@ -24,6 +24,7 @@ namespace Autodesk.Revit.DB
         public Category Category { get; set; }
         public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
+        public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
         public virtual Location Location { get; set; }
         public IList<Parameter> Parameters => _parameters;
         public bool IsValidObject => Document.GetElement(Id) == this;
@@ -34,6 +35,11 @@ namespace Autodesk.Revit.DB
         {
             Solid solid = GetSolid();
             return solid == null ? null : new GeometryElement(new GeometryObject[] { solid });
+        }
+
+        public GeometryObject GetGeometryObjectFromReference(Reference reference)
+        {
+            return reference.ElementId == Id ? reference.GeometryObject : null;
         }
 
         /// <summary>Stand-in only: the solid the element's geometry holds; none unless the element has a shape.</summary>
@@ -67,6 +73,15 @@ namespace Autodesk.Revit.DB
             }
             return parameter;
         }
+    }
+
+    public class Reference
+    {
+        public Reference(Element element) { ElementId = element.Id; }
+        internal Reference(Element element, GeometryObject geometryObject) : this(element) { GeometryObject = geometryObject; }
+
+        public ElementId ElementId { get; }
+        internal GeometryObject GeometryObject { get; }
     }
 
     public class Category
@@ -204,5 +219,7 @@ namespace Autodesk.Revit.DB
         public MEPModel MEPModel => _mepModel ?? (_mepModel = new MEPModel(this));
         private MEPModel _mepModel;
         public Mechanical.Space Space { get; set; }
+        public Architecture.Room Room { get; set; }
+        public Element SuperComponent { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Autodesk Revit's API: MEP curves (pipes, ducts, cable trays) with their sizes and end connectors, and spaces.
+// Stand-in for Autodesk Revit's API: MEP curves (pipes, ducts, cable trays) with their sizes and end connectors, spaces and rooms.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -23,9 +23,9 @@ namespace Autodesk.Revit.DB
         public Element Owner { get; }
         public XYZ Origin { get; }
         public ConnectorProfileType Shape { get; }
-        public double Width { get; }
-        public double Height { get; }
-        public double Radius => Width / 2;
+        public double Width { get; set; }
+        public double Height { get; set; }
+        public double Radius { get => Width / 2; set => Width = value * 2; }
         public ConnectorSet AllRefs => new ConnectorSet(_connected);
 
         public void ConnectTo(Connector other) { _connected.Add(other); other._connected.Add(this); }
@@ -88,6 +88,14 @@ namespace Autodesk.Revit.DB
         public class Space : Element
         {
             public Space(Document document) : base(document) { }
+        }
+    }
+
+    namespace Architecture
+    {
+        public class Room : Element
+        {
+            public Room(Document document) : base(document) { }
         }
     }
 

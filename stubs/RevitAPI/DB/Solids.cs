@@ -1,4 +1,5 @@
-// Stand-in for Autodesk Revit's API: planes, box-shaped solids and their planar faces, which answer Intersect(curve) with the real crossing point.
+// Stand-in for Autodesk Revit's API: planes, sketch planes and model curves, box-shaped solids and their planar faces, which answer
+// Intersect(curve) with the real crossing point, and the top and bottom faces of host objects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,6 +21,58 @@ namespace Autodesk.Revit.DB
         public XYZ XVec { get; }
         public XYZ YVec { get; }
         public XYZ Normal { get; }
+
+        public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin)
+        {
+            XYZ n = normal.Normalize();
+            XYZ xVec = (Math.Abs(n.Z) < 0.9 ? XYZ.BasisZ : XYZ.BasisX).CrossProduct(n).Normalize();
+            return new Plane(origin, xVec, n.CrossProduct(xVec));
+        }
+    }
+
+    public class SketchPlane : Element
+    {
+        private readonly Plane _plane;
+        private SketchPlane(Document document, Plane plane) : base(document) { _plane = plane; }
+
+        public static SketchPlane Create(Document document, Plane plane) { return new SketchPlane(document, plane); }
+        public Plane GetPlane() { return _plane; }
+    }
+
+    public class ModelCurve : Element
+    {
+        internal ModelCurve(Document document, Curve curve, SketchPlane sketchPlane) : base(document)
+        {
+            Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Lines);
+            GeometryCurve = curve;
+            SketchPlane = sketchPlane;
+        }
+
+        public Curve GeometryCurve { get; }
+        public SketchPlane SketchPlane { get; }
+    }
+
+    public class CurveLoop : IEnumerable<Curve>
+    {
+        private readonly List<Curve> _curves = new List<Curve>();
+        public void Append(Curve curve) { _curves.Add(curve); }
+        public IEnumerator<Curve> GetEnumerator() { return _curves.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public static class HostObjectUtils
+    {
+        /// <summary>Stand-in: references to the faces of the host's solid that look up.</summary>
+        public static IList<Reference> GetTopFaces(HostObject hostObject) { return GetFaces(hostObject, 1); }
+
+        /// <summary>Stand-in: references to the faces of the host's solid that look down.</summary>
+        public static IList<Reference> GetBottomFaces(HostObject hostObject) { return GetFaces(hostObject, -1); }
+
+        private static IList<Reference> GetFaces(HostObject hostObject, int side)
+        {
+            return hostObject.GetSolid().Faces.OfType<PlanarFace>().Where(f => f.FaceNormal.Z * side > 1.0e-9)
+                .Select(f => new Reference(hostObject, f)).ToList();
+        }
     }
 
     public class Options
@@ -39,6 +92,7 @@ namespace Autodesk.Revit.DB
     {
         public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
         public abstract IntersectionResult Project(XYZ point);
+        public abstract IList<CurveLoop> GetEdgesAsCurveLoops();
     }
 
     /// <summary>Stand-in: a rectangular planar face, its corner at Origin, spanned by XVector * width and YVector * height.</summary>
@@ -86,6 +140,17 @@ namespace Autodesk.Revit.DB
         {
             XYZ projected = point - FaceNormal * (point - Origin).DotProduct(FaceNormal);
             return Inside(projected) ? new IntersectionResult(projected, point.DistanceTo(projected)) : null;
+        }
+
+        public override IList<CurveLoop> GetEdgesAsCurveLoops()
+        {
+            XYZ[] corners = { Origin, Origin + XVector * _width, Origin + XVector * _width + YVector * _height, Origin + YVector * _height };
+            CurveLoop loop = new CurveLoop();
+            for (int i = 0; i < 4; i++)
+            {
+                loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
+            }
+            return new List<CurveLoop> { loop };
         }
 
         private bool Inside(XYZ point)

@@ -1,6 +1,8 @@
 // Stand-in for Autodesk Revit's API (RevitAPIUI): the UI application, the active document and its selection.
+// No user clicks in a model here: a pick (Selection.PickObject) is answered from the document's current selection.
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI
@@ -24,10 +26,13 @@ namespace Autodesk.Revit.UI
 
     public class UIDocument
     {
+        private static readonly ConditionalWeakTable<Document, Selection.Selection> Selections = new ConditionalWeakTable<Document, Selection.Selection>();
+
+        /// <summary>Stand-in: every UIDocument of a document shares the document's one selection, as in Revit.</summary>
         public UIDocument(Document document)
         {
             Document = document;
-            Selection = new Selection.Selection();
+            Selection = Selections.GetValue(document, d => new Selection.Selection(d));
         }
 
         public Document Document { get; }
@@ -45,12 +50,30 @@ namespace Autodesk.Revit.UI
 
     namespace Selection
     {
+        public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face, LinkedElement, Subelement }
+
+        public interface ISelectionFilter
+        {
+            bool AllowElement(Element elem);
+            bool AllowReference(Reference reference, XYZ position);
+        }
+
         public class Selection
         {
+            private readonly Document _document;
             private List<ElementId> _ids = new List<ElementId>();
+
+            internal Selection(Document document) { _document = document; }
 
             public ICollection<ElementId> GetElementIds() { return _ids.ToList(); }
             public void SetElementIds(ICollection<ElementId> elementIds) { _ids = elementIds.ToList(); }
+
+            /// <summary>Stand-in: the user's pick is the first selected element the filter allows; none is a cancelled pick.</summary>
+            public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+            {
+                Element picked = _ids.Select(_document.GetElement).FirstOrDefault(e => e != null && selectionFilter.AllowElement(e));
+                return picked == null ? throw new Exceptions.OperationCanceledException(statusPrompt) : new Reference(picked);
+            }
         }
     }
 }
