@@ -23,6 +23,14 @@ namespace TeldaNex.ElementUtils
         }
 
         /// <summary>
+        /// The element's parameter whose name is the text of the code in the current language, or the code itself; null when it has neither.
+        /// </summary>
+        public static Parameter GetMultiLanguageParameter(Element element, string nameCode)
+        {
+            return GetParameter(element, Tallenex.Mui.Localization.GetString(nameCode)) ?? GetParameter(element, nameCode);
+        }
+
+        /// <summary>
         /// The value of the element's double parameter; 0 when it has none.
         /// </summary>
         public static double GetParameterValueAsDoubleNotNullable(Element element, BuiltInParameter parameterId)

@@ -20,6 +20,11 @@ namespace Autodesk.Revit.DB
         }
 
         public ApplicationServices.Application Application { get; }
+        public Creation.Document Create => new Creation.Document(this);
+        public ProjectInfo ProjectInformation => _projectInfo ?? (_projectInfo = new ProjectInfo(this));
+        private ProjectInfo _projectInfo;
+        internal UI.Selection.Selection Selection { get; } = new UI.Selection.Selection();
+        public void Regenerate() { }
         public bool IsLinked { get; internal set; }
         public Units GetUnits() { return _units; }
         public void SetUnits(Units units) { _units = units; }

@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Parameter> _parameters = new List<Parameter>();
         private ElementId _typeId = ElementId.InvalidElementId;
+        private readonly Dictionary<Guid, ExtensibleStorage.Entity> _entities = new Dictionary<Guid, ExtensibleStorage.Entity>();
 
         public Element(Document document)
         {
@@ -34,6 +35,22 @@ namespace Autodesk.Revit.DB
         {
             Solid solid = GetSolid();
             return solid == null ? null : new GeometryElement(new GeometryObject[] { solid });
+        }
+
+        public GeometryObject GetGeometryObjectFromReference(Reference reference) { return reference.GeometryObject; }
+
+        public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema)
+        {
+            return _entities.TryGetValue(schema.GUID, out ExtensibleStorage.Entity entity) ? entity : new ExtensibleStorage.Entity();
+        }
+
+        public void SetEntity(ExtensibleStorage.Entity entity)
+        {
+            if (!Document.IsModifiable)
+            {
+                throw new Exceptions.InvalidOperationException("The document is not modifiable: no transaction is open.");
+            }
+            _entities[entity.Schema.GUID] = entity;
         }
 
         /// <summary>Stand-in only: the solid the element's geometry holds; none unless the element has a shape.</summary>
@@ -201,6 +218,9 @@ namespace Autodesk.Revit.DB
 
         public FamilySymbol Symbol { get; }
         public Element Host { get; set; }
+        public Reference HostFace { get; internal set; }
+        public XYZ FacingOrientation { get; internal set; }
+        public XYZ HandOrientation { get; internal set; }
         public MEPModel MEPModel => _mepModel ?? (_mepModel = new MEPModel(this));
         private MEPModel _mepModel;
         public Mechanical.Space Space { get; set; }

@@ -60,3 +60,24 @@ namespace Autodesk.Revit.DB
 
     public enum SetComparisonResult { Disjoint, Overlap, Subset, Superset, Equal, LeftEmpty, RightEmpty, BothEmpty }
 }
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>Stand-in: the English user-interface labels of the built-in parameters the add-in names; the enumeration name for others.</summary>
+    public static class LabelUtils
+    {
+        private static readonly System.Collections.Generic.Dictionary<BuiltInParameter, string> Labels = new System.Collections.Generic.Dictionary<BuiltInParameter, string>
+        {
+            { BuiltInParameter.ELEM_CATEGORY_PARAM_MT, "Category" }, { BuiltInParameter.ELEM_TYPE_PARAM, "Type" },
+            { BuiltInParameter.ELEM_FAMILY_PARAM, "Family" }, { BuiltInParameter.RBS_SYSTEM_NAME_PARAM, "System Name" },
+            { BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, "System Classification" }, { BuiltInParameter.SCHEDULE_LEVEL_PARAM, "Level" },
+            { BuiltInParameter.RBS_CALCULATED_SIZE, "Size" }, { BuiltInParameter.GEOM_THICKNESS_PARAM, "Thickness" },
+            { BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS, "Insulation Thickness" }, { BuiltInParameter.RBS_REFERENCE_INSULATION_TYPE, "Insulation Type" }
+        };
+
+        public static string GetLabelFor(BuiltInParameter parameterId)
+        {
+            return Labels.TryGetValue(parameterId, out string label) ? label : parameterId.ToString();
+        }
+    }
+}

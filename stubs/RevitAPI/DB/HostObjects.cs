@@ -111,10 +111,17 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: the box of a slab over the plan rectangle min..max, from bottom up by the type's thickness.</summary>
         protected void SetSlab(XYZ min, XYZ max, double bottom)
         {
-            _solid = Solid.CreateBox(new XYZ(min.X, min.Y, bottom), XYZ.BasisX, XYZ.BasisY, max.X - min.X, max.Y - min.Y, Thickness);
+            SetSolid(Solid.CreateBox(new XYZ(min.X, min.Y, bottom), XYZ.BasisX, XYZ.BasisY, max.X - min.X, max.Y - min.Y, Thickness));
         }
 
-        protected void SetSolid(Solid solid) { _solid = solid; }
+        protected void SetSolid(Solid solid)
+        {
+            _solid = solid;
+            foreach (Face face in solid.Faces)
+            {
+                face.Reference = new Reference(this, face);
+            }
+        }
     }
 
     public class Wall : HostObject

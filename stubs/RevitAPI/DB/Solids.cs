@@ -8,7 +8,12 @@ namespace Autodesk.Revit.DB
 {
     public class Plane : GeometryObject
     {
-        internal Plane(XYZ origin, XYZ xVec, XYZ yVec)
+        /// <summary>The plane through origin with the normal; its X direction is horizontal where the plane is not.</summary>
+        public Plane(XYZ normal, XYZ origin) : this(InPlane(normal), normal.CrossProduct(InPlane(normal)), origin)
+        {
+        }
+
+        public Plane(XYZ xVec, XYZ yVec, XYZ origin)
         {
             Origin = origin;
             XVec = xVec.Normalize();
@@ -20,6 +25,12 @@ namespace Autodesk.Revit.DB
         public XYZ XVec { get; }
         public XYZ YVec { get; }
         public XYZ Normal { get; }
+
+        private static XYZ InPlane(XYZ normal)
+        {
+            XYZ x = XYZ.BasisZ.CrossProduct(normal);
+            return x.IsZeroLength() ? XYZ.BasisX : x.Normalize();
+        }
     }
 
     public class Options
@@ -37,6 +48,9 @@ namespace Autodesk.Revit.DB
 
     public abstract class Face : GeometryObject
     {
+        /// <summary>The face's reference when it is a face of an element's geometry.</summary>
+        public Reference Reference { get; internal set; }
+
         public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
         public abstract IntersectionResult Project(XYZ point);
     }
@@ -61,6 +75,7 @@ namespace Autodesk.Revit.DB
         public XYZ XVector { get; }
         public XYZ YVector { get; }
         public XYZ FaceNormal { get; }
+        public XYZ Normal => FaceNormal;
 
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {

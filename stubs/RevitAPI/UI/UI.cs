@@ -27,7 +27,7 @@ namespace Autodesk.Revit.UI
         public UIDocument(Document document)
         {
             Document = document;
-            Selection = new Selection.Selection();
+            Selection = document.Selection;
         }
 
         public Document Document { get; }

@@ -13,7 +13,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms.Common
 			{
 				foreach (PelreLiaElementPair agaHostElement in cut.Elements)
 				{
-					List<PelreLiaElementPair> lowestLevelOpenings = CutOutComparer.GetLowestLevelOpenings(agaHostElement);
+					List<PelreLiaElementPair> lowestLevelOpenings = Extentions.Common.Openings.CutOutComparer.GetLowestLevelOpenings(agaHostElement);
 					oAxis.AddRange(lowestLevelOpenings);
 				}
 			}

@@ -1,7 +1,6 @@
 using Tallenex.Mui;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
-using Tallenex.CyveNex.Extentions.Common.Revit;
 using Autodesk.Revit.DB;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Common

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
+{
+    /// <summary>
+    /// A saved crossing: the cutting element (Main) and its host (Linked); a joined opening keeps the pairs it was made of as SubOpenings.
+    /// </summary>
+    public class PelreLiaElementPair
+    {
+        public PelreLiaCutElement Main = new PelreLiaCutElement();
+        public PelreLiaCutElement Linked = new PelreLiaCutElement();
+        public List<PelreLiaElementPair> SubOpenings;
+        public ElementChangeType elementChangeType = ElementChangeType.NotChanged;
+        public string PseudoUID;
+        public bool IsIFCElement;
+        public string IFC_GUID;
+
+        public PelreLiaElementPair()
+        {
+        }
+
+        /// <summary>
+        /// The pair of an element (an opening made without a cutting element) and its host.
+        /// </summary>
+        public PelreLiaElementPair(Element main, Element host)
+        {
+            Init(Main, main);
+            Init(Linked, host);
+            Linked.originalHostId = host.Id.IntegerValue;
+        }
+
+        private static void Init(PelreLiaCutElement cutElement, Element element)
+        {
+            cutElement.Id = element.Id.IntegerValue;
+            cutElement.uId = element.UniqueId;
+            if (element.Category != null)
+            {
+                cutElement.InitCategory(element.Category.Id.IntegerValue, element.Category.Name);
+            }
+            if (element.Document.IsLinked)
+            {
+                cutElement.LinkedFileName = element.Document.Title;
+            }
+        }
+    }
+}
