@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.UI;
+using Tallenex.CyveNex.Extentions.Common.Openings;
+using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
+using Xunit;
+using FormsComparer = Tallenex.CyveNex.CutOpeningPro.Forms.CutOutComparer;
+
+namespace CutOpeningPro.Tests
+{
+    public class OpeningsTests
+    {
+        private readonly Document _doc = new Document();
+        private readonly Wall _wall;
+        private readonly FamilySymbol _symbol;
+
+        /// <summary>A wall along X, 1 ft thick, and the rectangular face-based opening family.</summary>
+        public OpeningsTests()
+        {
+            Level level = new Level(_doc, 0.0) { Name = "L1" };
+            WallType wallType = new WallType(_doc, "Wall 1ft", new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) });
+            _wall = new Wall(_doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), wallType, level, 10);
+            _symbol = new FamilySymbol(_doc, new Family(_doc) { Name = "M_Rectangular_Face_Opening" }) { Name = "Opening" };
+            _symbol.Category = _doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel);
+        }
+
+        /// <summary>An opening of 1 x 2 ft on the wall's face at x, saved as a cut-out as it was inserted.</summary>
+        private PelreLia_CutOut Insert(double x)
+        {
+            Face face = _wall.get_Geometry(new Options()).OfType<Solid>().Single().Faces.Cast<PlanarFace>().First(f => f.Normal.IsAlmostEqualTo(-XYZ.BasisY));
+            FamilyInstance opening = _doc.Create.NewFamilyInstance(face.Reference, new XYZ(x, 0, 3), XYZ.Zero, _symbol);
+            opening.AddParameter("Width", StorageType.Double).Set(1.0);
+            opening.AddParameter("Height", StorageType.Double).Set(2.0);
+            opening.AddParameter("Cut Offset", StorageType.Double).Set(0.1);
+            PelreLiaElementPair pair = new PelreLiaElementPair(opening, _wall);
+            pair.Main.CurrentElementForm = CORvtCutElementForm.Rectangular;
+            pair.Main.InsertedDimentions = new PelreLiaOpeningDimentions { Dim1 = 2.0, Dim2 = 1.0 };
+            pair.Main.Offset = 0.1;
+            pair.Main.InsertPoint = new PelreLiaCutPoint(((LocationPoint)opening.Location).Point);
+            return new PelreLia_CutOut(opening.UniqueId, opening.Id.IntegerValue, pair);
+        }
+
+        [Fact]
+        public void The_comparer_tells_unchanged_moved_resized_deleted_and_joined_openings_apart()
+        {
+            PelreLia_CutOut same = Insert(2), moved = Insert(5), resized = Insert(8), deleted = Insert(11);
+            ElementTransformUtils.MoveElement(_doc, new ElementId(moved.Id), new XYZ(0, 0, 1));
+            _doc.GetElement(resized.UID).LookupParameter("Height").Set(3.0);
+            _doc.Delete(new ElementId(deleted.Id));
+            PelreLia_CutOuts cutOuts = new PelreLia_CutOuts { CutOuts = { same, moved, resized, deleted } };
+
+            FormsComparer.AnaylzeDifBetweenRealElementAndExtData(ref cutOuts, _doc);
+            Assert.Equal(new[] { ElementChangeType.NotChanged, ElementChangeType.ChangePosition, ElementChangeType.ChangeDimensions, ElementChangeType.DeletedOpening },
+                cutOuts.CutOuts.Select(c => c.changeType).ToArray());
+
+            PelreLiaElementPair joined = new PelreLiaElementPair { SubOpenings = new List<PelreLiaElementPair> { same.ElementPair, new PelreLiaElementPair { SubOpenings = new List<PelreLiaElementPair> { moved.ElementPair } } } };
+            Assert.True(CutOutComparer.IsEqualOrSubOpening(moved.ElementPair, joined));
+            Assert.False(CutOutComparer.IsEqualOrSubOpening(resized.ElementPair, joined));
+            Assert.False(CutOutComparer.IsEqual(same.ElementPair, moved.ElementPair));
+            Assert.Equal(2, CutOutComparer.GetLowestLevelOpenings(joined).Count);
+        }
+
+        [Fact]
+        public void Cut_outs_are_saved_in_the_document_as_XML_and_read_back()
+        {
+            PelreLia_CutOut cutOut = Insert(2);
+            cutOut.ElementPair.SubOpenings = new List<PelreLiaElementPair> { Insert(5).ElementPair };
+            cutOut.changeType = ElementChangeType.Unjoin;
+            PelreLia_CutOuts cutOuts = PelreLia_CutOuts.DeserializeSchema(_doc);
+            Assert.Empty(cutOuts.CutOuts);
+            cutOuts.AddCutOut(cutOut);
+            Assert.Throws<Autodesk.Revit.Exceptions.InvalidOperationException>(() => cutOuts.SerializeShema(_doc));
+
+            using (Transaction transaction = new Transaction(_doc, "save"))
+            {
+                transaction.Start();
+                cutOuts.SerializeShema(_doc);
+                transaction.Commit();
+            }
+            PelreLia_CutOut read = PelreLia_CutOuts.DeserializeSchema(_doc).CutOuts.Single();
+            Assert.Equal(cutOut.UID, read.UID);
+            Assert.Equal(ElementChangeType.Unjoin, read.changeType);
+            Assert.Equal(_wall.Id.IntegerValue, read.ElementPair.SubOpenings.Single().Linked.Id);
+            Assert.True(read.ElementPair.Main.InsertPoint.GetXYZ().IsAlmostEqualTo(cutOut.ElementPair.Main.InsertPoint.GetXYZ()));
+            Assert.Equal(CORvtCutElementForm.Rectangular, read.ElementPair.Main.CurrentElementForm);
+        }
+
+        [Fact]
+        public void The_host_of_a_pair_is_found_in_the_project_or_in_the_linked_model_it_names()
+        {
+            Document linked = new Document("Structure.rvt", _doc.Application);
+            new RevitLinkInstance(_doc, new RevitLinkType(_doc, "Structure.rvt"), linked);
+            Wall linkedWall = new Wall(linked, Line.CreateBound(XYZ.Zero, new XYZ(5, 0, 0)), new WallType(linked, "W", new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }), new Level(linked, 0), 10);
+            CutOpeningDocumentManager documents = new CutOpeningDocumentManager(new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) });
+
+            PelreLiaElementPair local = Insert(2).ElementPair;
+            Assert.Same(_wall, documents.GetHost(local));
+            PelreLiaElementPair inLink = new PelreLiaElementPair(_doc.GetElement(new ElementId(Insert(5).Id)), linkedWall);
+            Assert.Equal("Structure.rvt", inLink.Linked.LinkedFileName);
+            Assert.Same(linkedWall, documents.GetHost(inLink));
+            Assert.True(documents.IsElementLinked(documents.GetHost(inLink)));
+        }
+    }
+}
