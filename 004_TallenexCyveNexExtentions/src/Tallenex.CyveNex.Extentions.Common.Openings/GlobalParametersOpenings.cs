@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Autodesk.Revit.DB;
 using Tallenex.Mui;
 
@@ -48,10 +47,10 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
         #region Categories
 
         /// <summary>The host categories openings are cut in: walls, floors, ceilings, roofs, structural framing and columns.</summary>
-        public static List<BuiltInCategory> PredefinedHostCategoriesToCutList = new List<BuiltInCategory>
+        public static List<int> PredefinedHostCategoriesToCutList = new List<int>
         {
-            BuiltInCategory.OST_Walls, BuiltInCategory.OST_Floors, BuiltInCategory.OST_Ceilings, BuiltInCategory.OST_Roofs,
-            BuiltInCategory.OST_StructuralFraming, BuiltInCategory.OST_StructuralColumns
+            (int)BuiltInCategory.OST_Walls, (int)BuiltInCategory.OST_Floors, (int)BuiltInCategory.OST_Ceilings, (int)BuiltInCategory.OST_Roofs,
+            (int)BuiltInCategory.OST_StructuralFraming, (int)BuiltInCategory.OST_StructuralColumns
         };
 
         /// <summary>The categories that cut: pipes, ducts, flexible ducts, cable trays and conduits.</summary>
@@ -76,7 +75,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
 
         public static HashSet<int> PredefinedHostCategoriesToCut()
         {
-            return new HashSet<int>(PredefinedHostCategoriesToCutList.Select(c => (int)c));
+            return new HashSet<int>(PredefinedHostCategoriesToCutList);
         }
 
         /// <summary>The column categories among the hosts, which are cut through their location line.</summary>

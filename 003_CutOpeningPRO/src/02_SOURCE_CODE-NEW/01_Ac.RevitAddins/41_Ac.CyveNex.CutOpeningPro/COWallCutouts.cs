@@ -6,11 +6,9 @@ namespace Tallenex.CyveNex.CutOpeningPro
     using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
     using Tallenex.CyveNex.Extentions.Utilities;
     using Autodesk.Revit.DB;
-    using Autodesk.Revit.DB.Architecture;
     using Autodesk.Revit.DB.Structure;
     using Autodesk.Revit.UI;
     using CutOpeningPro.Common;
-    using Debug;
     using System;
     using System.Linq;
     using Tallenex.CyveNex.UnitUtilities;
