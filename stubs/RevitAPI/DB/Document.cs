@@ -21,6 +21,8 @@ namespace Autodesk.Revit.DB
 
         public ApplicationServices.Application Application { get; }
         public Creation.Document Create => new Creation.Document(this);
+        public ProjectInfo ProjectInformation => _projectInfo ?? (_projectInfo = new ProjectInfo(this));
+        private ProjectInfo _projectInfo;
         public bool IsLinked { get; internal set; }
         public Units GetUnits() { return _units; }
         public void SetUnits(Units units) { _units = units; }
@@ -79,16 +81,5 @@ namespace Autodesk.Revit.DB
             }
             return deleted;
         }
-    }
-}
-
-namespace Autodesk.Revit.Creation
-{
-    public class Document
-    {
-        private readonly DB.Document _document;
-        internal Document(DB.Document document) { _document = document; }
-
-        public DB.ModelCurve NewModelCurve(DB.Curve curve, DB.SketchPlane sketchPlane) { return new DB.ModelCurve(_document, curve, sketchPlane); }
     }
 }
