@@ -7,6 +7,12 @@ using Tallenex.CyveNex.Extentions;
 using Tallenex.CyveNex.Extentions.Common.Controls;
 using Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using TeldaNex.ElementExtentions;
+using Form = System.Windows.Forms.Form;
+using ElementFilter = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 using Xunit;
 
 namespace CutOpeningPro.Tests
@@ -142,6 +148,55 @@ namespace CutOpeningPro.Tests
             Assert.Same(node, browser.FindCreateChangeRowDamper(root, browser.GetAditionalInfoDataRowUniqueIDREFACTORED(browser.AdditionalInfo, "p1"), fields));
             Assert.Equal("Moved", node.Text);
             Assert.Single(root.Nodes.Cast<TreeNode>());
+        }
+        [Fact]
+        public void The_element_manager_selects_isolates_and_boxes_the_elements_of_the_selected_rows()
+        {
+            Document doc = new Document();
+            UIApplication uiApp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            View3D view = new View3D(doc);
+            uiApp.ActiveUIDocument.ActiveView = view;
+            BoundingBoxXYZ original = view.GetSectionBox();
+            Pipe near = new Pipe(doc, Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0)), 0.5);
+            Pipe far = new Pipe(doc, Line.CreateBound(new XYZ(0, 50, 0), new XYZ(0, 60, 4)), 0.5);
+            Pipe other = new Pipe(doc, Line.CreateBound(new XYZ(0, 0, 9), new XYZ(1, 0, 9)), 0.5);
+            DataTable table = Rows();
+            table.Columns.Add(GlobalConstantsBid.BidBrowserField_AGAElementHid, typeof(object));
+            table.Rows[0][4] = new ElementInfoCS(near, false);
+            table.Rows[1][4] = far;
+            table.Rows[3][4] = other;
+            using (Form form = new Form())
+            {
+                ElementBrowserModify2 browser = Browser(form, new Modify2CommonCommandsCntroller(), "Category");
+                BidBrowserModify2 bid = browser.bidBrowser;
+                bid.Init(uiApp, table, browser.controler);
+                Panel panel = new Panel();
+                BidBrowserElementManagerModify2 bem = new BidBrowserElementManagerModify2(bid, GlobalConstantsBid.BidBrowserField_AGAElementHid, uiApp, panel);
+                bem.GenerateElementSelectionFunction();
+                Assert.Same(bem.CheckBoxDynamicSectionBox, panel.Controls[0]);
+                Assert.False(bem.IsDynamicSectionBoxSessionValueAvailable());
+                bem.CheckBoxDynamicSectionBox.Checked = true;
+
+                bid.dataGridView.ClearSelection();
+                bid.dataGridView.Rows[0].Cells["Mark"].Selected = true;
+                bid.dataGridView.Rows[1].Cells["Mark"].Selected = true;
+                bem.SelectElementsInProject(true);
+                Assert.Equal(new[] { near.Id, far.Id }, uiApp.ActiveUIDocument.Selection.GetElementIds().OrderBy(id => id.IntegerValue));
+                BoundingBoxXYZ box = view.GetSectionBox();
+                Assert.True(view.IsSectionBoxActive);
+                Assert.Equal(new[] { -3.0, -3, -3, 13, 63, 7 }, new[] { box.Min.X, box.Min.Y, box.Min.Z, box.Max.X, box.Max.Y, box.Max.Z });
+
+                bem.IsoleteSelectedElementsInDataGrid();
+                Assert.False(view.IsElementVisibleInTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate, other.Id));
+                Assert.True(view.IsElementVisibleInTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate, far.Id));
+                bem.UnhideHiddenElemens();
+                Assert.False(view.IsInTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate));
+
+                bem.CheckBoxDynamicSectionBox.Checked = false;
+                Assert.False(view.IsSectionBoxActive);
+                Assert.Equal(original.Max.X, view.GetSectionBox().Max.X);
+                Assert.True(bem.IsDynamicSectionBoxSessionValueAvailable());
+            }
         }
     }
 }

@@ -34,6 +34,7 @@ namespace Autodesk.Revit.DB
         }
 
         public string Title { get; set; }
+        public View ActiveView { get; internal set; }
         public string PathName { get; set; } = string.Empty;
         public Settings Settings { get; } = new Settings();
         public BindingMap ParameterBindings { get; } = new BindingMap();

@@ -36,6 +36,35 @@ namespace Autodesk.Revit.DB
             return solid == null ? null : new GeometryElement(new GeometryObject[] { solid });
         }
 
+        /// <summary>The box around the element's solid and location; null when it has neither.</summary>
+        public BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            List<XYZ> points = new List<XYZ>();
+            Solid solid = GetSolid();
+            if (solid != null)
+            {
+                points.AddRange(solid.Faces.OfType<PlanarFace>().Select(f => f.Origin));
+            }
+            if (Location is LocationCurve curve)
+            {
+                points.Add(curve.Curve.GetEndPoint(0));
+                points.Add(curve.Curve.GetEndPoint(1));
+            }
+            else if (Location is LocationPoint point)
+            {
+                points.Add(point.Point);
+            }
+            if (points.Count == 0)
+            {
+                return null;
+            }
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+            };
+        }
+
         /// <summary>Stand-in only: the solid the element's geometry holds; none unless the element has a shape.</summary>
         internal virtual Solid GetSolid() { return null; }
 

@@ -67,6 +67,8 @@ namespace Autodesk.Revit.DB
 
         public string Name { get; set; }
 
+        public TransactionStatus Start(string name) { Name = name; return Start(); }
+
         public FailureHandlingOptions GetFailureHandlingOptions() { return _failureHandlingOptions; }
         public void SetFailureHandlingOptions(FailureHandlingOptions options) { _failureHandlingOptions = options; }
     }

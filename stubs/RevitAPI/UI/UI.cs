@@ -32,6 +32,7 @@ namespace Autodesk.Revit.UI
 
         public Document Document { get; }
         public Selection.Selection Selection { get; }
+        public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }
         public void RefreshActiveView() { }
         public void ShowElements(ICollection<ElementId> elementIds) { }
     }
