@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using Autodesk.Revit.DB;
 
 namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
 {
@@ -8,9 +9,10 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
     /// The menu commands every element browser shares, wired to the browser's grid context menu; the forms' controllers
     /// add their own in InitalizeMenuCommands and enable them in cmGrid_Opening.
     /// </summary>
-    public class Modify2CommonCommandsCntroller : BidBrowserControler, IModifyElementsController2
+    public class Modify2CommonCommandsCntroller : ElementInfoControlerModify2, IModifyElementsController2
     {
         protected ElementBrowserModify2 _elementBrowser;
+        private Transaction _modelessTransaction;
 
         protected ContextMenuStrip GridContextMenu
         {
@@ -24,9 +26,13 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
             InitalizeMenuCommands();
         }
 
+        /// <summary>Adds "copy value" after "change value" when the browser includes it, and enables the commands as the menu opens.</summary>
         public virtual void InitalizeMenuCommands()
         {
-            AddCopyValueItemAfterItem(_elementBrowser.bidBrowser.menuItemChangeValue);
+            if (_elementBrowser.IncludeCopyValue)
+            {
+                AddCopyValueItemAfterItem(_elementBrowser.bidBrowser.menuItemChangeValue);
+            }
             GridContextMenu.Opening += cmGrid_Opening;
         }
 
@@ -40,13 +46,9 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
             browser.menuItemDeleteRows.Enabled = browser.dataGridView.SelectedCells.Count > 0;
         }
 
-        /// <summary>Adds "copy value" (the current cell's value into the other selected cells) after the item, if the browser includes it.</summary>
+        /// <summary>Adds "copy value" (the current cell's value into the other selected cells) after the item.</summary>
         protected void AddCopyValueItemAfterItem(ToolStripItem item)
         {
-            if (!_elementBrowser.IncludeCopyValue)
-            {
-                return;
-            }
             ToolStripMenuItem menuItemCopyValue = new ToolStripMenuItem { Name = "menuItemCopyValue", Text = Tallenex.Mui.Localization.GetString("menuItemCopyValue") };
             menuItemCopyValue.Click += (s, e) => CopyCurrentValue();
             GridContextMenu.Items.Insert(GridContextMenu.Items.IndexOf(item) + 1, menuItemCopyValue);
@@ -61,6 +63,37 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
                 cell.Value = value;
             }
         }
+
+        #region modeless transaction
+
+        /// <summary>Starts a transaction of the given name on the browser's document, unless one is already running.</summary>
+        protected void StartTransactionForModeless(string name)
+        {
+            if (_modelessTransaction == null || !_modelessTransaction.HasStarted())
+            {
+                _modelessTransaction = new Transaction(_elementBrowser.uiApp.ActiveUIDocument.Document, name);
+                _modelessTransaction.Start();
+            }
+        }
+
+        /// <summary>Commits (or rolls back) the transaction StartTransactionForModeless started.</summary>
+        protected void CommitModelessTransaction(bool rollBack)
+        {
+            if (_modelessTransaction != null && _modelessTransaction.HasStarted())
+            {
+                if (rollBack)
+                {
+                    _modelessTransaction.RollBack();
+                }
+                else
+                {
+                    _modelessTransaction.Commit();
+                }
+            }
+            _modelessTransaction = null;
+        }
+
+        #endregion
 
         /// <summary>Removes the separators that stand first, last or next to another one.</summary>
         protected void RemoveDoubleSeparators()

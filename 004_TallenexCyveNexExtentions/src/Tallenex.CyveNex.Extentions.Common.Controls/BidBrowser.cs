@@ -77,6 +77,12 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             get { return dataGridView; }
         }
 
+        public DataTable DataTable
+        {
+            get { return _dataTable; }
+            set { _dataTable = value; }
+        }
+
         /// <summary>Shows the rows and groups them by the fields the controller has stored.</summary>
         public void Init(UIApplication uiApp, DataTable dataTable, BidBrowserControler controler)
         {

@@ -9,7 +9,7 @@ using Tallenex.CyveNex.CutOpeningPro.Forms;
 using UnitDB = Autodesk.Revit.DB;
 using Tallenex.CyveNex.Extentions.Common.Controls;
 using Tallenex.CyveNex.UnitUtilities;
-using Ac.Mui;
+using Tallenex.Mui;
 using Tallenex.CyveNex.Extentions.Common;
 
 namespace Tallenex.CyveNex.CutOpeningPro.FormControls

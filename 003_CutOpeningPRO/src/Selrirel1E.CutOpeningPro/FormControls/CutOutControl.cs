@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Tallenex.CyveNex.UnitUtilities;
 using Tallenex.CyveNex.Extentions.Common.Controls;
-using Ac.Gui.Controls.MyToolStrip;
 
 namespace Tallenex.CyveNex.CutOpeningPro.FormControls
 {
