@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Tallenex.CyveNex.CutOpeningPro.Forms.ItemsToCut.Cifshort;
-using Tallenex.CyveNex.CutOpeningPro.Forms.ItemsToCut.Cifshrt;
 using Tallenex.CyveNex.Extentions.Common;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
@@ -14,7 +13,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using TeldaNex.ElementUtils;
-using TeldaNex.GlobalConstants;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms.Common
 {
@@ -121,7 +119,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms.Common
                 PrecalculateInitialDimmensionsData(oElementPair, l, lFace, ref transitionVector, oHostElement);
                 DefineIfRoundOpeningShouldBeReplacedByRectangular(ref oElementPair);
 
-                FamilySymbol oFamilySymbol = COWallCutouts.GetFamilySymbolFromRvt(_uiApp, oElementPair.Main.CurrentElementForm, null, isStructuralObject: true);
+                FamilySymbol oFamilySymbol = COWallCutouts.GetFamilySymbolFromRvt(_uiApp, oElementPair.Main.CurrentElementForm, null, FaceObject: true);
 
                 if (oFamilySymbol != null)
                 {

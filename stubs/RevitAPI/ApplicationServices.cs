@@ -42,5 +42,7 @@ namespace Autodesk.Revit.Creation
     public class Application
     {
         public InstanceBinding NewInstanceBinding(CategorySet categorySet) { return new InstanceBinding(categorySet); }
+        public CategorySet NewCategorySet() { return new CategorySet(); }
+        public Plane NewPlane(XYZ normal, XYZ origin) { return new Plane(normal, origin); }
     }
 }

@@ -32,6 +32,14 @@ namespace TeldaNex.ElementUtils
             return IsOfCategory(element, SupportedCategories);
         }
 
+        /// <summary>
+        /// Whether the opening is a round one: its family has a diameter parameter.
+        /// </summary>
+        public static bool IsOpeningRound(Element opening)
+        {
+            return ParameterUtils.GetMultiLanguageParameter(opening, "D_ParameterName") != null;
+        }
+
         private static bool IsOfCategory(Element element, HashSet<BuiltInCategory> categories)
         {
             return element?.Category != null && categories.Contains((BuiltInCategory)element.Category.Id.IntegerValue);

@@ -15,6 +15,7 @@ using Tallenex.CyveNex.Extentions.CutOpening.PersistenceData;
 using Tallenex.CyveNex.Extentions.Common.Openings.PROMainForm;
 using Tallenex.CyveNex.CutOpeningPro.Forms.Common;
 using Tallenex.CyveNex.CutOpeningPro.Forms;
+using CutOutComparer = Tallenex.CyveNex.Extentions.Common.Openings.CutOutComparer;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Common
 {

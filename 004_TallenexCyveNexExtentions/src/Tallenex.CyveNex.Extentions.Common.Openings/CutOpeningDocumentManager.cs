@@ -7,23 +7,13 @@ using TeldaNex.ElementUtils;
 namespace Tallenex.CyveNex.Extentions.Common.Openings
 {
     /// <summary>
-    /// The documents a cut-opening job works on: the project and the models linked into it, and the elements of a pair in them.
+    /// The elements of a pair in the documents of a cut-opening job.
     /// </summary>
-    public class CutOpeningDocumentManager
+    public class CutOpeningDocumentManager : CutDocumentManager
     {
-        public UIApplication uiApp;
-
-        public CutOpeningDocumentManager(UIApplication uiApp)
+        public CutOpeningDocumentManager(UIApplication uiApp) : base(uiApp)
         {
-            this.uiApp = uiApp;
-            CurrentProjectDocument = uiApp.ActiveUIDocument.Document;
-            AllDocuments = DocumentUtils.GetAllDocuments(CurrentProjectDocument, true);
         }
-
-        public Document CurrentProjectDocument { get; }
-
-        /// <summary>The project first, then the linked models.</summary>
-        public List<Document> AllDocuments { get; }
 
         /// <summary>The host of the pair, in the linked model its file name names or in the project.</summary>
         public Element GetHost(PelreLiaElementPair pair)

@@ -72,6 +72,17 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Stand-in: loads the family file as a family named after the file; Revit refuses a file that does not exist.</summary>
+        public bool LoadFamily(string filename)
+        {
+            if (!System.IO.File.Exists(filename))
+            {
+                throw new Exceptions.ArgumentException("The file " + filename + " does not exist.");
+            }
+            new Family(this) { Name = System.IO.Path.GetFileNameWithoutExtension(filename) };
+            return true;
+        }
+
         public ICollection<ElementId> Delete(ElementId id)
         {
             List<ElementId> deleted = new List<ElementId>();

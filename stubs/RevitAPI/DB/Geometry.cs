@@ -40,6 +40,16 @@ namespace Autodesk.Revit.DB
             return Math.Acos(Math.Max(-1.0, Math.Min(1.0, cos)));
         }
 
+        /// <summary>The angle (0 to 2 pi) from this vector to right, turning counterclockwise about normal, both projected onto the plane of normal.</summary>
+        public double AngleOnPlaneTo(XYZ right, XYZ normal)
+        {
+            XYZ n = normal.Normalize();
+            XYZ a = this - n * DotProduct(n);
+            XYZ b = right - n * right.DotProduct(n);
+            double angle = Math.Atan2(a.CrossProduct(b).DotProduct(n), a.DotProduct(b));
+            return angle < 0 ? angle + 2 * Math.PI : angle;
+        }
+
         public bool IsAlmostEqualTo(XYZ source) { return IsAlmostEqualTo(source, 1.0e-6); }
         public bool IsAlmostEqualTo(XYZ source, double tolerance) { return DistanceTo(source) <= tolerance; }
 
@@ -51,6 +61,14 @@ namespace Autodesk.Revit.DB
         public static XYZ operator /(XYZ a, double value) { return a.Divide(value); }
 
         public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.000000000}, {1:0.000000000}, {2:0.000000000})", X, Y, Z); }
+    }
+
+    public class UV
+    {
+        public UV() { }
+        public UV(double u, double v) { U = u; V = v; }
+        public double U { get; }
+        public double V { get; }
     }
 
     public abstract class GeometryObject

@@ -174,6 +174,63 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    /// <summary>Stand-in: the side of a cylinder of the radius about the axis through Origin.</summary>
+    public class CylindricalFace : Face
+    {
+        public CylindricalFace(XYZ origin, XYZ axis, double radius)
+        {
+            Origin = origin;
+            Axis = axis.Normalize();
+            Radius = radius;
+        }
+
+        public XYZ Origin { get; }
+        public XYZ Axis { get; }
+        public double Radius { get; }
+
+        /// <summary>The outward normal at the angle uv.U about the axis.</summary>
+        public XYZ ComputeNormal(UV uv)
+        {
+            XYZ x = new Plane(Axis, Origin).XVec;
+            return x * Math.Cos(uv.U) + Axis.CrossProduct(x) * Math.Sin(uv.U);
+        }
+
+        public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        {
+            results = new IntersectionResultArray();
+            Line line = (Line)curve;
+            XYZ d = line.Direction - Axis * line.Direction.DotProduct(Axis);
+            XYZ o = (line.Origin - Origin) - Axis * (line.Origin - Origin).DotProduct(Axis);
+            double a = d.DotProduct(d), b = 2 * o.DotProduct(d), c = o.DotProduct(o) - Radius * Radius;
+            double disc = b * b - 4 * a * c;
+            if (a > 1.0e-12 && disc >= 0)
+            {
+                foreach (double t in new[] { (-b - Math.Sqrt(disc)) / (2 * a), (-b + Math.Sqrt(disc)) / (2 * a) }.Distinct())
+                {
+                    if (!line.IsBound || (t >= 0 && t <= line.Length))
+                    {
+                        results.Append(new IntersectionResult(line.Origin + line.Direction * t, t));
+                    }
+                }
+            }
+            return results.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
+        }
+
+        public override IntersectionResult Project(XYZ point)
+        {
+            XYZ along = Axis * (point - Origin).DotProduct(Axis);
+            XYZ radial = (point - Origin - along).Normalize();
+            XYZ projected = Origin + along + radial * Radius;
+            return new IntersectionResult(projected, point.DistanceTo(projected));
+        }
+
+        /// <summary>Its edges are arcs, which the stand-in does not model.</summary>
+        public override IList<CurveLoop> GetEdgesAsCurveLoops()
+        {
+            throw new NotSupportedException("The stand-in models no arcs.");
+        }
+    }
+
     public class FaceArray : List<Face>
     {
     }

@@ -1,33 +1,18 @@
 using Autodesk.Revit.DB;
 using Tallenex.CyveNex.Extentions.CutOpening;
 using Autodesk.Revit.UI;
-using Tallenex.CyveNex.Extentions.Common.InsertElement;
 using Tallenex.CyveNex.Extentions;
 using Autodesk.Revit.Creation;
 using Tallenex.CyveNex.Extentions.CutOpening.PersistenceData;
 using TeldaNex.Geometry;
 using Tallenex.CyveNex.UnitUtilities;
-using Tallenex.CyveNex.Extentions.HandelConflictElement;
 using TeldaNex.DebugUtilities;
-using Tallenex.CyveNex.Extentions.CutOpening.Serialization;
-using Tallenex.CyveNex.Extentions.CutOpening.InsertElements;
-using Tallenex.CyveNex.Extentions.CutOpening.InsertElements.FamilyInstanceCreation;
-using Tallenex.CyveNex.Extentions.CutOpening.InsertElements.FamilyInstanceExtraction;
-using Tallenex.CyveNex.Extentions.CutOpening.ClassificationTools;
-using Tallenex.CyveNex.Extentions.ExceptionHandle;
-using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions.Parts;
-using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions.Manager;
-using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions.Contexts;
 using TeldaNex.Utilities;
 using TeldaNex.ElementUtils;
-using Tallenex.CyveNex.UnitUtilities.Factories;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
-using Tallenex.CyveNex.Extentions.CutOpening.ConflictElements;
 using Tallenex.CyveNex.Extentions.InsertElements;
-using Tallenex.CyveNex.Extentions.ElementsAdapter;
 using System.Windows.Forms;
-using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions.Managers;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Common
 {

@@ -14,7 +14,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms.Common
 {
     public static class ParameterInfoUtilities
     {
-        public static string GetParameterInfoName(ParameterInfo pi)
+        public static string GetParameterInfoName(this ParameterInfo pi)
         {
             string sRet = "";
             try
@@ -120,7 +120,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms.Common
             }
         }
 
-        public static void WriteParamsToElement(Element oAddedElement, List<ParameterInfo> ExportParameters)
+        public static void WriteParamsToElement(this Element oAddedElement, List<ParameterInfo> ExportParameters)
         {
             try
             {
