@@ -54,6 +54,9 @@ namespace CutOpeningPro.Tests
             FormsComparer.AnaylzeDifBetweenRealElementAndExtData(ref cutOuts, _doc);
             Assert.Equal(new[] { ElementChangeType.NotChanged, ElementChangeType.ChangePosition, ElementChangeType.ChangeDimensions, ElementChangeType.DeletedOpening },
                 cutOuts.CutOuts.Select(c => c.changeType).ToArray());
+            Assert.Equal(new[] { false, true, true, true }, cutOuts.CutOuts.Select(c => ElementChangeTypeUtils.IsChangedChangeType(c.changeType)));
+            Assert.Equal(new[] { "ChangePosition", "DeletedOpening" }, new[] { moved, same, deleted }.Select(c => ElementChangeTypeUtils.GetName(c.changeType)).Where(ElementChangeTypeUtils.NodesWithChanges.Contains));
+            Assert.True(ElementChangeTypeUtils.IsChangedChangeTypeJoined(ElementChangeType.SizeDiff) && !ElementChangeTypeUtils.IsChangedChangeTypeJoined(ElementChangeType.Offset));
 
             PelreLiaElementPair joined = new PelreLiaElementPair { SubOpenings = new List<PelreLiaElementPair> { same.ElementPair, new PelreLiaElementPair { SubOpenings = new List<PelreLiaElementPair> { moved.ElementPair } } } };
             Assert.True(CutOutComparer.IsEqualOrSubOpening(moved.ElementPair, joined));
