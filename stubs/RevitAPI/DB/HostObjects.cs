@@ -131,7 +131,7 @@ namespace Autodesk.Revit.DB
         {
             Location = new LocationCurve(locationLine);
             XYZ start = locationLine.GetEndPoint(0);
-            SetSolid(Solid.CreateBox(start - Orientation * (Width / 2), locationLine.Direction, Orientation, locationLine.Length, Width, height));
+            SetSolid(Solid.CreateBox(start + Orientation * (Width / 2), locationLine.Direction, -Orientation, locationLine.Length, Width, height));
         }
 
         public WallType WallType => (WallType)Document.GetElement(GetTypeId());
