@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
@@ -126,6 +128,29 @@ namespace CutOpeningPro.Tests
             CommonForPROandSimple.GetWHRecalculated(0.5, 0.5, 1.0, 0.0, 1.0, out double width, out double height);
             Assert.Equal(2 * System.Math.Sqrt(0.5) + 1.0, width, 9);
             Assert.Equal(1.0, height, 9);
+        }
+
+        [Fact]
+        public void The_read_gives_one_pair_per_crossing_with_its_host_category_and_size()
+        {
+            Floor floor = new Floor(_doc, new FloorType(_doc, "F", new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }), new Level(_doc, 10), XYZ.Zero, new XYZ(10, 10, 0));
+            Pipe pipe = new Pipe(_doc, Line.CreateBound(new XYZ(5, -3, 3), new XYZ(5, 3, 3)), 0.5);
+            Duct duct = new Duct(_doc, Line.CreateBound(new XYZ(2, 5, 8), new XYZ(2, 5, 12)), 1.0, 0.5);
+            Pipe deleted = new Pipe(_doc, Line.CreateBound(new XYZ(8, -3, 3), new XYZ(8, 3, 3)), 0.5);
+            CORvtCut cut = new CORvtCut { CutDocumentsManager = new CutOpeningDocumentManager(new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) }) };
+            cut.Elements.AddRange(new[] { new PelreLiaElementPair(pipe, _wall), new PelreLiaElementPair(duct, floor), new PelreLiaElementPair(pipe, floor), new PelreLiaElementPair(deleted, _wall) });
+            _doc.Delete(deleted.Id);
+
+            cut.GetModelData(false, true);
+            cut.GetProfileShapesForElements();
+            cut.CalculateInsertionPoints(true);
+            Assert.Equal(new[] { _wall.Id.IntegerValue, floor.Id.IntegerValue }, cut.Elements.Select(p => p.Linked.Id));
+            Assert.Equal(new[] { (int)BuiltInCategory.OST_PipeCurves, (int)BuiltInCategory.OST_DuctCurves }, cut.Elements.Select(p => p.Main.Category.Id));
+            Assert.Equal(new[] { "Round 0.5 0.5 1 0", "Rectangular 0.5 1 1 1" }, cut.Elements.Select(p => $"{(p.Main.CurrentElementForm == CORvtCutElementForm.Round ? "Round" : "Rectangular")} {p.Main.Dimentions.Dim1} {p.Main.Dimentions.Dim2} {p.Main.Dimentions.Thickness} {p.Main.ProfileShape}"));
+            Assert.Equal(new[] { new XYZ(5, 0, 3), new XYZ(2, 5, 9.5) }.Select(p => p.ToString()), cut.Elements.Select(p => p.Main.CalculatedInsertPoint.GetXYZ().ToString()));
+
+            cut.FilterCuttingElements(new List<int> { (int)BuiltInCategory.OST_DuctCurves }, null);
+            Assert.Same(duct, cut.CutDocumentsManager.GetPipe(cut.Elements.Single()));
         }
     }
 }

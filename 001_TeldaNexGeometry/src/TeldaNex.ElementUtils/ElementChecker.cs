@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 
 namespace TeldaNex.ElementUtils
 {
@@ -38,6 +39,23 @@ namespace TeldaNex.ElementUtils
         public static bool IsOpeningRound(Element opening)
         {
             return ParameterUtils.GetMultiLanguageParameter(opening, "D_ParameterName") != null;
+        }
+
+        /// <summary>
+        /// Whether the element comes from an IFC model: it has an IFC GUID but no location curve. The pair then keeps its GUID
+        /// and the data read from it.
+        /// </summary>
+        public static bool IsElementIFCElement(Element element, PelreLiaElementPair pair)
+        {
+            string guid = ParameterUtils.GetParameterValueString(element, BuiltInParameter.IFC_GUID);
+            if (string.IsNullOrEmpty(guid) || element.Location is LocationCurve)
+            {
+                return false;
+            }
+            pair.IsIFCElement = true;
+            pair.IFC_GUID = guid;
+            pair.IFCElementData = new IFCElementData(element);
+            return true;
         }
 
         private static bool IsOfCategory(Element element, HashSet<BuiltInCategory> categories)

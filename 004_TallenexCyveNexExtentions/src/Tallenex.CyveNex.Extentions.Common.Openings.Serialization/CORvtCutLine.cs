@@ -38,5 +38,23 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
         {
             return GetGeometryLine(uiApp.ActiveUIDocument.Document);
         }
+
+        public XYZ GetP0()
+        {
+            return new XYZ(X0, Y0, Z0);
+        }
+
+        public XYZ GetP1()
+        {
+            return new XYZ(X1, Y1, Z1);
+        }
+
+        /// <summary>
+        /// The line between the two points, running upwards (from the lower point to the higher one).
+        /// </summary>
+        public Line ToLinePositiveZ(Document doc)
+        {
+            return Z1 < Z0 ? Line.CreateBound(GetP1(), GetP0()) : Line.CreateBound(GetP0(), GetP1());
+        }
     }
 }

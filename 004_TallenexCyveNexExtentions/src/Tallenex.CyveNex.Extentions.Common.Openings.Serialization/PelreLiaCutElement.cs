@@ -28,6 +28,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
 
         public PelreLiaCutPoint CutPoint;
         public CORvtCutLine LocationLine;
+        public PelreLiaHermiteSpline HermiteSpline;
         public List<CORvtCutLine> Eages;
         public PelreLiaCutPoint WidthVector;
         public PelreLiaCutPoint HeightVector;
@@ -61,6 +62,14 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
         public void InitDimentions(double? dim1, double? dim2, double? thickness)
         {
             Dimentions = new PelreLiaOpeningDimentions { Dim1 = dim1 ?? 0, Dim2 = dim2 ?? 0, Thickness = thickness ?? 0 };
+        }
+
+        /// <summary>
+        /// Sets the size an element of an IFC model has: height and width of its box.
+        /// </summary>
+        public void InitDimentions(IFCElementData data)
+        {
+            InitDimentions(data.Dim1, data.Dim2, 0);
         }
 
         public void InitCategory(int id, string name)

@@ -15,6 +15,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
         public string PseudoUID;
         public bool IsIFCElement;
         public string IFC_GUID;
+        public IFCElementData IFCElementData;
 
         public PelreLiaElementPair()
         {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
@@ -29,6 +30,14 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
         public Element GetOpening(PelreLia_CutOut cutOut)
         {
             return CurrentProjectDocument.GetElement(cutOut.UID);
+        }
+
+        /// <summary>The elements of the cut categories in all the documents that carry an IFC GUID and no location curve.</summary>
+        public List<Element> GetIfcElements()
+        {
+            return AllDocuments.SelectMany(d => new FilteredElementCollector(d).WhereElementIsNotElementType())
+                .Where(e => ElementChecker.IsTypeSupported(e) && !(e.Location is LocationCurve)
+                    && !string.IsNullOrEmpty(ParameterUtils.GetParameterValueString(e, BuiltInParameter.IFC_GUID))).ToList();
         }
 
         public bool IsElementLinked(Element element)

@@ -8,16 +8,22 @@ namespace Tallenex.CyveNex.Extentions.CutOpening
     /// </summary>
     public class CutDocumentManager
     {
-        /// <summary>The outer diameter of a pipe; 0 for other elements.</summary>
-        public static double GetPipeOuterDiameter(Element element)
+        /// <summary>The outer diameter of a pipe; null for other elements.</summary>
+        public static double? GetPipeOuterDiameter(Element element)
         {
-            return ParameterUtils.GetParameterValueAsDoubleNotNullable(element, BuiltInParameter.RBS_PIPE_OUTER_DIAMETER);
+            return GetValue(element, BuiltInParameter.RBS_PIPE_OUTER_DIAMETER);
         }
 
-        /// <summary>The inner diameter of a pipe; 0 for other elements.</summary>
-        public static double GetPipeInnerDiameter(Element element)
+        /// <summary>The inner diameter of a pipe; null for other elements.</summary>
+        public static double? GetPipeInnerDiameter(Element element)
         {
-            return ParameterUtils.GetParameterValueAsDoubleNotNullable(element, BuiltInParameter.RBS_PIPE_INNER_DIAM_PARAM);
+            return GetValue(element, BuiltInParameter.RBS_PIPE_INNER_DIAM_PARAM);
+        }
+
+        private static double? GetValue(Element element, BuiltInParameter parameterId)
+        {
+            Parameter parameter = ParameterUtils.GetParameter(element, parameterId);
+            return parameter != null && parameter.HasValue ? parameter.AsDouble() : (double?)null;
         }
     }
 }

@@ -1,7 +1,8 @@
-// Stand-in for Autodesk Revit's API: points, vectors and lines with real arithmetic (Revit's internal unit, feet).
+// Stand-in for Autodesk Revit's API: points, vectors, lines and Hermite splines with real arithmetic (Revit's internal unit, feet).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -190,5 +191,67 @@ namespace Autodesk.Revit.DB
         public Curve get_Item(int index) { return _curves[index]; }
         public void Append(Curve curve) { _curves.Add(curve); }
         public IEnumerator GetEnumerator() { return _curves.GetEnumerator(); }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>Stand-in: a cubic Hermite spline through its control points, with their tangents (Catmull-Rom tangents unless given).</summary>
+    public class HermiteSpline : Curve
+    {
+        private const int Steps = 16;
+
+        private HermiteSpline(IList<XYZ> controlPoints, IList<XYZ> tangents)
+        {
+            ControlPoints = controlPoints;
+            Tangents = tangents;
+        }
+
+        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic)
+        {
+            int n = controlPoints.Count;
+            List<XYZ> tangents = new List<XYZ>();
+            for (int i = 0; i < n; i++)
+            {
+                tangents.Add((controlPoints[System.Math.Min(i + 1, n - 1)] - controlPoints[System.Math.Max(i - 1, 0)]) / (i == 0 || i == n - 1 ? 1.0 : 2.0));
+            }
+            return new HermiteSpline(controlPoints, tangents);
+        }
+
+        public IList<XYZ> ControlPoints { get; }
+        public IList<XYZ> Tangents { get; }
+        public override bool IsBound => true;
+        public override double Length { get { IList<XYZ> p = Tessellate(); return Enumerable.Range(1, p.Count - 1).Sum(i => p[i].DistanceTo(p[i - 1])); } }
+        public override XYZ GetEndPoint(int index) { return index == 0 ? ControlPoints[0] : ControlPoints[ControlPoints.Count - 1]; }
+
+        /// <summary>Points along the spline, by the Hermite basis between each two control points.</summary>
+        public IList<XYZ> Tessellate()
+        {
+            List<XYZ> points = new List<XYZ> { ControlPoints[0] };
+            for (int i = 1; i < ControlPoints.Count; i++)
+            {
+                XYZ p0 = ControlPoints[i - 1], p1 = ControlPoints[i], m0 = Tangents[i - 1], m1 = Tangents[i];
+                for (int s = 1; s <= Steps; s++)
+                {
+                    double t = (double)s / Steps, t2 = t * t, t3 = t2 * t;
+                    points.Add(p0 * (2 * t3 - 3 * t2 + 1) + m0 * (t3 - 2 * t2 + t) + p1 * (-2 * t3 + 3 * t2) + m1 * (t3 - t2));
+                }
+            }
+            return points;
+        }
+
+        public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
+        {
+            resultArray = null;
+            IList<XYZ> p = Tessellate();
+            for (int i = 1; i < p.Count; i++)
+            {
+                if (!p[i].IsAlmostEqualTo(p[i - 1]) && Line.CreateBound(p[i - 1], p[i]).Intersect(curve, out resultArray) == SetComparisonResult.Overlap)
+                {
+                    return SetComparisonResult.Overlap;
+                }
+            }
+            return SetComparisonResult.Disjoint;
+        }
     }
 }
