@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Tallenex.CyveNex.CutOpeningPro.Forms.ItemsToCut.Cifshort;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Tallenex.CyveNex.Extentions.ExplodeWall;
 using Tallenex.CyveNex.Extentions.InsertElements.InsertElements;
@@ -146,6 +148,47 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
         public static double GetFamilyRotateAngle(MepCurveWHVectors vectors, FamilyInstance opening)
         {
             return GetFamilyRotateAngle(vectors.WidthVector, opening);
+        }
+
+        #endregion
+
+        #region Beams
+
+        public static bool CheckLocationLineColinearityWithBeamLocationLine(Line line, Element beam)
+        {
+            return BeamUtils.CheckLocationLineColinearityWithBeamLocationLine(line, beam);
+        }
+
+        public static void GetOuterIntersectionDataFromBeam(UIApplication uiApp, Element beam, Line line, ref List<XYZ> points, ref List<Tuple<Face, Transform>> facesWithTransform)
+        {
+            BeamUtils.GetOuterIntersectionDataFromBeam(uiApp, beam, line, ref points, ref facesWithTransform);
+        }
+
+        #endregion
+
+        #region Read elements
+
+        /// <summary>
+        /// Leaves out of the crossings read the ones listed twice and those whose cutting element is not of a kind cut or whose host
+        /// is not of a category cut (in the documents); excludedElementsFound tells whether any of the latter were left out.
+        /// </summary>
+        public static void CleanCutElementsFromDublicatesAndNotSupportedElements(CORvtCut cut, List<Document> documents, ref bool excludedElementsFound)
+        {
+            List<PelreLiaElementPair> kept = new List<PelreLiaElementPair>();
+            foreach (PelreLiaElementPair pair in cut.Elements.Where(p => p != null))
+            {
+                Element host = CommonCutOpening.FindDocument(pair.Linked.LinkedFileName, documents).GetElement(new ElementId(pair.Linked.Id));
+                if (!ElementChecker.IsTypeSupported(CommonCutOpening.GetPipe(pair, documents)) || host?.Category == null
+                    || !GlobalParametersOpenings.PredefinedHostCategoriesToCut().Contains(host.Category.Id.IntegerValue))
+                {
+                    excludedElementsFound = true;
+                }
+                else if (!kept.Any(k => CutOutComparer.IsEqual(k, pair)))
+                {
+                    kept.Add(pair);
+                }
+            }
+            cut.Elements = kept;
         }
 
         #endregion

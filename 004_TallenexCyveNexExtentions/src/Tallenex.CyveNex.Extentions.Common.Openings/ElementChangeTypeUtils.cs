@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Classes;
 
 namespace Tallenex.CyveNex.Extentions.Common.Openings
 {
@@ -45,6 +47,18 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
         public static string GetName(ElementChangeType changeType)
         {
             return changeType.ToString();
+        }
+
+        /// <summary>The caption of the change type in the dampers' tree: a crossing without a damper yet is a new damper.</summary>
+        public static string GetNameForDamper(ElementChangeType changeType)
+        {
+            return changeType == ElementChangeType.New ? Mui.Localization.GetString("treeViewElementNewDamper") : GetName(changeType);
+        }
+
+        /// <summary>The look of the change type's node: changes to process (of openings or dampers) stand out in red.</summary>
+        public static TreeViewNodeStyle GetTreeViewNodeStyle(ElementChangeType changeType)
+        {
+            return new TreeViewNodeStyle { ForeColor = IsChangedChangeType(changeType) || DamperChanges.Contains(changeType) ? Color.Red : Color.Empty };
         }
     }
 }
