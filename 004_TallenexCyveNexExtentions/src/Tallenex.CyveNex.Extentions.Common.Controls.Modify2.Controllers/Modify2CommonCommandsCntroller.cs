@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using Tallenex.CyveNex.Extentions.Common.Interfaces;
 
 namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using TeldaNex.ElementExtentions;
 
@@ -54,6 +55,25 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public List<ElementInfoCS> GetSelectedElementInfoCSList()
         {
             return GetSelectedRows().Select(r => ((DataRowView)r.DataBoundItem).Row[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS).ToList();
+        }
+
+        /// <summary>The Revit elements of the selected rows.</summary>
+        public List<Element> GetSelectedElements()
+        {
+            return GetSelectedElementInfoCSList().Where(e => e != null && e.Element != null).Select(e => e.Element).Distinct().ToList();
+        }
+
+        /// <summary>The elements of all rows.</summary>
+        public List<ElementInfoCS> GetAllElements()
+        {
+            return _dataTable.AsEnumerable().Where(r => r.RowState != DataRowState.Deleted).Select(r => r[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS).Where(e => e != null).ToList();
+        }
+
+        /// <summary>The Revit elements of the rows the grid shows.</summary>
+        public List<Element> GetGridViewElements()
+        {
+            return bidBrowser.dataGridView.Rows.Cast<DataGridViewRow>().Select(r => ((DataRowView)r.DataBoundItem).Row[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS)
+                .Where(e => e != null && e.Element != null).Select(e => e.Element).ToList();
         }
 
         /// <summary>Rebuilds the tree; with keepSelectedNode, selects again the node of the same path.</summary>

@@ -45,7 +45,6 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 {
     public partial class MODIFY2_TEST : System.Windows.Forms.Form, F1Help, IExitCodes
     {
-        PelreLia_CutOuts check4DeletedCutOuts;
 
         public PelreLia_CutOuts AnaylzeDifBetweenRealPipesAndExtDataOpenings(PelreLia_CutOuts rvtOpenings)
         {

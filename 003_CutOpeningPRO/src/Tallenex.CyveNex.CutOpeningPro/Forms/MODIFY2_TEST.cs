@@ -22,31 +22,6 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 {
     public partial class MODIFY2_TEST : System.Windows.Forms.Form, Tallenex.CyveNex.Extentions.Utilities.F1Help, IExitCodes
     {
-        private Bitmap _bmpGreen;
-        private Bitmap _bmpGreenHover;
-
-        private bool isLinkedInverseDoc;
-        private List<PelreLiaElementPair> _itemsNotInModel;
-        private UIApplication uiApp;
-
-        private double _pointsLineLength;
-        private double _wallThickness;
-
-        private double _horizontal_d;
-        private double _vertical_d;
-        private double _horizontal_delta;
-        private double _object_height;
-        private double _object_width;
-
-        private CORvtCut _cut;
-        private bool check4Delete;
-        public CutOpeningDocumentManager CutDocuments;
-        public Button buttonAdjustView;
-        public Button buttonOK;
-        public ElementBrowserModify2 elementBrowser;
-        private List<Document> _allDocuments;
-        private XYZ _faceNormal;
-        private BrowseForFileControl browseControl;
 
         #region  Calcultate Info from geometrical items
 

@@ -1,4 +1,6 @@
-namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
+using Tallenex.CyveNex.Extentions.Common.Controls;
+
+namespace Tallenex.CyveNex.Extentions.Common.Interfaces
 {
     /// <summary>
     /// A controller that takes over a form's element browser (its menu commands).
