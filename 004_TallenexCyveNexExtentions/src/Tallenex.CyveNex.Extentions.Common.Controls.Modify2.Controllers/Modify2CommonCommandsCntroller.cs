@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Tallenex.CyveNex.Extentions.Common.Interfaces;
@@ -27,13 +26,10 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
             InitalizeMenuCommands();
         }
 
-        /// <summary>Adds "copy value" after "change value" when the browser includes it, and enables the commands as the menu opens.</summary>
+        /// <summary>Shows the browser's "copy value" when the browser includes it, and enables the commands as the menu opens.</summary>
         public virtual void InitalizeMenuCommands()
         {
-            if (_elementBrowser.IncludeCopyValue)
-            {
-                AddCopyValueItemAfterItem(_elementBrowser.bidBrowser.menuItemChangeValue);
-            }
+            _elementBrowser.menuItemCopyValue.Visible = _elementBrowser.IncludeCopyValue;
             GridContextMenu.Opening += cmGrid_Opening;
         }
 
@@ -47,22 +43,12 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
             browser.menuItemDeleteRows.Enabled = browser.dataGridView.SelectedCells.Count > 0;
         }
 
-        /// <summary>Adds "copy value" (the current cell's value into the other selected cells) after the item.</summary>
+        /// <summary>Moves the browser's "copy value" (the current cell's value into the other selected cells) after the item and shows it.</summary>
         protected void AddCopyValueItemAfterItem(ToolStripItem item)
         {
-            ToolStripMenuItem menuItemCopyValue = new ToolStripMenuItem { Name = "menuItemCopyValue", Text = Tallenex.Mui.Localization.GetString("menuItemCopyValue") };
-            menuItemCopyValue.Click += (s, e) => CopyCurrentValue();
-            GridContextMenu.Items.Insert(GridContextMenu.Items.IndexOf(item) + 1, menuItemCopyValue);
-        }
-
-        private void CopyCurrentValue()
-        {
-            DataGridView grid = _elementBrowser.bidBrowser.dataGridView;
-            object value = grid.CurrentCell.Value;
-            foreach (DataGridViewCell cell in grid.SelectedCells.Cast<DataGridViewCell>().Where(c => !c.ReadOnly && c.OwningColumn == grid.CurrentCell.OwningColumn))
-            {
-                cell.Value = value;
-            }
+            GridContextMenu.Items.Remove(_elementBrowser.menuItemCopyValue);
+            GridContextMenu.Items.Insert(GridContextMenu.Items.IndexOf(item) + 1, _elementBrowser.menuItemCopyValue);
+            _elementBrowser.menuItemCopyValue.Visible = true;
         }
 
         #region modeless transaction

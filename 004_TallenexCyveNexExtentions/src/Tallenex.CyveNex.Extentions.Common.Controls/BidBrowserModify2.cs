@@ -19,6 +19,42 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public ITreeViewController treeViewController;
         public object _displayDTController;
 
+        /// <summary>The form's own change value (its dialog and checks), used by "change value" when set.</summary>
+        public Func<DataGridView, bool> changeValueCustom;
+
+        /// <summary>Buttons the forms show, enable and handle as they need (pick categories, draw table...).</summary>
+        public Button GenericButton = new Button { AutoSize = true, Visible = false };
+        public Button GenericButton1 = new Button { AutoSize = true, Visible = false };
+        public Button buttonDrawTable = new Button { Name = "buttonDrawTable", AutoSize = true, Visible = false };
+
+        public BidBrowserModify2()
+        {
+            tableLayoutPanelButtons.Controls.AddRange(new Control[] { GenericButton, GenericButton1, buttonDrawTable });
+        }
+
+        public SplitContainer splitContainer1
+        {
+            get { return splitContainer; }
+        }
+
+        public List<string> _groupFields
+        {
+            get { return GroupFields; }
+            set { GroupFields = value; }
+        }
+
+        protected override void miChangeValue_Click(object sender, EventArgs e)
+        {
+            if (changeValueCustom != null)
+            {
+                changeValueCustom(dataGridView);
+            }
+            else
+            {
+                base.miChangeValue_Click(sender, e);
+            }
+        }
+
         private static DataTable NewTable(params string[] columns)
         {
             DataTable table = new DataTable();

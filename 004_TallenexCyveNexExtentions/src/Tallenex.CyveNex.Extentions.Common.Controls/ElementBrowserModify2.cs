@@ -1,9 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.IO;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Tallenex.CyveNex.Extentions.Utilities;
 using TeldaNex.ElementExtentions;
 
 namespace Tallenex.CyveNex.Extentions.Common.Controls
@@ -19,9 +23,109 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public BidBrowserElementManager _bem;
         public bool IncludeCopyValue = true;
 
+        #region columns and parameters
+
+        /// <summary>The file (in the tool's folder) of the parameters chosen for the columns.</summary>
+        private string _selectedParametersFile;
+        public List<string> selectedParameters = new List<string>();
+        public List<ParameterInfo> SelectedParametersInfoList;
+        public List<string> hiddenColumns = new List<string>();
+        public HashSet<string> HiddenParameters = new HashSet<string>();
+        public Dictionary<string, ParameterInfo> allParameters = new Dictionary<string, ParameterInfo>();
+        public List<ElementInfoCS> _allElements;
+
+        #endregion
+
+        /// <summary>The panel of the dynamic section box check box.</summary>
+        public Panel pnDynamicSection = new Panel { AutoSize = true };
+        public ToolStripMenuItem menuItemCopyValue = new ToolStripMenuItem { Name = "menuItemCopyValue" };
+
+        /// <summary>Raised when the user has chosen the parameters for the columns.</summary>
+        public event EventHandler AfterSelectParameters;
+
+        /// <summary>The grid's cell formatting, for the forms that color their cells.</summary>
+        public event DataGridViewCellFormattingEventHandler CellFormatting
+        {
+            add { bidBrowser.dataGridView.CellFormatting += value; }
+            remove { bidBrowser.dataGridView.CellFormatting -= value; }
+        }
+
         public ElementBrowserModify2()
         {
             Controls.Add(bidBrowser);
+            bidBrowser.tableLayoutPanelButtons.Controls.Add(pnDynamicSection);
+            menuItemCopyValue.Text = Tallenex.Mui.Localization.GetString("menuItemCopyValue");
+            menuItemCopyValue.Click += new EventHandler(menuItemCopyValue_Click);
+            bidBrowser.cmGrid.Items.Insert(bidBrowser.cmGrid.Items.IndexOf(bidBrowser.menuItemChangeValue) + 1, menuItemCopyValue);
+            bidBrowser.dataGridView.CellBeginEdit += DataGridView_CellBeginEdit;
+        }
+
+        /// <summary>Sets the file of the parameters chosen for the columns.</summary>
+        public void Init(string selectedParametersFile)
+        {
+            _selectedParametersFile = selectedParametersFile;
+        }
+
+        /// <summary>The parameters stored for the columns; null when none were stored.</summary>
+        public List<ParameterInfo> LoadSelectedParameters()
+        {
+            string fileName = ApplicationData.GetFileName(_selectedParametersFile, false);
+            if (!File.Exists(fileName))
+            {
+                return null;
+            }
+            using (FileStream stream = File.OpenRead(fileName))
+            {
+                return (List<ParameterInfo>)new XmlSerializer(typeof(List<ParameterInfo>)).Deserialize(stream);
+            }
+        }
+
+        public void SaveSelectedParameters(List<ParameterInfo> parameters)
+        {
+            using (FileStream stream = File.Create(ApplicationData.GetFileName(_selectedParametersFile, true)))
+            {
+                new XmlSerializer(typeof(List<ParameterInfo>)).Serialize(stream, parameters);
+            }
+            if (AfterSelectParameters != null)
+            {
+                AfterSelectParameters(this, EventArgs.Empty);
+            }
+        }
+
+        public bool IsAfterSelectParametersDefined()
+        {
+            return AfterSelectParameters != null;
+        }
+
+        /// <summary>The columns shown when none were chosen: the known parameters that are not hidden.</summary>
+        public List<ParameterInfo> DefaultColumnsInitialization(List<ParameterInfo> parameters)
+        {
+            return (parameters ?? new List<ParameterInfo>()).Concat(allParameters.Values.Where(p => !HiddenParameters.Contains(p.Name))).ToList();
+        }
+
+        /// <summary>Copies the current cell's value into the other selected cells of its column.</summary>
+        public void menuItemCopyValue_Click(object sender, EventArgs e)
+        {
+            DataGridView grid = bidBrowser.dataGridView;
+            foreach (DataGridViewCell cell in grid.SelectedCells.Cast<DataGridViewCell>().Where(c => !c.ReadOnly && c.OwningColumn == grid.CurrentCell.OwningColumn))
+            {
+                cell.Value = grid.CurrentCell.Value;
+            }
+        }
+
+        /// <summary>Copy value for the openings: the grid keeps its sort and selection while the values change.</summary>
+        public void menuItemCopyValue_ClickCutOpening(object sender, EventArgs e)
+        {
+            string sortedColumn = "";
+            List<Tuple<DataRow, string>> selectedCells = new List<Tuple<DataRow, string>>();
+            BidBrowserModify2.IfColumnSortedBeforeChange(bidBrowser.dataGridView, ref sortedColumn, ref selectedCells);
+            menuItemCopyValue_Click(sender, e);
+            BidBrowserModify2.IfColumnSortedAfterChange(bidBrowser.dataGridView, sortedColumn, selectedCells);
+        }
+
+        public void DataGridView_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
+        {
+            e.Cancel = bidBrowser.dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].ReadOnly;
         }
 
         public BidBrowserModify2 BidBrowser

@@ -10,6 +10,14 @@ namespace Tallenex.CyveNex.Extentions
         public static string ColumnName_IS_VIRTUAL_ROW = "IS_VIRTUAL_ROW";
         public static string VIRTUAL_ROW = "VIRTUAL_ROW";
         public static string BidBrowserField_AGAElementHid = "AGAElementHid";
+        public static string AGAElementHIDParameters_ParameterName = "AGAElementHIDParameters";
+        public static string AGAElementHID_All_Parameters_ParameterName = "AGAElementHID_All_Parameters";
+        public static string AGARowVisible_ParameterName = "AGARowVisible";
+        public static string BidBrowserField_ZALTEZAElementHid = "ZALTEZAElementHid";
+        public static string ZALTEZAElementHIDParameters_ParameterName = "ZALTEZAElementHIDParameters";
+        public static string ZALTEZAElementHID_All_Parameters_ParameterName = "ZALTEZAElementHID_All_Parameters";
+        public static string ZALTEZARowVisible_ParameterName = "ZALTEZARowVisible";
+        public static string ColumnName_PelreLiaElementPair = "PelreLiaElementPair";
 
         public static string GroupingParameter_Category = "Category";
         public static string GroupingParameter_Level = "Level";
