@@ -163,43 +163,6 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>A spline through control points (a flex duct's path); here the polyline through them.</summary>
-    public class HermiteSpline : Curve
-    {
-        private readonly List<XYZ> _controlPoints;
-
-        private HermiteSpline(IList<XYZ> controlPoints) { _controlPoints = new List<XYZ>(controlPoints); }
-
-        public static HermiteSpline Create(IList<XYZ> controlPoints, bool periodic) { return new HermiteSpline(controlPoints); }
-
-        public IList<XYZ> ControlPoints => _controlPoints;
-        public override bool IsBound => true;
-        public override XYZ GetEndPoint(int index) { return index == 0 ? _controlPoints[0] : _controlPoints[_controlPoints.Count - 1]; }
-
-        private IEnumerable<Line> Segments()
-        {
-            for (int i = 1; i < _controlPoints.Count; i++)
-            {
-                yield return Line.CreateBound(_controlPoints[i - 1], _controlPoints[i]);
-            }
-        }
-
-        public override double Length => Segments().Sum(s => s.Length);
-
-        public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
-        {
-            resultArray = null;
-            foreach (Line segment in Segments())
-            {
-                if (segment.Intersect(curve, out resultArray) == SetComparisonResult.Overlap)
-                {
-                    return SetComparisonResult.Overlap;
-                }
-            }
-            return SetComparisonResult.Disjoint;
-        }
-    }
-
     public class IntersectionResult
     {
         public IntersectionResult(XYZ point, double parameter)
@@ -233,7 +196,7 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>Stand-in: a cubic Hermite spline through its control points, with their tangents (Catmull-Rom tangents unless given).</summary>
+    /// <summary>Stand-in: a cubic Hermite spline (a flex duct's path) through its control points, with their tangents (Catmull-Rom tangents unless given).</summary>
     public class HermiteSpline : Curve
     {
         private const int Steps = 16;
