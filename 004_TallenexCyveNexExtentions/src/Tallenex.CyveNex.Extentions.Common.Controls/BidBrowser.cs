@@ -21,6 +21,8 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public DataGridView dataGridView = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, SelectionMode = DataGridViewSelectionMode.CellSelect };
         public TableLayoutPanel tableLayoutPanel = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 1, RowCount = 2 };
         public FlowLayoutPanel tableLayoutPanelButtons = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoSize = true };
+        /// <summary>The row under the grid: the browser's buttons first, a form's own buttons in its last column (5).</summary>
+        public TableLayoutPanel tableLayoutPanel4 = new TableLayoutPanel { Dock = DockStyle.Fill, AutoSize = true, ColumnCount = 6, RowCount = 1 };
         public Button buttonConfigureGrouping = new Button { Name = "buttonConfigureGrouping", Text = "Grouping...", AutoSize = true };
         public Button buttonExport2Excel = new Button { Name = "buttonExport2Excel", Text = "Export...", AutoSize = true };
         public ContextMenuStrip cmGrid = new ContextMenuStrip();
@@ -42,11 +44,16 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public bool SortTreeView;
         public bool SelectAllRowsAfterTreeViewSelectionChanged = true;
 
+        /// <summary>Raised before and after the grid menu deletes the selected rows.</summary>
+        public event EventHandler BeforeDelete;
+        public event EventHandler AfterDelete;
+
         public BidBrowser()
         {
             tableLayoutPanelButtons.Controls.AddRange(new Control[] { buttonConfigureGrouping, buttonExport2Excel });
             tableLayoutPanel.Controls.Add(dataGridView, 0, 0);
-            tableLayoutPanel.Controls.Add(tableLayoutPanelButtons, 0, 1);
+            tableLayoutPanel4.Controls.Add(tableLayoutPanelButtons, 0, 0);
+            tableLayoutPanel.Controls.Add(tableLayoutPanel4, 0, 1);
             tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
             splitContainer.Panel1.Controls.Add(treeView);
@@ -223,6 +230,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
 
         private void DeleteSelectedRows()
         {
+            BeforeDelete?.Invoke(this, EventArgs.Empty);
             List<DataRow> rows = dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => ((DataRowView)c.OwningRow.DataBoundItem).Row).Distinct().ToList();
             foreach (DataRow row in rows)
             {
@@ -230,6 +238,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             }
             _dataTable.AcceptChanges();
             UpdateTree();
+            AfterDelete?.Invoke(this, EventArgs.Empty);
         }
 
         protected virtual void miChangeValue_Click(object sender, EventArgs e)

@@ -32,6 +32,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         protected Transaction trIsolate;
         public bool _deleteCompleted = true;
         public bool _isLoaded;
+        protected bool _linkedFile;
 
         public System.Windows.Forms.CheckBox CheckBoxDynamicSectionBox
         {
@@ -99,7 +100,10 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public void SelectElementsInProject(bool refreshView)
         {
             List<Element> elements = GetSelectedElements();
-            _uidoc.Selection.SetElementIds(elements.Select(e => e.Id).ToList());
+            if (!_linkedFile)
+            {
+                _uidoc.Selection.SetElementIds(elements.Select(e => e.Id).ToList());
+            }
             if (_deleteCompleted && elements.Count > 0 && _checkBoxDynamicSectionBox.Checked)
             {
                 _bidBrowser_ElementAfterSelect(elements);
@@ -107,6 +111,21 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             if (refreshView)
             {
                 _uidoc.RefreshActiveView();
+            }
+        }
+
+        /// <summary>Tells whether the rows' elements lie in a linked model: those are not selected in the active document.</summary>
+        public void LinkedFile(bool linkedFile)
+        {
+            _linkedFile = linkedFile;
+        }
+
+        /// <summary>Enables the items of the browser's grid menu.</summary>
+        public void EnableMenuItems()
+        {
+            foreach (ToolStripItem item in _formBidBrowser.cmGrid.Items)
+            {
+                item.Enabled = true;
             }
         }
 

@@ -52,6 +52,11 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
             CutOuts.Remove(cutOut);
         }
 
+        public void DeleteCutOut(string uid)
+        {
+            RemoveCutOut(uid);
+        }
+
         public void RemoveCutOut(string uid)
         {
             CutOuts.RemoveAll(c => c.UID == uid);
@@ -122,9 +127,11 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
             SerializeShema(uiApp.ActiveUIDocument.Document);
         }
 
+        /// <summary>Saves the cut-outs in the document and in the project information's text parameter of the LIGHT edition, where it has one.</summary>
         public void Serialize(UIApplication uiApp)
         {
             SerializeShema(uiApp);
+            uiApp.ActiveUIDocument.Document.ProjectInformation.LookupParameter(CutOpeningPro.Common.GlobalParameters.PelreLia_Openings_ParameterName)?.Set(Serialize());
         }
 
         /// <summary>Saves the cut-outs unless they were read from a linked document, which cannot be changed.</summary>

@@ -154,6 +154,11 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
 
         #region Beams
 
+        public static Line GetLocationCurveForBeam(Element beam)
+        {
+            return LocationUtils.GetLocationCurveCurve(beam) as Line;
+        }
+
         public static bool CheckLocationLineColinearityWithBeamLocationLine(Line line, Element beam)
         {
             return BeamUtils.CheckLocationLineColinearityWithBeamLocationLine(line, beam);

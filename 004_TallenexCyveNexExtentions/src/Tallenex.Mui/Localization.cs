@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Windows.Forms;
 using Tallenex.CyveNex.CutOpeningPro.Resources.Ac.CyveNex.CutOpeningPro;
 
 namespace Tallenex.Mui
@@ -40,6 +41,22 @@ namespace Tallenex.Mui
         public static string GetString(string key, string defaultValue)
         {
             return GetText(key) ?? defaultValue;
+        }
+
+        /// <summary>Sets the control's text to the one the table has under the control's name, if it has one.</summary>
+        public static void SetControlText(Control control)
+        {
+            string text = string.IsNullOrEmpty(control.Name) ? null : GetText(control.Name);
+            if (text != null)
+                control.Text = text;
+        }
+
+        /// <summary>Sets the texts of the control and of all the controls it holds by their names.</summary>
+        public static void SetControlsText(Control control)
+        {
+            SetControlText(control);
+            foreach (Control child in control.Controls)
+                SetControlsText(child);
         }
 
         private static string GetText(string key)

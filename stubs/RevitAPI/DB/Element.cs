@@ -200,6 +200,9 @@ namespace Autodesk.Revit.DB
     public class Family : Element
     {
         public Family(Document document) : base(document) { }
+
+        /// <summary>Stand-in only: the instance parameters the family file defines, which each of its instances gets.</summary>
+        public IDictionary<string, StorageType> InstanceParameters { get; } = new Dictionary<string, StorageType>();
     }
 
     public class FamilySymbol : ElementType
@@ -255,6 +258,8 @@ namespace Autodesk.Revit.DB
                 ChangeTypeId(symbol.Id);
                 Category = symbol.Category;
                 Name = symbol.Name;
+                foreach (KeyValuePair<string, StorageType> parameter in symbol.Family?.InstanceParameters ?? new Dictionary<string, StorageType>())
+                    AddParameter(parameter.Key, parameter.Value);
             }
         }
 

@@ -42,6 +42,18 @@ namespace Autodesk.Revit.UI
         public void ShowElements(ICollection<ElementId> elementIds) { }
     }
 
+    public enum TaskDialogResult { None = 0, Ok = 1, Cancel = 2, Retry = 4, Yes = 6, No = 7, Close = 8 }
+
+    /// <summary>Stand-in: Revit's task dialog is shown as a message box.</summary>
+    public class TaskDialog
+    {
+        public static TaskDialogResult Show(string title, string mainInstruction)
+        {
+            System.Windows.Forms.MessageBox.Show(mainInstruction, title);
+            return TaskDialogResult.Close;
+        }
+    }
+
     public class ExternalCommandData
     {
         public ExternalCommandData(UIApplication application) { Application = application; }

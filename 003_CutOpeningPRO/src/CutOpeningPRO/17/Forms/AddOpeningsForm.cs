@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Tallenex.CyveNex.Extentions.Common.Revit.CommReflection;
 
 using Tallenex.CyveNex.Extentions.Common;
 using Tallenex.CyveNex.Extentions.Common.Openings;
@@ -17,7 +16,6 @@ using Element = Autodesk.Revit.DB.Element;
 using Form = System.Windows.Forms.Form;
 using ElementFilter = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 using Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations;
-using Tallenex.CyveNex.Extentions.Common.Revit.CommReflection.AgaTransaction;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Tallenex.CyveNex.CutOpeningPro.FormControls;
 using GlobalParameters = Tallenex.CyveNex.CutOpeningPro.Common.GlobalParameters;
@@ -25,7 +23,6 @@ using OpeningsCommon = Tallenex.CyveNex.Extentions.Common.Openings.CommonForPROa
 using ProCommon = Tallenex.CyveNex.CutOpeningPro.Common.CommonForPROandSimple;
 
 using Tallenex.CyveNex.UnitUtilities;
-using TeldaNex.MepUtils.Forms;
 using WelvoDex;
 
 using TeldaNex.ElementUtils;
@@ -756,7 +753,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     string insulationType = row[GlobalParameters.InsulationType_ColumnName].ToString();
                     int objectID = (int) row[GlobalParameters.ObjectID_ColumnName];
 
-                    oCut.AddElementsByMainCategoryIdNew(ref oCut, category_Id_ColumnValue, cutCategoryName , CutOffset_ColumnValue, InsulationThickness_ColumnValue, insulationType, objectID, ID_ColumnValue, ElementForm_ColumnValue);
+                    _cut.AddElementsByMainCategoryIdNew(ref oCut, category_Id_ColumnValue, cutCategoryName , CutOffset_ColumnValue, InsulationThickness_ColumnValue, insulationType, objectID, ID_ColumnValue, ElementForm_ColumnValue);
                 }
             }
 
