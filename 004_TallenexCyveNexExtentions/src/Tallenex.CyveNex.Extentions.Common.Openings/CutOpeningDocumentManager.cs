@@ -26,6 +26,17 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
             return CommonCutOpening.GetPipe(pair, AllDocuments);
         }
 
+        /// <summary>The element of the id in the project; null when there is none.</summary>
+        public Element GetHost(int id)
+        {
+            return CurrentProjectDocument.GetElement(new ElementId(id));
+        }
+
+        public Element GetPipe(int id)
+        {
+            return CurrentProjectDocument.GetElement(new ElementId(id));
+        }
+
         public Element GetOpening(PelreLia_CutOut cutOut)
         {
             return CurrentProjectDocument.GetElement(cutOut.UID);

@@ -9,5 +9,6 @@ namespace Tallenex.CyveNex.Extentions.InsertElements.InsertElements
     {
         public XYZ WidthVector;
         public XYZ HeightVector;
+        public Connector Connector;
     }
 }

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using TeldaNex.Geometry;
+using TeldaNex.MepUtils;
 
 namespace Tallenex.CyveNex.Extentions.InsertElements.InsertElements
 {
@@ -17,6 +18,24 @@ namespace Tallenex.CyveNex.Extentions.InsertElements.InsertElements
             }
             XYZ width = VectorUtils.IsVertical(line.Direction) ? XYZ.BasisX : line.Direction.CrossProduct(XYZ.BasisZ).Normalize();
             return new MepCurveWHVectors { WidthVector = width, HeightVector = width.CrossProduct(line.Direction).Normalize() };
+        }
+
+        /// <summary>
+        /// The width and height of the MEP curve turned to point up or along the positive axes, with the connector that gives its size.
+        /// </summary>
+        public static MepCurveWHVectors GetMepCurveWHVectorsByPositiveDirection(MEPCurve mepCurve)
+        {
+            MepCurveWHVectors vectors = GetMepCurveWHVectors(mepCurve);
+            if (vectors.WidthVector.X + vectors.WidthVector.Y + vectors.WidthVector.Z < 0)
+            {
+                vectors.WidthVector = -vectors.WidthVector;
+            }
+            if (vectors.HeightVector.Z < 0)
+            {
+                vectors.HeightVector = -vectors.HeightVector;
+            }
+            vectors.Connector = ConnectorUtils.GetConnectors(mepCurve)[0];
+            return vectors;
         }
     }
 }

@@ -25,5 +25,20 @@ namespace Tallenex.CyveNex.Extentions.Utilities
             }
             return fullFileName;
         }
+
+        /// <summary>A copy of the file in the tool's folder under the given name; empty when it cannot be copied.</summary>
+        public static string CopyFile2IsolatedStorage(string filePath, string fileName)
+        {
+            try
+            {
+                string copy = GetFileName(fileName, true);
+                File.Copy(filePath, copy);
+                return copy;
+            }
+            catch
+            {
+                return string.Empty;
+            }
+        }
     }
 }

@@ -16,5 +16,8 @@ namespace Tallenex.CyveNex.Extentions
         public static string GroupingParameter_Family = "Family";
         public static string GroupingParameter_Type = "Type";
         public static string GroupingParameter_DamperUID = "DamperUID";
+
+        /// <summary>The open file dialog's filter of interference reports.</summary>
+        public static string Filter_HTML_HTM = "HTML (*.html;*.htm)|*.html;*.htm|All files (*.*)|*.*";
     }
 }

@@ -87,8 +87,14 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> Delete(ElementId id)
         {
             List<ElementId> deleted = new List<ElementId>();
+            Element element = GetElement(id);
             if (_elements.Remove(id.IntegerValue))
             {
+                ConnectorManager manager = (element as MEPCurve)?.ConnectorManager ?? (element as FamilyInstance)?.MEPModel.ConnectorManager;
+                foreach (Connector connector in manager?.Connectors ?? new ConnectorSet())
+                {
+                    connector.AllRefs.ForEach(connector.DisconnectFrom);
+                }
                 deleted.Add(id);
             }
             return deleted;

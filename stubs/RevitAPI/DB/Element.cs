@@ -212,6 +212,10 @@ namespace Autodesk.Revit.DB
 
         public Family Family { get; }
         public bool IsActive { get; private set; }
+
+        /// <summary>Stand-in only: the connectors the family defines (an MEP family's), at points of the instance's own axes (hand, facing, up).</summary>
+        public System.Collections.Generic.List<(XYZ Point, ConnectorProfileType Shape, double Width, double Height)> Connectors { get; } =
+            new System.Collections.Generic.List<(XYZ, ConnectorProfileType, double, double)>();
         public void Activate() { IsActive = true; }
     }
 
@@ -249,16 +253,19 @@ namespace Autodesk.Revit.DB
     {
         public FamilyInstance(Document document, FamilySymbol symbol) : base(document)
         {
-            Symbol = symbol;
             if (symbol != null)
             {
                 ChangeTypeId(symbol.Id);
                 Category = symbol.Category;
                 Name = symbol.Name;
+                foreach (var c in symbol.Connectors)
+                {
+                    MEPModel.ConnectorManager.Connectors.Add(new Connector(this, () => Place(c.Point), c.Shape, c.Width, c.Height));
+                }
             }
         }
 
-        public FamilySymbol Symbol { get; }
+        public FamilySymbol Symbol => Document.GetElement(GetTypeId()) as FamilySymbol;
         public Element Host { get; set; }
         public Reference HostFace { get; internal set; }
         public XYZ FacingOrientation { get; internal set; }
@@ -268,5 +275,10 @@ namespace Autodesk.Revit.DB
         public Mechanical.Space Space { get; set; }
         public Architecture.Room Room { get; set; }
         public Element SuperComponent { get; set; }
+
+        private XYZ Place(XYZ point)
+        {
+            return ((LocationPoint)Location).Point + HandOrientation * point.X + FacingOrientation * point.Y + HandOrientation.CrossProduct(FacingOrientation) * point.Z;
+        }
     }
 }

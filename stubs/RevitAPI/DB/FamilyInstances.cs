@@ -100,6 +100,12 @@ namespace Autodesk.Revit.Creation
             return NewFamilyInstance(face.Reference, location, referenceDirection, symbol);
         }
 
+        /// <summary>A free instance at the point, its hand along X and facing along Y.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType)
+        {
+            return new FamilyInstance(_document, symbol) { FacingOrientation = XYZ.BasisY, HandOrientation = XYZ.BasisX, Location = new LocationPoint(location) };
+        }
+
         /// <summary>An instance in the host at the point; in a wall it faces the wall's orientation.</summary>
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType)
         {

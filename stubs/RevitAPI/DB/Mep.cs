@@ -9,19 +9,20 @@ namespace Autodesk.Revit.DB
     public class Connector
     {
         private readonly HashSet<Connector> _connected = new HashSet<Connector>();
+        private readonly System.Func<XYZ> _origin;
 
-        /// <summary>Stand-in only: Revit's connectors come with their element.</summary>
-        public Connector(Element owner, XYZ origin, ConnectorProfileType shape, double width, double height)
+        /// <summary>Stand-in only: Revit's connectors come with their element, and follow it (the origin is read off the element).</summary>
+        public Connector(Element owner, System.Func<XYZ> origin, ConnectorProfileType shape, double width, double height)
         {
             Owner = owner;
-            Origin = origin;
+            _origin = origin;
             Shape = shape;
             Width = width;
             Height = height;
         }
 
         public Element Owner { get; }
-        public XYZ Origin { get; }
+        public XYZ Origin => _origin();
         public ConnectorProfileType Shape { get; }
         public double Width { get; set; }
         public double Height { get; set; }
@@ -29,6 +30,7 @@ namespace Autodesk.Revit.DB
         public ConnectorSet AllRefs => new ConnectorSet(_connected);
 
         public void ConnectTo(Connector other) { _connected.Add(other); other._connected.Add(this); }
+        public void DisconnectFrom(Connector other) { _connected.Remove(other); other._connected.Remove(this); }
     }
 
     public class ConnectorSet : List<Connector>
@@ -58,8 +60,8 @@ namespace Autodesk.Revit.DB
             Category = document.Settings.Categories.get_Item(category);
             Location = new LocationCurve(line);
             ConnectorManager = new ConnectorManager(this);
-            ConnectorManager.Connectors.Add(new Connector(this, line.GetEndPoint(0), shape, width, height));
-            ConnectorManager.Connectors.Add(new Connector(this, line.GetEndPoint(1), shape, width, height));
+            ConnectorManager.Connectors.Add(new Connector(this, () => ((LocationCurve)Location).Curve.GetEndPoint(0), shape, width, height));
+            ConnectorManager.Connectors.Add(new Connector(this, () => ((LocationCurve)Location).Curve.GetEndPoint(1), shape, width, height));
         }
 
         public ConnectorManager ConnectorManager { get; }
@@ -83,6 +85,29 @@ namespace Autodesk.Revit.DB
         {
             public Duct(Document document, Line line, double width, double height) : base(document, BuiltInCategory.OST_DuctCurves, line, ConnectorProfileType.Rectangular, width, height) { }
             public Duct(Document document, Line line, double diameter) : base(document, BuiltInCategory.OST_DuctCurves, line, ConnectorProfileType.Round, diameter, diameter) { }
+        }
+
+        /// <summary>Stand-in: breaks the duct at the point; the duct keeps the part from its start, a new duct of its size takes the rest and the end's connections.</summary>
+        public static class MechanicalUtils
+        {
+            public static ElementId BreakCurve(Document document, ElementId ductId, XYZ ptBreak)
+            {
+                Duct duct = (Duct)document.GetElement(ductId);
+                LocationCurve location = (LocationCurve)duct.Location;
+                XYZ end = location.Curve.GetEndPoint(1);
+                Connector first = duct.ConnectorManager.Connectors.First(), last = duct.ConnectorManager.Connectors.Last();
+                Duct rest = first.Shape == ConnectorProfileType.Round ? new Duct(document, Line.CreateBound(ptBreak, end), first.Width)
+                    : new Duct(document, Line.CreateBound(ptBreak, end), first.Width, first.Height);
+                rest.Category = duct.Category;
+                rest.ChangeTypeId(duct.GetTypeId());
+                location.Curve = Line.CreateBound(location.Curve.GetEndPoint(0), ptBreak);
+                foreach (Connector other in last.AllRefs.ToList())
+                {
+                    last.DisconnectFrom(other);
+                    rest.ConnectorManager.Connectors.Last().ConnectTo(other);
+                }
+                return rest.Id;
+            }
         }
 
         public class Space : Element
