@@ -41,9 +41,15 @@ namespace Autodesk.Revit.DB
     {
         public static void MoveElement(Document document, ElementId elementToMove, XYZ translation)
         {
-            if (document.GetElement(elementToMove).Location is LocationPoint location)
+            Element element = document.GetElement(elementToMove);
+            if (element.Location is LocationPoint location)
             {
                 location.Point = location.Point + translation;
+            }
+            else if (element.Location is LocationCurve curve)
+            {
+                curve.Curve = Line.CreateBound(curve.Curve.GetEndPoint(0) + translation, curve.Curve.GetEndPoint(1) + translation);
+                (element as Wall)?.Rebuild();
             }
         }
 

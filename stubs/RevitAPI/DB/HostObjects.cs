@@ -130,8 +130,17 @@ namespace Autodesk.Revit.DB
         public Wall(Document document, Line locationLine, WallType type, Level level, double height) : base(document, type, level)
         {
             Location = new LocationCurve(locationLine);
-            XYZ start = locationLine.GetEndPoint(0);
-            SetSolid(Solid.CreateBox(start + Orientation * (Width / 2), locationLine.Direction, -Orientation, locationLine.Length, Width, height));
+            _height = height;
+            Rebuild();
+        }
+
+        private readonly double _height;
+
+        /// <summary>Stand-in only: the wall's box along its location line (again, after the line moved).</summary>
+        internal void Rebuild()
+        {
+            Line locationLine = (Line)((LocationCurve)Location).Curve;
+            SetSolid(Solid.CreateBox(locationLine.GetEndPoint(0) + Orientation * (Width / 2), locationLine.Direction, -Orientation, locationLine.Length, Width, _height));
         }
 
         public WallType WallType => (WallType)Document.GetElement(GetTypeId());

@@ -1,0 +1,177 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.UI;
+using Tallenex.CyveNex.CutOpeningPro.DucktMapping;
+using Tallenex.CyveNex.Extentions.Common.Openings;
+using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
+using Tallenex.CyveNex.Extentions.Common.Persistence;
+using Tallenex.CyveNex.Extentions.MappingUtilities;
+using Tallenex.CyveNex.Extentions.MappingUtilities.Persistance;
+using TeldaNex.ElementExtentions;
+using TeldaNex.MepUtils;
+using Xunit;
+using Utilities = Tallenex.CyveNex.Extentions.Common.Utilities;
+
+namespace CutOpeningPro.Tests
+{
+    public class FireDamperTests
+    {
+        private readonly Document _doc = new Document();
+        private readonly UIApplication _uiApp;
+        private readonly Wall _wall;
+        private readonly Duct _duct;
+        private readonly FamilySymbol _damper;
+
+        /// <summary>A fire-rated wall along X, 1 ft thick, a 1 x 0.5 ft duct crossing it along Y, and a rectangular damper type 1 ft long.</summary>
+        public FireDamperTests()
+        {
+            _uiApp = new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) };
+            WallType wallType = new WallType(_doc, "EI 90", new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }) { FamilyName = "Basic Wall" };
+            _wall = new Wall(_doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), wallType, new Level(_doc, 0.0), 10);
+            _duct = new Duct(_doc, Line.CreateBound(new XYZ(5, -10, 3), new XYZ(5, 10, 3)), 1.0, 0.5);
+            _damper = new FamilySymbol(_doc, new Family(_doc) { Name = "Fire Damper" }) { Name = "Rectangular", Category = _doc.Settings.Categories.get_Item(BuiltInCategory.OST_DuctAccessory) };
+            _damper.Connectors.Add((new XYZ(-0.5, 0, 0), ConnectorProfileType.Rectangular, 0.8, 0.8));
+            _damper.Connectors.Add((new XYZ(0.5, 0, 0), ConnectorProfileType.Rectangular, 0.8, 0.8));
+        }
+
+        private static void InTransaction(Document doc, System.Action action)
+        {
+            using (Transaction transaction = new Transaction(doc, "test"))
+            {
+                transaction.Start();
+                action();
+                transaction.Commit();
+            }
+        }
+
+        /// <summary>Runs the action while a timer works the mapping form (once it shows) and clicks its OK.</summary>
+        private static void OnMappingForm(System.Action<DataGridView> work, System.Action action)
+        {
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "MappingForm" && f.Visible);
+                    if (form != null)
+                    {
+                        timer.Stop();
+                        work(form.Controls.OfType<Tallenex.CyveNex.Extentions.Common.Controls.BidBrowser>().Single().dataGridView);
+                        form.Controls.Find("buttonOK", true).OfType<Button>().Single().PerformClick();
+                    }
+                };
+                timer.Start();
+                action();
+            }
+        }
+
+        [Fact]
+        public void Map_types_lists_the_host_types_against_the_damper_types_by_shape_and_keeps_the_mapping_in_the_document()
+        {
+            List<ElementInfoCS> dampers = ElementInfoCS.ConvertElementsToElementInfoCSList(_doc, DamperUtils.GetDamperElementTypes(_doc), true);
+            dampers.ForEach(d => d.connectorProfileType = ConnectorProfileType.Rectangular);
+            MappingManager manager = new MappingManager(_uiApp)
+            {
+                Mapping_SchemaName = GlobalParametersOpenings.Mapping_SchemaName, Mapping_FieldName = GlobalParametersOpenings.Mapping_FieldName,
+                Mapping_Documentation = GlobalParametersOpenings.Mapping_Documentation, Mapping_Persistance_GUID = GlobalParametersOpenings.Mapping_Persistance_GUID,
+                AllElements = ElementInfoCS.ConvertElementsToElementInfoCSList(_doc, ElementTypeCollector.GetElementTypesOfPredefinedCategoriesFromAllDocuments(_doc), true),
+                AllDocuments = new List<Document> { _doc }, PredefinedCategories = new HashSet<int> { (int)BuiltInCategory.OST_Walls },
+                File_SelectedParametersFile = "DamperMappingTest.xml", DefaultParameterColumns = new List<ParameterInfo>(),
+                DefaulGroupingFields = new List<string> { "Category", "Family", "Type" },
+                mappingColumnData = new List<MappingColumnData> { new MappingColumnData(new DataColumn("Rectangular", typeof(MappingElementInfo)), MappingElementInfo.CreateMappingElementsInfo(dampers)) }
+            };
+            string[] header = null;
+            DialogResult result = DialogResult.None;
+            using (Transaction transaction = new Transaction(_doc, "map"))
+            {
+                transaction.Start();
+                OnMappingForm(grid =>
+                {
+                    header = grid.Columns.Cast<DataGridViewColumn>().Select(c => c.Name).OrderBy(n => n)
+                        .Concat(((DataGridViewComboBoxColumn)grid.Columns["Rectangular"]).Items.Cast<string>()).Concat(grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["Type"].Value)).ToArray();
+                    grid.Rows[0].Cells["Rectangular"].Value = "Fire Damper: Rectangular";
+                }, () => result = manager.ShowMappingForm("Map"));
+                transaction.Commit();
+            }
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal(new[] { "Category", "Family", "Rectangular", "Type", "", "Fire Damper: Rectangular", "EI 90" }, header);
+            MappingElementInfo saved = MappingProjectInfoPersistance.InitIfExists(_doc, GlobalParametersOpenings.Mapping_SchemaName, GlobalParametersOpenings.Mapping_FieldName,
+                GlobalParametersOpenings.Mapping_Documentation, GlobalParametersOpenings.Mapping_Persistance_GUID).GetMappingInfo().MappingElementsInfo.Single();
+            Assert.Equal("Basic Wall: EI 90", saved.FamilyAndType);
+            Assert.Equal(("Fire Damper: Rectangular", (int)ConnectorProfileType.Rectangular), (saved.mappedTo.Single().FamilyAndType, saved.mappedTo.Single().connectorProfileType));
+
+            object shown = null;
+            InTransaction(_doc, () => OnMappingForm(grid => shown = grid.Rows[0].Cells["Rectangular"].Value, () => manager.ShowMappingForm("Map")));
+            Assert.Equal("Fire Damper: Rectangular", shown);
+        }
+
+        /// <summary>Inserts the damper where the duct crosses the wall and records it, as the insertion does with a mapping saved.</summary>
+        private FamilyInstance InsertAndRecord()
+        {
+            FamilyInstance damper = null;
+            InTransaction(_doc, () =>
+            {
+                MappingProjectInfoPersistance.InitPersistance(_doc, GlobalParametersOpenings.Mapping_SchemaName, GlobalParametersOpenings.Mapping_FieldName,
+                    GlobalParametersOpenings.Mapping_Documentation, GlobalParametersOpenings.Mapping_Persistance_GUID).SetMappingInfo(new MappingInfo { MappingElementsInfo = {
+                        new MappingElementInfo { Family = "Basic Wall", Type = "EI 90", mappedTo = { new MappingElementInfo { Family = "Fire Damper", Type = "Rectangular", connectorProfileType = 1 } } } } });
+                MEPCurve split = null;
+                damper = Utilities.InsertAccesory(_doc, _damper, new XYZ(5, 0, 3), _duct, ref split);
+                DampersProjectInfoPersistence records = DampersProjectInfoPersistence.Init(_doc, true);
+                records.SetDamperInfo(damper.UniqueId, new DamperInfo(damper, _wall, _duct, new PelreLiaCutPoint(new XYZ(5, 0, 3))) { hostOrigin = new PelreLiaCutPoint(XYZ.Zero) });
+                records.Serialize(false);
+            });
+            return damper;
+        }
+
+        [Fact]
+        public void Insert_puts_the_damper_in_the_duct_at_the_crossing_splits_and_joins_the_duct_and_records_it()
+        {
+            FamilyInstance damper = InsertAndRecord();
+            List<Connector> ends = ConnectorUtils.GetConnectors(damper);
+            Assert.True(ends.OrderBy(c => c.Origin.Y).Zip(new[] { new XYZ(5, -0.5, 3), new XYZ(5, 0.5, 3) }, (c, p) => c.Origin.IsAlmostEqualTo(p)).All(b => b));
+            Assert.All(ends, c => Assert.Equal((1.0, 0.5), (c.Width, c.Height)));
+            Duct rest = (Duct)ConnectorUtils.GetConnectedElements(ends.Single(c => c.Origin.Y > 0), (BuiltInCategory?)null).Single();
+            Assert.All(new[] { _duct, rest }, d => Assert.Equal(9.5, ((LocationCurve)d.Location).Curve.Length, 9));
+            Assert.Equal(new[] { _duct.Id, rest.Id }, ConnectorUtils.GetConnectedElementsByPointConnectorElement(damper).Select(p => p.element.Id).OrderBy(i => i.IntegerValue));
+            Assert.Equal(damper.UniqueId, DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Single().damperUID);
+        }
+
+        [Fact]
+        public void Update_lists_a_damper_whose_wall_moved_and_moves_it_and_forgets_a_deleted_damper()
+        {
+            FamilyInstance damper = InsertAndRecord();
+            ElementTransformUtils.MoveElement(_doc, _wall.Id, new XYZ(0, 2, 0));
+            FireDamperManager manager = new FireDamperManager(_uiApp);
+            manager.GetSavedProjectDamepersInfo();
+            List<DamperInfoWithChanges> changes = null;
+            InTransaction(_doc, () => changes = manager.AnalyzeInsertedFireDampers());
+            Assert.Equal(ElementChangeType.PositionChange, changes.Single().ElementChangeTypeList.Single());
+            Assert.True(changes.Single().ChangesExist());
+            InTransaction(_doc, () =>
+            {
+                manager.UpdateDamper(changes.Single());
+                manager.UpdateDamperInfoPersistance(changes.Single());
+                manager.SaveDamperInfoPersistance();
+            });
+            Assert.True(((LocationPoint)damper.Location).Point.IsAlmostEqualTo(new XYZ(5, 2, 3)));
+            Assert.True(DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Single().hostOrigin.GetXYZ().IsAlmostEqualTo(new XYZ(0, 2, 0)));
+
+            _doc.Delete(damper.Id);
+            manager = new FireDamperManager(_uiApp);
+            InTransaction(_doc, () => Assert.Empty(manager.AnalyzeInsertedFireDampers()));
+            Assert.Empty(DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo());
+        }
+
+        [Fact]
+        public void Inserting_without_a_saved_mapping_says_so()
+        {
+            Result result = Result.Succeeded;
+            List<string> texts = Dialogs.Capture(() => result = new FireDamperManager(_uiApp).InsertDuctAccesories());
+            Assert.Equal(Result.Cancelled, result);
+            Assert.StartsWith(Tallenex.Mui.Localization.GetString("commandInsertDuctAccesories") + ": Mapping elements not found", texts.Single());
+        }
+    }
+}
