@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
 
 namespace Tallenex.CyveNex.Extentions.Utilities
 {
@@ -23,6 +25,40 @@ namespace Tallenex.CyveNex.Extentions.Utilities
             {
                 File.Delete(fullFileName);
             }
+            return fullFileName;
+        }
+
+        /// <summary>
+        /// Writes the object as XML to the named file in the tool's folder.
+        /// </summary>
+        public static void SerializeXml(object serializationObject, string fileName)
+        {
+            Serializer.SerializeXml(serializationObject, GetFileName(fileName, false));
+        }
+
+        /// <summary>
+        /// The object of the given type read from the named XML file in the tool's folder; null when there is no such file.
+        /// </summary>
+        public static object DeserializeXml(Type serializationClass, string fileName)
+        {
+            string fullFileName = GetFileName(fileName, false);
+            if (!File.Exists(fullFileName))
+            {
+                return null;
+            }
+            using (XmlReader reader = XmlReader.Create(fullFileName, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+            {
+                return new XmlSerializer(serializationClass).Deserialize(reader);
+            }
+        }
+
+        /// <summary>
+        /// Copies the file into the tool's folder under the given name and returns the copy's path.
+        /// </summary>
+        public static string CopyFile2IsolatedStorage(string sourceFileName, string fileName)
+        {
+            string fullFileName = GetFileName(fileName, true);
+            File.Copy(sourceFileName, fullFileName);
             return fullFileName;
         }
     }

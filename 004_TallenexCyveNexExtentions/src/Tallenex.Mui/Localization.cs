@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Windows.Forms;
 using Tallenex.CyveNex.CutOpeningPro.Resources.Ac.CyveNex.CutOpeningPro;
 
 namespace Tallenex.Mui
@@ -40,6 +41,22 @@ namespace Tallenex.Mui
         public static string GetString(string key, string defaultValue)
         {
             return GetText(key) ?? defaultValue;
+        }
+
+        /// <summary>
+        /// Gives the control and all controls inside it the text kept under their names, where there is one.
+        /// </summary>
+        public static void SetControlsText(Control control)
+        {
+            string text = GetText(control.Name);
+            if (text != null)
+            {
+                control.Text = text;
+            }
+            foreach (Control child in control.Controls)
+            {
+                SetControlsText(child);
+            }
         }
 
         private static string GetText(string key)

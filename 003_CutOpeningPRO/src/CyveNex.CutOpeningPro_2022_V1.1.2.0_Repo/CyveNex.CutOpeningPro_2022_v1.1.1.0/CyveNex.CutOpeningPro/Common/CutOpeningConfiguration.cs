@@ -9,16 +9,12 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Events;
-using Tallenex.CyveNex.CutOpeningPro.DucktMapping.Forms;
 using Tallenex.Mui;
-using Tallenex.CyveNex.CutOpeningPro.Extentions;
 using Tallenex.CyveNex.Extentions.Common;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using System.Drawing;
 using PresentationCore = System.Windows;
-using Autodesk.Revit.UI.Events;
 using Tallenex.CyveNex.UnitUtilities;
 using Tallenex.CyveNex.CutOpeningPro.Properties;
 
@@ -115,17 +111,17 @@ namespace Tallenex.CyveNex.CutOpeningPro.Common
                     DataGridViewImageCell imgCell1 = (f.dgData.Rows[1].Cells[ColumnIndex] as DataGridViewImageCell);
                     if (imgCell1 != null)
                     {
-                        imgCell1.Value = Resources.Autjoin;
+                        imgCell1.Value = Properties.Resources.Autjoin;
                     }
                     imgCell1 = (f.dgData.Rows[2].Cells[ColumnIndex] as DataGridViewImageCell);
                     if (imgCell1 != null)
                     {
-                        imgCell1.Value = Resources.Offset;
+                        imgCell1.Value = Properties.Resources.Offset;
                     }
                     imgCell1 = (f.dgData.Rows[4].Cells[ColumnIndex] as DataGridViewImageCell);
                     if (imgCell1 != null)
                     {
-                        imgCell1.Value = Resources.Cross;
+                        imgCell1.Value = Properties.Resources.Cross;
                     }
                 }
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Tallenex.CyveNex.CutOpeningPro.Enums;
 using Tallenex.CyveNex.Extentions.Common.Controls.Element;
 using Tallenex.CyveNex.Extentions.Utilities;
 using TeldaNex.DebugUtilities;
