@@ -7,7 +7,6 @@ using Autodesk.Revit.DB;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Tallenex.CyveNex.CutOpeningPro.Forms;
 using Tallenex.CyveNex.Extentions.Utilities;
-using Tallenex.Mui;
 using Xunit;
 
 namespace CutOpeningPro.Tests
