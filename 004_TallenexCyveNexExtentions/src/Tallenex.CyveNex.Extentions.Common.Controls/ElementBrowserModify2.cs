@@ -162,7 +162,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         }
 
         /// <summary>The Revit elements of the selected rows.</summary>
-        public List<Element> GetSelectedElements()
+        public List<Autodesk.Revit.DB.Element> GetSelectedElements()
         {
             return GetSelectedElementInfoCSList().Where(e => e != null && e.Element != null).Select(e => e.Element).Distinct().ToList();
         }
@@ -174,7 +174,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         }
 
         /// <summary>The Revit elements of the rows the grid shows.</summary>
-        public List<Element> GetGridViewElements()
+        public List<Autodesk.Revit.DB.Element> GetGridViewElements()
         {
             return bidBrowser.dataGridView.Rows.Cast<DataGridViewRow>().Select(r => ((DataRowView)r.DataBoundItem).Row[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS)
                 .Where(e => e != null && e.Element != null).Select(e => e.Element).ToList();
