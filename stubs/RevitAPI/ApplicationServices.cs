@@ -13,6 +13,20 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionNumber { get; set; } = "2022";
         public string SharedParametersFilename { get; set; } = string.Empty;
 
+        internal System.EventHandler<UI.Events.IdlingEventArgs> IdlingHandlers;
+        internal System.EventHandler<UI.Events.DialogBoxShowingEventArgs> DialogBoxShowingHandlers;
+
+        public event System.EventHandler<DB.Events.DocumentClosingEventArgs> DocumentClosing;
+        public event System.EventHandler<DB.Events.DocumentClosedEventArgs> DocumentClosed;
+
+        /// <summary>Stand-in only: the host closes the document, raising DocumentClosing and DocumentClosed.</summary>
+        public void CloseDocument(Document document)
+        {
+            DocumentClosing?.Invoke(this, new DB.Events.DocumentClosingEventArgs(document));
+            Documents.Remove(document);
+            DocumentClosed?.Invoke(this, new DB.Events.DocumentClosedEventArgs(document.GetHashCode()));
+        }
+
         /// <summary>Opens the shared parameter file that SharedParametersFilename names; null when there is none.</summary>
         public DefinitionFile OpenSharedParameterFile()
         {

@@ -139,6 +139,8 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; }
         public string Name { get; }
 
+        public static ChangeType GetChangeTypeAny() { return new ChangeType(); }
+
         public static Category GetCategory(Document document, BuiltInCategory categoryId)
         {
             return document.Settings.Categories.get_Item(categoryId);

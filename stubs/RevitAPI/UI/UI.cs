@@ -1,5 +1,6 @@
 // Stand-in for Autodesk Revit's API (RevitAPIUI): the UI application, the active document and its selection.
 // No user clicks in a model here: a pick (Selection.PickObject) is answered from the document's current selection.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -22,6 +23,35 @@ namespace Autodesk.Revit.UI
 
         /// <summary>The document open in the active view; the host sets it when it opens one.</summary>
         public UIDocument ActiveUIDocument { get; set; }
+
+        public AddInId ActiveAddInId { get; set; } = new AddInId(Guid.Empty);
+
+        /// <summary>Raised when Revit is idle; the session keeps the handlers, as every UIApplication of it shares them.</summary>
+        public event EventHandler<Events.IdlingEventArgs> Idling
+        {
+            add { Application.IdlingHandlers += value; }
+            remove { Application.IdlingHandlers -= value; }
+        }
+
+        public event EventHandler<Events.DialogBoxShowingEventArgs> DialogBoxShowing
+        {
+            add { Application.DialogBoxShowingHandlers += value; }
+            remove { Application.DialogBoxShowingHandlers -= value; }
+        }
+
+        /// <summary>Stand-in only: the host says Revit is idle, and the Idling handlers run.</summary>
+        public void RaiseIdling()
+        {
+            Application.IdlingHandlers?.Invoke(this, new Events.IdlingEventArgs());
+        }
+
+        /// <summary>Stand-in only: Revit is about to show the dialog; the answer a handler overrode it with, or 0.</summary>
+        public int RaiseDialogBoxShowing(string dialogId)
+        {
+            Events.DialogBoxShowingEventArgs args = new Events.DialogBoxShowingEventArgs(dialogId);
+            Application.DialogBoxShowingHandlers?.Invoke(this, args);
+            return args.OverriddenResult;
+        }
     }
 
     public class UIDocument
@@ -40,6 +70,7 @@ namespace Autodesk.Revit.UI
         public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }
         public void RefreshActiveView() { }
         public void ShowElements(ICollection<ElementId> elementIds) { }
+        public void ShowElements(Element element) { }
     }
 
     public class ExternalCommandData
