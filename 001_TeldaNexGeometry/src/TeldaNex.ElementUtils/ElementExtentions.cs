@@ -29,6 +29,15 @@ namespace TeldaNex.ElementUtils
             return ParameterUtils.GetMultiLanguageParameter(element, nameCode);
         }
 
+        /// <summary>
+        /// The value of the element's double parameter; null when it has none or the parameter has no value.
+        /// </summary>
+        public static double? GetParameterValue(this Element element, BuiltInParameter parameterId)
+        {
+            Parameter parameter = ParameterUtils.GetParameter(element, parameterId);
+            return parameter != null && parameter.HasValue && parameter.StorageType == StorageType.Double ? parameter.AsDouble() : (double?)null;
+        }
+
         public static double GetParameterValueAsDoubleNotNullable(this Element element, BuiltInParameter parameterId)
         {
             return ParameterUtils.GetParameterValueAsDoubleNotNullable(element, parameterId);

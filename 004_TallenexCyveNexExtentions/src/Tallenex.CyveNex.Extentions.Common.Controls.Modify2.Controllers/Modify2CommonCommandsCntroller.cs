@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify2MenuCommands;
 using Tallenex.CyveNex.Extentions.Common.Interfaces;
+using Tallenex.Mui;
 
 namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
 {
@@ -50,6 +54,107 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
             GridContextMenu.Items.Insert(GridContextMenu.Items.IndexOf(item) + 1, _elementBrowser.menuItemCopyValue);
             _elementBrowser.menuItemCopyValue.Visible = true;
         }
+
+        /// <summary>Moves the browser's "calculate value" after the item and shows it when the browser includes it.</summary>
+        protected void AddCalculateValueItemAfterItem(ToolStripItem item)
+        {
+            bool include = _elementBrowser.IncludeCalculateValue;
+            GridContextMenu.Items.Remove(_elementBrowser.miCalculateValue);
+            GridContextMenu.Items.Insert(GridContextMenu.Items.IndexOf(item) + 1, _elementBrowser.miCalculateValue);
+            _elementBrowser.IncludeCalculateValue = include;
+        }
+
+        #region element value commands
+
+        protected ToolStripMenuItem menuItemCalculateElevations;
+
+        /// <summary>Adds the hidden "calculate elevations" item at the index; it calls RecalculateElevations.</summary>
+        protected void InitalizeCalculateElevationsMenuItem(int index = 0)
+        {
+            menuItemCalculateElevations = AddCommandItem(index, "menuItemCalculateElevations", "Calculate elevations", RecalculateElevations);
+        }
+
+        /// <summary>Adds the hidden "calculate coordinates" item at the index; it calls RecalculateCoordinates.</summary>
+        protected void InitalizeCalculateCoordinatesMenuItem(int index = 0)
+        {
+            AddCommandItem(index, "menuItemCalculateCoordinates", "Calculate coordinates", RecalculateCoordinates);
+        }
+
+        /// <summary>Adds the hidden "copy host element mark" item at the index and gives it; it calls CopyHostElementMark.</summary>
+        protected ToolStripMenuItem InitalizeCopyHostElementMark(int index)
+        {
+            return AddCommandItem(index, "menuItemCopyHostElementMark", "Copy host element mark", CopyHostElementMark);
+        }
+
+        private ToolStripMenuItem AddCommandItem(int index, string name, string text, Action<string> command)
+        {
+            ToolStripMenuItem item = new ToolStripMenuItem { Name = name, Text = Localization.GetString(name, text), Visible = false };
+            item.Click += (s, e) => command(item.Text);
+            GridContextMenu.Items.Insert(Math.Min(index, GridContextMenu.Items.Count), item);
+            return item;
+        }
+
+        /// <summary>
+        /// Asks for a parameter of the type of the selected rows' elements of the first one's category; those elements and the
+        /// parameter, or null when there is none or the user cancels.
+        /// </summary>
+        private List<Element> GetSelectedElementsAndParameter(string code, ParameterType parameterType, out string parameterName)
+        {
+            parameterName = null;
+            List<Element> elements = _elementBrowser.GetSelectedElements();
+            if (elements.Count == 0 || elements[0].Category == null)
+            {
+                return null;
+            }
+            Category category = elements[0].Category;
+            parameterName = InstaceTextParametersGetter.GetParameter(_elementBrowser.uiApp.ActiveUIDocument.Document, category, "", parameterType, code, 0, 0, false, false);
+            return string.IsNullOrWhiteSpace(parameterName) ? null : _elementBrowser.GetSelectedElementsCategory(category.Id.IntegerValue);
+        }
+
+        /// <summary>Shows the parameter's new values in its column.</summary>
+        private void ShowParameter(string parameterName, List<Element> elements)
+        {
+            _elementBrowser.AddToAllParametersIfNeeded(parameterName, elements);
+            _elementBrowser.AddToSelectedParameters(parameterName);
+            _elementBrowser.RefreshDataLIGHT(parameterName, elements);
+        }
+
+        /// <summary>Writes the selected elements' elevations into a length parameter chosen for them.</summary>
+        public virtual void RecalculateElevations(string code)
+        {
+            List<Element> elements = GetSelectedElementsAndParameter(code, ParameterType.Length, out string parameterName);
+            if (elements != null)
+            {
+                CalculateElevations.CalculateElevationss(code, elements, parameterName, _elementBrowser.uiApp, false);
+                ShowParameter(parameterName, elements);
+            }
+        }
+
+        /// <summary>Writes the selected elements' coordinates into a text parameter chosen for them.</summary>
+        public virtual void RecalculateCoordinates(string code)
+        {
+            List<Element> elements = GetSelectedElementsAndParameter(code, ParameterType.Text, out string parameterName);
+            if (elements != null)
+            {
+                new CalculateCoordinates(_elementBrowser.uiApp, false).Calculate(code, elements, parameterName);
+                ShowParameter(parameterName, elements);
+            }
+        }
+
+        /// <summary>Writes the Mark of the selected elements' hosts into a text parameter chosen for them.</summary>
+        public virtual void CopyHostElementMark(string code)
+        {
+            List<Element> elements = GetSelectedElementsAndParameter(code, ParameterType.Text, out string parameterName);
+            if (elements != null)
+            {
+                StartTransactionForModeless(code);
+                CopyHostElementMarkCommand.CopyHostElementMark(elements, parameterName);
+                CommitModelessTransaction(false);
+                ShowParameter(parameterName, elements);
+            }
+        }
+
+        #endregion
 
         #region modeless transaction
 

@@ -97,6 +97,16 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             UpdateTree();
         }
 
+        /// <summary>Shows the rows with only the visible columns (all when none are given) and groups them by the controller's fields.</summary>
+        public void Init(UIApplication uiApp, DataTable dataTable, List<string> visibleColumns, BidBrowserControler controler)
+        {
+            Init(uiApp, dataTable, controler);
+            foreach (DataGridViewColumn column in dataGridView.Columns)
+            {
+                column.Visible = visibleColumns == null || visibleColumns.Count == 0 || visibleColumns.Contains(column.DataPropertyName);
+            }
+        }
+
         #region tree
 
         /// <summary>Rebuilds the tree: a node per value of each grouping field in turn, the rows under their last group.</summary>
@@ -221,7 +231,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             _dataTable.DefaultView.RowFilter = string.Format("Convert([{0}], 'System.String') = '{1}'", cell.OwningColumn.DataPropertyName, Convert.ToString(cell.Value).Replace("'", "''"));
         }
 
-        private void DeleteSelectedRows()
+        protected virtual void DeleteSelectedRows()
         {
             List<DataRow> rows = dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => ((DataRowView)c.OwningRow.DataBoundItem).Row).Distinct().ToList();
             foreach (DataRow row in rows)

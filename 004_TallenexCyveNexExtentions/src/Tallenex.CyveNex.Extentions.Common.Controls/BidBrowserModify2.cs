@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using TeldaNex.ElementExtentions;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Interfaces;
 
@@ -27,9 +29,70 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public Button GenericButton1 = new Button { AutoSize = true, Visible = false };
         public Button buttonDrawTable = new Button { Name = "buttonDrawTable", AutoSize = true, Visible = false };
 
+        /// <summary>Raised before "delete rows" deletes the rows' elements from Revit, and after it deleted them and the rows.</summary>
+        public event EventHandler BeforeDelete;
+        public event EventHandler AfterDeletedAllOfSelected;
+
+        /// <summary>The form's choice of the elements that "delete rows" may delete from Revit.</summary>
+        public Func<ElementSet, ElementSet> FilterElementsForDelete;
+
+        /// <summary>The rows' elements by their unique id; null before the browser has rows.</summary>
+        public Dictionary<string, ElementInfoCS> ElementsDictionary
+        {
+            get
+            {
+                if (_dataTable == null || !_dataTable.Columns.Contains(GlobalConstantsBid.BidBrowserField_AGAElementHid))
+                {
+                    return null;
+                }
+                return _dataTable.AsEnumerable().Where(r => r.RowState != DataRowState.Deleted).Select(r => r[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS)
+                    .Where(e => e != null && e.Element != null).GroupBy(e => e.Element.UniqueId).ToDictionary(g => g.Key, g => g.First());
+            }
+        }
+
         public BidBrowserModify2()
         {
             tableLayoutPanelButtons.Controls.AddRange(new Control[] { GenericButton, GenericButton1, buttonDrawTable });
+        }
+
+        /// <summary>Deletes the selected rows and their elements from Revit (those FilterElementsForDelete keeps, when set).</summary>
+        protected override void DeleteSelectedRows()
+        {
+            if (BeforeDelete != null)
+            {
+                BeforeDelete(this, EventArgs.Empty);
+            }
+            List<DataRow> rows = dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => ((DataRowView)c.OwningRow.DataBoundItem).Row).Distinct().ToList();
+            ElementSet elements = new ElementSet();
+            foreach (DataRow row in rows.Where(r => r.Table.Columns.Contains(GlobalConstantsBid.BidBrowserField_AGAElementHid)))
+            {
+                ElementInfoCS info = row[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS;
+                if (info != null && info.Element != null)
+                {
+                    elements.Insert(info.Element);
+                }
+            }
+            foreach (Element element in FilterElementsForDelete != null ? FilterElementsForDelete(elements) : elements)
+            {
+                element.Document.Delete(element.Id);
+            }
+            base.DeleteSelectedRows();
+            if (AfterDeletedAllOfSelected != null)
+            {
+                AfterDeletedAllOfSelected(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Shows only the grid rows whose data row the predicate keeps.</summary>
+        public void FilterRows(Func<object, bool> keep)
+        {
+            CurrencyManager manager = (CurrencyManager)BindingContext[dataGridView.DataSource];
+            manager.SuspendBinding();
+            foreach (DataGridViewRow row in dataGridView.Rows)
+            {
+                row.Visible = keep(((DataRowView)row.DataBoundItem).Row);
+            }
+            manager.ResumeBinding();
         }
 
         public SplitContainer splitContainer1

@@ -39,6 +39,17 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         /// <summary>The panel of the dynamic section box check box.</summary>
         public Panel pnDynamicSection = new Panel { AutoSize = true };
         public ToolStripMenuItem menuItemCopyValue = new ToolStripMenuItem { Name = "menuItemCopyValue" };
+        public ToolStripMenuItem miCalculateValue = new ToolStripMenuItem { Name = "miCalculateValue" };
+
+        /// <summary>Whether the forms offer to create shared parameters from the browser; the forms turn it off.</summary>
+        public bool IncludeSharedParametersCreationMenuItem = true;
+
+        /// <summary>Whether the grid menu offers "calculate value".</summary>
+        public bool IncludeCalculateValue
+        {
+            get { return miCalculateValue.Available; }
+            set { miCalculateValue.Available = value; }
+        }
 
         /// <summary>Raised when the user has chosen the parameters for the columns.</summary>
         public event EventHandler AfterSelectParameters;
@@ -57,6 +68,9 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             menuItemCopyValue.Text = Tallenex.Mui.Localization.GetString("menuItemCopyValue");
             menuItemCopyValue.Click += new EventHandler(menuItemCopyValue_Click);
             bidBrowser.cmGrid.Items.Insert(bidBrowser.cmGrid.Items.IndexOf(bidBrowser.menuItemChangeValue) + 1, menuItemCopyValue);
+            miCalculateValue.Text = Tallenex.Mui.Localization.GetString("miCalculateValue", "Calculate value...");
+            miCalculateValue.Click += miCalculateValue_Click;
+            bidBrowser.cmGrid.Items.Insert(bidBrowser.cmGrid.Items.IndexOf(menuItemCopyValue) + 1, miCalculateValue);
             bidBrowser.dataGridView.CellBeginEdit += DataGridView_CellBeginEdit;
         }
 
@@ -123,6 +137,25 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             BidBrowserModify2.IfColumnSortedAfterChange(bidBrowser.dataGridView, sortedColumn, selectedCells);
         }
 
+        /// <summary>Sets each selected number cell that may change to the expression's value, where x stands for the cell's value.</summary>
+        public void miCalculateValue_Click(object sender, EventArgs e)
+        {
+            DataGridView grid = bidBrowser.dataGridView;
+            using (FormGetValue form = new FormGetValue(miCalculateValue.Text, grid.CurrentCell, true))
+            {
+                form.tbValue.Text = "x";
+                if (form.ShowDialog() != DialogResult.OK)
+                {
+                    return;
+                }
+                foreach (DataGridViewCell cell in grid.SelectedCells.Cast<DataGridViewCell>().Where(c => !c.ReadOnly && c.Value is IConvertible && !(c.Value is string) && !(c.Value is bool)))
+                {
+                    string value = Convert.ToDouble(cell.Value).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    cell.Value = Convert.ChangeType(new DataTable().Compute(form.ReturnValue.Replace("x", "(" + value + ")"), ""), cell.ValueType);
+                }
+            }
+        }
+
         public void DataGridView_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
         {
             e.Cancel = bidBrowser.dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].ReadOnly;
@@ -136,6 +169,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public DataTable _dataTable
         {
             get { return bidBrowser._dataTable; }
+            set { bidBrowser._dataTable = value; }
         }
 
         public UIApplication uiApp
@@ -178,6 +212,77 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         {
             return bidBrowser.dataGridView.Rows.Cast<DataGridViewRow>().Select(r => ((DataRowView)r.DataBoundItem).Row[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS)
                 .Where(e => e != null && e.Element != null).Select(e => e.Element).ToList();
+        }
+
+        /// <summary>The elements of the rows the grid shows.</summary>
+        public HashSet<ElementInfoCS> GetCurrentGridViewRows()
+        {
+            return new HashSet<ElementInfoCS>(bidBrowser.dataGridView.Rows.Cast<DataGridViewRow>().Where(r => r.Visible)
+                .Select(r => ((DataRowView)r.DataBoundItem).Row[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS).Where(e => e != null));
+        }
+
+        /// <summary>The Revit elements of the category among those of the selected rows.</summary>
+        public List<Element> GetSelectedElementsCategory(int categoryId)
+        {
+            return GetSelectedElements().Where(e => e.Category != null && e.Category.Id.IntegerValue == categoryId).ToList();
+        }
+
+        /// <summary>The Revit elements of the category among those of all rows.</summary>
+        public List<Element> GetAllElementsAsElementsForCategory(int categoryId)
+        {
+            return GetAllElements().Where(e => e.Element != null && e.Element.Category != null && e.Element.Category.Id.IntegerValue == categoryId).Select(e => e.Element).Distinct().ToList();
+        }
+
+        /// <summary>Makes the parameter (of one of the elements) known to the browser, if it is not yet.</summary>
+        public void AddToAllParametersIfNeeded(string parameterName, List<Element> elements)
+        {
+            Parameter parameter = allParameters.ContainsKey(parameterName) ? null : elements.Select(e => e.LookupParameter(parameterName)).FirstOrDefault(p => p != null);
+            if (parameter != null)
+            {
+                allParameters.Add(parameterName, new ParameterInfo(parameter, true));
+            }
+        }
+
+        /// <summary>Adds the parameter to the columns shown.</summary>
+        public void AddToSelectedParameters(string parameterName)
+        {
+            if (!selectedParameters.Contains(parameterName))
+            {
+                selectedParameters.Add(parameterName);
+            }
+            if (SelectedParametersInfoList != null && allParameters.ContainsKey(parameterName) && !SelectedParametersInfoList.Any(p => p.Name == parameterName))
+            {
+                SelectedParametersInfoList.Add(allParameters[parameterName]);
+            }
+        }
+
+        /// <summary>
+        /// Reads the parameter's value of the rows' elements (of the given ones, or all) again into its column, added when missing
+        /// (unless addColumn is off); with regenerateTree, rebuilds the tree too.
+        /// </summary>
+        public void RefreshDataLIGHT(string parameterName, List<Element> elements = null, bool addColumn = true, bool keepSelectedNode = true, bool regenerateTree = false)
+        {
+            if (!_dataTable.Columns.Contains(parameterName))
+            {
+                if (!addColumn)
+                {
+                    return;
+                }
+                _dataTable.Columns.Add(parameterName, typeof(string));
+            }
+            foreach (DataRow row in _dataTable.AsEnumerable().Where(r => r.RowState != DataRowState.Deleted))
+            {
+                ElementInfoCS info = row[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS;
+                Parameter parameter = info == null || info.Element == null || (elements != null && !elements.Contains(info.Element)) ? null : info.Element.LookupParameter(parameterName);
+                if (parameter != null)
+                {
+                    row[parameterName] = parameter.AsValueString() ?? parameter.AsString() ?? "";
+                }
+            }
+            if (regenerateTree)
+            {
+                RegenerateTree(keepSelectedNode);
+            }
         }
 
         /// <summary>Rebuilds the tree; with keepSelectedNode, selects again the node of the same path.</summary>

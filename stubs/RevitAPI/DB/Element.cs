@@ -220,6 +220,12 @@ namespace Autodesk.Revit.DB
     public abstract class Instance : Element
     {
         protected Instance(Document document) : base(document) { }
+
+        /// <summary>Stand-in: a linked model is placed at the host model's origin; a family instance by its location and orientation.</summary>
+        public virtual Transform GetTransform()
+        {
+            return new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
+        }
     }
 
     public class RevitLinkType : ElementType
@@ -265,6 +271,11 @@ namespace Autodesk.Revit.DB
         public Reference HostFace { get; internal set; }
         public XYZ FacingOrientation { get; internal set; }
         public XYZ HandOrientation { get; internal set; }
+
+        public override Transform GetTransform()
+        {
+            return new Transform(((LocationPoint)Location).Point, HandOrientation, FacingOrientation, HandOrientation.CrossProduct(FacingOrientation));
+        }
         public MEPModel MEPModel => _mepModel ?? (_mepModel = new MEPModel(this));
         private MEPModel _mepModel;
         public Mechanical.Space Space { get; set; }

@@ -105,6 +105,12 @@ namespace Autodesk.Revit.DB
             LevelId = level?.Id ?? ElementId.InvalidElementId;
         }
 
+        /// <summary>The family instances hosted by this element (the stand-in keeps no shadows or embedded walls apart).</summary>
+        public IList<ElementId> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts)
+        {
+            return Document.AllElements.OfType<FamilyInstance>().Where(i => i.Host == this).Select(i => i.Id).ToList();
+        }
+
         protected double Thickness => ((HostObjAttributes)Document.GetElement(GetTypeId())).GetCompoundStructure().GetWidth();
         internal override Solid GetSolid() { return _solid; }
 

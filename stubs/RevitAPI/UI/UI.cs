@@ -100,6 +100,17 @@ namespace Autodesk.Revit.UI
             public ICollection<ElementId> GetElementIds() { return _ids.ToList(); }
             public void SetElementIds(ICollection<ElementId> elementIds) { _ids = elementIds.ToList(); }
 
+            /// <summary>The selected elements (Revit's older API).</summary>
+            public SelElementSet Elements
+            {
+                get
+                {
+                    SelElementSet set = new SelElementSet();
+                    set.AddRange(_ids.Select(_document.GetElement).Where(e => e != null));
+                    return set;
+                }
+            }
+
             /// <summary>Stand-in: the user's pick is the first selected element the filter allows; none is a cancelled pick.</summary>
             public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
             {
@@ -117,5 +128,9 @@ namespace Autodesk.Revit.DB
         public int Size => Count;
         public bool IsEmpty => Count == 0;
         public bool Insert(Element element) { if (Contains(element)) { return false; } Add(element); return true; }
+    }
+
+    public class SelElementSet : ElementSet
+    {
     }
 }
