@@ -41,9 +41,15 @@ namespace Autodesk.Revit.DB
     {
         public static void MoveElement(Document document, ElementId elementToMove, XYZ translation)
         {
-            if (document.GetElement(elementToMove).Location is LocationPoint location)
+            Element element = document.GetElement(elementToMove);
+            if (element.Location is LocationPoint location)
             {
                 location.Point = location.Point + translation;
+            }
+            else if (element.Location is LocationCurve curve)
+            {
+                curve.Curve = Line.CreateBound(curve.Curve.GetEndPoint(0) + translation, curve.Curve.GetEndPoint(1) + translation);
+                (element as Wall)?.Rebuild();
             }
         }
 
@@ -98,6 +104,12 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewFamilyInstance(Face face, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
         {
             return NewFamilyInstance(face.Reference, location, referenceDirection, symbol);
+        }
+
+        /// <summary>A free instance at the point, its hand along X and facing along Y.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType)
+        {
+            return new FamilyInstance(_document, symbol) { FacingOrientation = XYZ.BasisY, HandOrientation = XYZ.BasisX, Location = new LocationPoint(location) };
         }
 
         /// <summary>An instance in the host at the point; in a wall it faces the wall's orientation.</summary>
