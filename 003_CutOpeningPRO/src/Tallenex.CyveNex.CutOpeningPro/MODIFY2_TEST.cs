@@ -7,6 +7,8 @@ using System.Text;
 using System.Windows.Forms;
 
 using Tallenex.CyveNex.Extentions.Common.Controls;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
+using DataSerializations = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations;
 using Tallenex.CyveNex.Extentions.Utilities;
 using TeldaNex.ElementExtentions;
 using Tallenex.CyveNex.Extentions.Common;

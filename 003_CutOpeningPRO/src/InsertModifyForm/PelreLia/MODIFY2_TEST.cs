@@ -10,18 +10,19 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
     using System.Windows.Forms;
 
     using Tallenex.CyveNex.Extentions;
-    using ExportGlobais = Common.GlobalParameters;
+    using ExportGlobais = Tallenex.CyveNex.CutOpeningPro.Common.GlobalParameters;
     using TeldaNex.ElementExtentions;
     using Tallenex.Gui.Forms;
     using Tallenex.CyveNex.Extentions.Common.Controls;
     using Tallenex.CyveNex.Extentions.Common.Openings;
+    using ModifyModlessFormControls = Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
+    using ElementFilter = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.ElementFilter;
     using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
     using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
     using Tallenex.CyveNex.Extentions.Common.Interfaces;
     using Tallenex.CyveNex.Extentions.Common.Controls.Modify2;
     using Tallenex.CyveNex.Extentions.Common.Controls.BidBrowser_Support;
     using Tallenex.Mui;
-    using Common = Tallenex.CyveNex.Extentions.Common;
     using TeldaNex.ElementUtils;
     using Tallenex.CyveNex.Parameters.Common;
     using Tallenex.CyveNex.Extentions.Common.Controls.Dialog;
@@ -99,7 +100,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                                                        this.elementBrowser.bidBrowser,
                                                                        GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid,
                                                                        this.uiApp, this.elementBrowser.pnDynamicSection,
-                                                                       Common.ConfigAppDomain.GetComponentDisplayName(),
+                                                                       Extentions.Common.ConfigAppDomain.GetComponentDisplayName(),
                                                                        ModifyModlessFormControls.TaskExecutor.ExecuteTaskModalOrModless);
                 }
                 else
@@ -129,7 +130,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                                                        this.elementBrowser.bidBrowser,
                                                                        GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid,
                                                                        this.uiApp, this.elementBrowser.pnDynamicSection,
-                                                                       Common.ConfigAppDomain.GetComponentDisplayName(),
+                                                                       Extentions.Common.ConfigAppDomain.GetComponentDisplayName(),
                                                                        ModifyModlessFormControls.TaskExecutor.ExecuteTaskModalOrModless);
                     }
                     else
@@ -675,7 +676,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     else
                     {
                         message = Localization.GetString("messageSomeElementsMissing").Replace("{0}", unmatched.Count.ToString()); 
-                        MessageBox.Show(message, Common.ConfigAppDomain.GetComponentName(),
+                        MessageBox.Show(message, Extentions.Common.ConfigAppDomain.GetComponentName(),
                                             MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                 }

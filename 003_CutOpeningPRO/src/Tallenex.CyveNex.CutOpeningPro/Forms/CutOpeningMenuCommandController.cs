@@ -18,6 +18,7 @@ using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify2MenuCommands;
 using Tallenex.CyveNex.Extentions.Common.Controls.SortMark;
 using Tallenex.CyveNex.Extentions.Common.Openings;
+using ModifyModlessFormControls = Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Tallenex.CyveNex.Extentions.UiApps;
 using Tallenex.CyveNex.Extentions.Utilities;

@@ -84,7 +84,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     var pelreLiaElementPairs = new List<PelreLiaElementPair>{oPelreLiaElementPair};
                     if (check4Joined && CutOutComparer.IsOpeningJoined(oPelreLiaElementPair))
                     {
-                        var lowestLevelOpenings = CutOutComparer.GetLowestLevelOpenings(oPelreLiaElementPair);
+                        var lowestLevelOpenings = Extentions.Common.Openings.CutOutComparer.GetLowestLevelOpenings(oPelreLiaElementPair);
                         if (lowestLevelOpenings.Count > 0)
                             pelreLiaElementPairs = lowestLevelOpenings;
                     }
@@ -294,7 +294,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                 }
 
                 var elPAirr = oElementPair;
-                if (rvtOpenings != null && rvtOpenings.CutOuts != null && rvtOpenings.CutOuts.Any(x => CutOutComparer.IsEqualOrSubOpening(elPAirr, x.ElementPair)))
+                if (rvtOpenings != null && rvtOpenings.CutOuts != null && rvtOpenings.CutOuts.Any(x => Extentions.Common.Openings.CutOutComparer.IsEqualOrSubOpening(elPAirr, x.ElementPair)))
                 {
                     alreadyIn = true;
                 }
@@ -433,7 +433,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                     {
                                         var elPAirr2 = oElementPair;
                                         if (rvtOpenings != null && rvtOpenings.CutOuts != null && 
-                                            rvtOpenings.CutOuts.Any(x => CutOutComparer.IsEqual(x.ElementPair, elPAirr2)))
+                                            rvtOpenings.CutOuts.Any(x => Extentions.Common.Openings.CutOutComparer.IsEqual(x.ElementPair, elPAirr2)))
                                         {
                                             alreadyIn = true;
                                         }

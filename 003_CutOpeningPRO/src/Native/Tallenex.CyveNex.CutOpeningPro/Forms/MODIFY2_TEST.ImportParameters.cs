@@ -25,6 +25,7 @@ using TeldaNex.ElementUtils;
 
 using Tallenex.CyveNex.Extentions;
 using Tallenex.CyveNex.Extentions.Common.Openings;
+using ElementFilter = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 
 using Tallenex.CyveNex.Extentions.Common.Interfaces;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;

@@ -244,7 +244,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                         {
                             var item2 = (PelreLiaElementPair)dtCutOut.Rows[i][ct.ElementPairColumnName];
 
-                            if (CutOutComparer.IsEqual(item2, item.o.ElementPair))
+                            if (Extentions.Common.Openings.CutOutComparer.IsEqual(item2, item.o.ElementPair))
                             {
                                 try
                                 {
@@ -286,7 +286,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                 var tmp = NeedProceeding(categoryName, cutCategoryName, originalHostElementId, cutElementID, item2);
                                 if (tmp != null) dtCutOut.Rows[i][Localization.GetString(ct.CutOutCheck_ColumnName)] = tmp;
                             }
-                            else if (CutOutComparer.IsEqualOrSubOpening(item2, item.o.ElementPair))
+                            else if (Extentions.Common.Openings.CutOutComparer.IsEqualOrSubOpening(item2, item.o.ElementPair))
                             {
                                 try
                                 {

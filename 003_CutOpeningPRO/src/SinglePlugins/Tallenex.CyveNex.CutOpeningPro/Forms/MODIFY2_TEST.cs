@@ -477,7 +477,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 
                                 ElementChangeType result = ElementChangeType.Ignore;
 
-                                if (topLevelOpening.Item1 != null && CutOutComparer.IsEqual(xmlHTMLOpening, subHosts))
+                                if (topLevelOpening.Item1 != null && Extentions.Common.Openings.CutOutComparer.IsEqual(xmlHTMLOpening, subHosts))
                                 {
 
 

@@ -5,6 +5,7 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Tallenex.CyveNex.Extentions.Common.Openings;
+using Progress = Tallenex.Gui.Forms.Progress;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB;

@@ -88,7 +88,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     {
                         if (rvtOpening != null)
                         {
-                            if (CutOutComparer.IsEqual(xmlOpening, rvtOpening.ElementPair))
+                            if (Extentions.Common.Openings.CutOutComparer.IsEqual(xmlOpening, rvtOpening.ElementPair))
                             {
                                 if (onHtmlFile)
                                 {
@@ -253,13 +253,13 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                 break;
                             }
                             // is toplevel sub opening
-                            else if (CutOutComparer.IsEqualOrSubOpening(xmlOpening, rvtOpening.ElementPair))
+                            else if (Extentions.Common.Openings.CutOutComparer.IsEqualOrSubOpening(xmlOpening, rvtOpening.ElementPair))
                             {
                                 try
                                 {
-                                if (topLevelRvtOpenings1.Any(x => CutOutComparer.IsEqual(x.Item1.ElementPair, rvtOpening.ElementPair)))
+                                if (topLevelRvtOpenings1.Any(x => Extentions.Common.Openings.CutOutComparer.IsEqual(x.Item1.ElementPair, rvtOpening.ElementPair)))
                                 {
-                                    topLevelRvtOpenings1.Find(x => CutOutComparer.IsEqual(x.Item1.ElementPair, rvtOpening.ElementPair)).Item2.Add(xmlOpening);
+                                    topLevelRvtOpenings1.Find(x => Extentions.Common.Openings.CutOutComparer.IsEqual(x.Item1.ElementPair, rvtOpening.ElementPair)).Item2.Add(xmlOpening);
                                 }
                                 else
                                 {
@@ -271,13 +271,13 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                 break;
                             }
                             // sub opening of found opening
-                            else if (CutOutComparer.IsEqualOrSubOpening(rvtOpening.ElementPair, xmlOpening))
+                            else if (Extentions.Common.Openings.CutOutComparer.IsEqualOrSubOpening(rvtOpening.ElementPair, xmlOpening))
                             {
                                 try
                                 {
-                                if (topLevelXmlOpenings.Any(x => CutOutComparer.IsEqual(x.Item1, xmlOpening)))
+                                if (topLevelXmlOpenings.Any(x => Extentions.Common.Openings.CutOutComparer.IsEqual(x.Item1, xmlOpening)))
                                 {
-                                    topLevelXmlOpenings.Find(x => CutOutComparer.IsEqual(x.Item1, xmlOpening)).Item2.Add(rvtOpening.ElementPair);
+                                    topLevelXmlOpenings.Find(x => Extentions.Common.Openings.CutOutComparer.IsEqual(x.Item1, xmlOpening)).Item2.Add(rvtOpening.ElementPair);
                                 }
                                 else
                                 {
@@ -302,7 +302,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     {
                         try
                         {
-                        xmlOpenings.Elements.RemoveAt(xmlOpenings.Elements.FindIndex(x =>CutOutComparer.IsEqual(x,topLevelOpening.Item1)));
+                        xmlOpenings.Elements.RemoveAt(xmlOpenings.Elements.FindIndex(x =>Extentions.Common.Openings.CutOutComparer.IsEqual(x,topLevelOpening.Item1)));
                         xmlOpenings.Elements.AddRange(topLevelOpening.Item2);
                         }
                         catch{}
@@ -325,7 +325,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                 try
                                 {
                                 el = _cut.Elements.Find(x=>
-                                    CutOutComparer.IsEqual(x, topLevelOpening.Item1.ElementPair));
+                                    Extentions.Common.Openings.CutOutComparer.IsEqual(x, topLevelOpening.Item1.ElementPair));
                                 if (el != null)
                                 {
                                     el.SubOpenings = topLevelOpening.Item2;
@@ -346,7 +346,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                             {
                             foreach (PelreLiaElementPair elPair in topLevelOpening.Item2)
                             {
-                                xmlOpenings.Elements.RemoveAt(xmlOpenings.Elements.FindIndex(x => CutOutComparer.IsEqual(x, elPair)));
+                                xmlOpenings.Elements.RemoveAt(xmlOpenings.Elements.FindIndex(x => Extentions.Common.Openings.CutOutComparer.IsEqual(x, elPair)));
                             }
                             topLevelOpening.Item1.ElementPair.elementChangeType = ElementChangeType.NoChchange;
                             xmlOpenings.Elements.Add(topLevelOpening.Item1.ElementPair);

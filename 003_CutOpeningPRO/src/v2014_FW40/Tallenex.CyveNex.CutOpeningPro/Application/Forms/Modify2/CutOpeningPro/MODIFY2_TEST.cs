@@ -14,6 +14,8 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 	using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
 	using Tallenex.CyveNex.Extentions.Common.Interfaces;
 	using Tallenex.CyveNex.Extentions.Common.Openings;
+	using ModifyModlessFormControls = Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
+	using Progress = Tallenex.Gui.Forms.Progress;
 	using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 	using Tallenex.CyveNex.Extentions.Utilities;
 	using TeldaNex.ElementExtentions;
