@@ -126,5 +126,10 @@ namespace TeldaNex.ElementUtils
         {
             return CollectorUtils.GetElement(uiApp, elementId);
         }
+
+        public static Element GetElement(this Document doc, int elementId)
+        {
+            return CollectorUtils.GetElement(doc, elementId);
+        }
     }
 }

@@ -88,7 +88,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
                 {
                     InsertElements.InsertElements.MepCurveWHVectors vectors = InsertElements.InsertElements.MepCurveWidthHeightVectors.GetMepCurveWHVectors(mepCurve);
                     main.WidthVector = new PelreLiaCutPoint(vectors.WidthVector);
-                    main.HeightVector = new PelreLiaCutPoint(vectors.HeightVector);
+                    main.HeightVector = new PelreLiaCutPoint(vectors.HeigthVector);
                 }
             }
             if (main.ElementForm == CORvtCutElementForm.NotAvailable || overideElementForm)

@@ -98,7 +98,13 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
             IntersectingIntersectingRuledFace,
             IntersectingHorizontalHostNotVertical,
             OpeingIsToSmallByConfiguration,
-            CoordinatesParametersEmpty
+            CoordinatesParametersEmpty,
+            CantCreateOpeningFromPoints,
+            LocationLine_Colinear,
+            CurvedBeam,
+            BeamLocationOrOrientation,
+            CurvedWall,
+            Not_Valid_Construction_Element
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Tallenex.CyveNex.Extentions.InsertElements.InsertElements
     public class MepCurveWHVectors
     {
         public XYZ WidthVector;
-        public XYZ HeightVector;
+        public XYZ HeigthVector;
         public Connector Connector;
     }
 }

@@ -17,7 +17,7 @@ namespace Tallenex.CyveNex.Extentions.InsertElements.InsertElements
                 return null;
             }
             XYZ width = VectorUtils.IsVertical(line.Direction) ? XYZ.BasisX : line.Direction.CrossProduct(XYZ.BasisZ).Normalize();
-            return new MepCurveWHVectors { WidthVector = width, HeightVector = width.CrossProduct(line.Direction).Normalize() };
+            return new MepCurveWHVectors { WidthVector = width, HeigthVector = width.CrossProduct(line.Direction).Normalize() };
         }
 
         /// <summary>
@@ -30,9 +30,9 @@ namespace Tallenex.CyveNex.Extentions.InsertElements.InsertElements
             {
                 vectors.WidthVector = -vectors.WidthVector;
             }
-            if (vectors.HeightVector.Z < 0)
+            if (vectors.HeigthVector.Z < 0)
             {
-                vectors.HeightVector = -vectors.HeightVector;
+                vectors.HeigthVector = -vectors.HeigthVector;
             }
             vectors.Connector = ConnectorUtils.GetConnectors(mepCurve)[0];
             return vectors;

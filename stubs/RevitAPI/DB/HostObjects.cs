@@ -130,6 +130,14 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    /// <summary>A wall made on a face of a mass; the stand-in's models have none.</summary>
+    public class FaceWall : HostObject
+    {
+        private FaceWall(Document document, HostObjAttributes type, Level level) : base(document, type, level)
+        {
+        }
+    }
+
     public class Wall : HostObject
     {
         /// <summary>Stand-in only: a straight wall centred on its location line, from the line's height up by height.</summary>

@@ -99,7 +99,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms.MenuControllers
         {
             try
             {
-                foreach (string itemName in re.MenuControllers.CutOpeningMenuCommandController.filterMenuCommnds)
+                foreach (string itemName in re.CutOpeningMenuCommandController.filterMenuCommnds)
                 {
                     if (this.GridContextMenu.Items.ContainsKey(itemName))
                     {
@@ -221,7 +221,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms.MenuControllers
                 try
                 {
                     menuItemReverseSort.Checked =
-                        _elementBrowser.bidBrowser.treeViewController is re.MenuControllers.CutOpeningReverseTreeViewContoller;
+                        _elementBrowser.bidBrowser.treeViewController is re.CutOpeningReverseTreeViewContoller;
                 }
                 catch
                 {
@@ -268,10 +268,10 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms.MenuControllers
             Tallenex.CyveNex.CutOpeningPro.Common.ReadElementsLastTreeViewController lastTreeView =
                 Tallenex.CyveNex.CutOpeningPro.Common.ReadElementsLastTreeViewController.GetLastSettings();
 
-            if (_elementBrowser.bidBrowser.treeViewController is re.MenuControllers.CutOpeningTreeViewContoller)
+            if (_elementBrowser.bidBrowser.treeViewController is re.CutOpeningTreeViewContoller)
             {
-                re.MenuControllers.CutOpeningReverseTreeViewContoller reTVC =
-                     new re.MenuControllers.CutOpeningReverseTreeViewContoller();
+                re.CutOpeningReverseTreeViewContoller reTVC =
+                     new re.CutOpeningReverseTreeViewContoller();
                 reTVC.BidBrowser = _elementBrowser.bidBrowser;
 
                 _elementBrowser.bidBrowser.treeViewController = reTVC;
@@ -281,8 +281,8 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms.MenuControllers
             }
             else
             {
-                re.MenuControllers.CutOpeningTreeViewContoller reTVC =
-                     new re.MenuControllers.CutOpeningTreeViewContoller();
+                re.CutOpeningTreeViewContoller reTVC =
+                     new re.CutOpeningTreeViewContoller();
                 reTVC.BidBrowser = _elementBrowser.bidBrowser;
 
                 _elementBrowser.bidBrowser.treeViewController = reTVC;

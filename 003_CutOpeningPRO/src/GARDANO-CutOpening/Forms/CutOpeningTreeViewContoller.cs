@@ -199,7 +199,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                 string familyName = string.Empty;
                                 string readableCategoryName = string.Empty;
                                 Space space = null;
-                                TeldaNex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(elRevit.Element, ref filterID, ref familyName, ref readableCategoryName, ref space);
+                                TeldaNex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(elRevit.Element, out filterID, out familyName, out readableCategoryName, out space);
                                 miniN = n.Nodes.Add(readableCategoryName);
                                 miniTag = new TreeViewTag("ahaaa", miniDr[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString(), null);
                             }
@@ -384,7 +384,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                     TeldaNex.ElementExtentions.ElementInfoCS elr = dr[GlobalConstantsBid.BidBrowserField_AGAElementHid] as TeldaNex.ElementExtentions.ElementInfoCS;
                                     if (elr != null)
                                     {
-                                        TeldaNex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(elr.Element, ref Family, ref Type, ref readableCategoryName, ref space);
+                                        TeldaNex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(elr.Element, out Family, out Type, out readableCategoryName, out space);
                                         match = parent.Nodes.Add(readableCategoryName + ";  ID : " + elr.Element.Id.IntegerValue);
                                         TreeViewTag = new TreeViewTag(item, fieldValue, captionNewCategory, nodeStyle);
                                     }
@@ -443,7 +443,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                         string Type = string.Empty;
                         string readableCategoryName = string.Empty;
                         Space space = null;
-                        TeldaNex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(elr.Element, ref Family, ref Type, ref readableCategoryName, ref space);
+                        TeldaNex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(elr.Element, out Family, out Type, out readableCategoryName, out space);
                         TreeNode np = parent.Nodes.Add(readableCategoryName);
                         np.Tag = new TreeViewTag("ahaaa", dr[GlobalConstantsBid.ColumnName_UNIQUE_ID], null);
                         if (!BidBrowser._treeRows.ContainsKey(np))

@@ -13,6 +13,7 @@ using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Tallenex.CyveNex.CutOpeningPro.Forms.Common;
+using CommonForPROandSimple = Tallenex.CyveNex.CutOpeningPro.Common.CommonForPROandSimple;
 
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms

@@ -204,37 +204,37 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 
         internal void AddMissingCutOpeningColumns(System.Data.DataTable dt)
         {
-            if (!dt.Columns.Contains(Common.GlobalParameters.CutOutCoulmnName))
+            if (!dt.Columns.Contains(CutOpeningPro.Common.GlobalParameters.CutOutCoulmnName))
             {
-                dt.Columns.Add(Common.GlobalParameters.CutOutCoulmnName, typeof(PelreLia_CutOut));
+                dt.Columns.Add(CutOpeningPro.Common.GlobalParameters.CutOutCoulmnName, typeof(PelreLia_CutOut));
             }
 
-            if (!dt.Columns.Contains(Common.GlobalParameters.ElementPairColumnName))
+            if (!dt.Columns.Contains(CutOpeningPro.Common.GlobalParameters.ElementPairColumnName))
             {
-                dt.Columns.Add(Common.GlobalParameters.ElementPairColumnName, typeof(PelreLiaElementPair));
+                dt.Columns.Add(CutOpeningPro.Common.GlobalParameters.ElementPairColumnName, typeof(PelreLiaElementPair));
             }
 
-            if (!dt.Columns.Contains(Common.GlobalParameters.CutOffset_ColumnName))
+            if (!dt.Columns.Contains(CutOpeningPro.Common.GlobalParameters.CutOffset_ColumnName))
             {
-                dt.Columns.Add(Common.GlobalParameters.CutOffset_ColumnName, typeof(double));
+                dt.Columns.Add(CutOpeningPro.Common.GlobalParameters.CutOffset_ColumnName, typeof(double));
             }
 
-            if (!dt.Columns.Contains(Common.GlobalParameters.Selected_ColumnName))
+            if (!dt.Columns.Contains(CutOpeningPro.Common.GlobalParameters.Selected_ColumnName))
             {
-                dt.Columns.Add(Common.GlobalParameters.Selected_ColumnName, typeof(bool));
+                dt.Columns.Add(CutOpeningPro.Common.GlobalParameters.Selected_ColumnName, typeof(bool));
             }
 
-            if (!dt.Columns.Contains(Tallenex.Mui.Localization.GetString(Common.GlobalParameters.CutOutCheck_ColumnName)))
+            if (!dt.Columns.Contains(Tallenex.Mui.Localization.GetString(CutOpeningPro.Common.GlobalParameters.CutOutCheck_ColumnName)))
             {
-                dt.Columns.Add(Tallenex.Mui.Localization.GetString(Common.GlobalParameters.CutOutCheck_ColumnName), typeof(CO_CutOutCheck));
+                dt.Columns.Add(Tallenex.Mui.Localization.GetString(CutOpeningPro.Common.GlobalParameters.CutOutCheck_ColumnName), typeof(CO_CutOutCheck));
             }
-            if (!dt.Columns.Contains(Common.GlobalParameters.OpeningShape_ColumnName))
+            if (!dt.Columns.Contains(CutOpeningPro.Common.GlobalParameters.OpeningShape_ColumnName))
             {
-                dt.Columns.Add(Common.GlobalParameters.OpeningShape_ColumnName, typeof(string));                
+                dt.Columns.Add(CutOpeningPro.Common.GlobalParameters.OpeningShape_ColumnName, typeof(string));                
             }
-            if (!dt.Columns.Contains(Common.GlobalParameters.PseudoUIDColumnName))
+            if (!dt.Columns.Contains(CutOpeningPro.Common.GlobalParameters.PseudoUIDColumnName))
             {
-                dt.Columns.Add(Common.GlobalParameters.PseudoUIDColumnName, typeof(string));
+                dt.Columns.Add(CutOpeningPro.Common.GlobalParameters.PseudoUIDColumnName, typeof(string));
             }
         }
 

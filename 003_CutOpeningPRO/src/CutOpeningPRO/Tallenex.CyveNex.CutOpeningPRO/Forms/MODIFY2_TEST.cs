@@ -43,6 +43,7 @@ using TeldaNex.MepUtils;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using ExcludeReason = Tallenex.CyveNex.Extentions.Common.Openings.GlobalParametersOpenings.ExcludeReason;
 using ElementFilter = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.ElementFilter;
+using CommonForPROandSimple = Tallenex.CyveNex.Extentions.Common.Openings.CommonForPROandSimple;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms
 {
@@ -82,7 +83,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                 if (oPelreLiaElementPair != null)
                 {
                     var pelreLiaElementPairs = new List<PelreLiaElementPair>{oPelreLiaElementPair};
-                    if (check4Joined && CutOutComparer.IsOpeningJoined(oPelreLiaElementPair))
+                    if (check4Joined && Extentions.Common.Openings.CutOutComparer.IsOpeningJoined(oPelreLiaElementPair))
                     {
                         var lowestLevelOpenings = Extentions.Common.Openings.CutOutComparer.GetLowestLevelOpenings(oPelreLiaElementPair);
                         if (lowestLevelOpenings.Count > 0)

@@ -13,6 +13,7 @@ using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Tallenex.CyveNex.Extentions.InsertElements;
 using System.Windows.Forms;
+using Constants = Tallenex.CyveNex.Extentions.CutOpening.Constants;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Common
 {

@@ -162,8 +162,8 @@ namespace Tallenex.CyveNex.CutOpeningPro.DucktMapping.Forms
                                 string type = "";
                                 string familyType = "";
                                 Space space = null;
-                                ElementInfoUtils.GetFamilyAndTypeInfo(eleInfo.Element, ref family, ref type, ref familyType,
-                                                                      ref space);
+                                ElementInfoUtils.GetFamilyAndTypeInfo(eleInfo.Element, out family, out type, out familyType,
+                                                                      out space);
                                 newNode = parentNode.Nodes.Add(familyType);
                                 tag = new TreeViewTag("ahaaa",
                                                       drElement[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString(),
@@ -379,8 +379,8 @@ namespace Tallenex.CyveNex.CutOpeningPro.DucktMapping.Forms
                                     ElementInfoCS eleInfo = dr[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS;
                                     if (eleInfo != null)
                                     {
-                                        ElementInfoUtils.GetFamilyAndTypeInfo(eleInfo.Element, ref strFamily, ref strType,
-                                                                              ref familyType, ref space);
+                                        ElementInfoUtils.GetFamilyAndTypeInfo(eleInfo.Element, out strFamily, out strType,
+                                                                              out familyType, out space);
                                         child = parent.Nodes.Add(familyType + ";  ID : " + eleInfo.Element.Id.IntegerValue.ToString());
                                         tagnode = new TreeViewTag(groupingField, val, displayText, style);
                                     }
@@ -438,8 +438,8 @@ namespace Tallenex.CyveNex.CutOpeningPro.DucktMapping.Forms
                             string strType = "";
                             string strFamilyType = "";
                             Space space = null;
-                            ElementInfoUtils.GetFamilyAndTypeInfo(eleInfo.Element, ref strFamily, ref strType,
-                                                                  ref strFamilyType, ref space);
+                            ElementInfoUtils.GetFamilyAndTypeInfo(eleInfo.Element, out strFamily, out strType,
+                                                                  out strFamilyType, out space);
                             TreeNode tn = parent.Nodes.Add(strFamilyType);
                             tn.Tag = new TreeViewTag("ahaaa",
                                                      dr[GlobalConstantsBid.ColumnName_UNIQUE_ID], null);

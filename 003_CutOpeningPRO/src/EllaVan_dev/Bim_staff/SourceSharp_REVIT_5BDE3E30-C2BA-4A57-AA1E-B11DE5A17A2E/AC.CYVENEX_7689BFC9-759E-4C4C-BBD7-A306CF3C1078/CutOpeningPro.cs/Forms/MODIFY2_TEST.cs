@@ -24,6 +24,7 @@ using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Tallenex.CyveNex.CutOpeningPro.Forms.Common;
+using CommonForPROandSimple = Tallenex.CyveNex.Extentions.Common.Openings.CommonForPROandSimple;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms {
     public partial class MODIFY2_TEST : Form, F1Help, IExitCodes {
