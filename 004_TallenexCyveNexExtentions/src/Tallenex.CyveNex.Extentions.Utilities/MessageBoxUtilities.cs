@@ -7,7 +7,7 @@ namespace Tallenex.CyveNex.Extentions.Utilities
     {
         public static void ShowTextError(string text)
         {
-            MessageBox.Show(text, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(text, ConfigAppDomain.GetComponentDisplayName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         /// <summary>

@@ -15,6 +15,11 @@ namespace Autodesk.Revit.UI
         Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
     }
 
+    public interface IExternalCommandAvailability
+    {
+        bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories);
+    }
+
     public class UIApplication
     {
         public UIApplication(ApplicationServices.Application application) { Application = application; }
