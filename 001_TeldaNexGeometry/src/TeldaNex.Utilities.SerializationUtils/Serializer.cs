@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
@@ -20,6 +21,15 @@ namespace TeldaNex.Utilities.SerializationUtils
             {
                 serializer.Serialize(writer, serializationObject);
                 return writer.ToString();
+            }
+        }
+
+        /// <summary>The object of the type that the XML text holds.</summary>
+        public static object DeserializeXml(string xml, Type type)
+        {
+            using (StringReader reader = new StringReader(xml))
+            {
+                return new XmlSerializer(type).Deserialize(reader);
             }
         }
     }

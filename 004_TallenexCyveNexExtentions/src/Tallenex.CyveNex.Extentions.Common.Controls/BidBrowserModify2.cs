@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using TeldaNex.ElementExtentions;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Interfaces;
@@ -139,6 +140,49 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
                 base.UpdateTree();
             }
         }
+
+        /// <summary>Shows the openings' rows, the tree under the project document that holds the openings.</summary>
+        public void InitCutOpening(UIApplication uiApp, DataTable dataTable, List<string> visibleColumns, BidBrowserControler controler, Document document)
+        {
+            Init(uiApp, dataTable, visibleColumns, controler);
+            _uidoc = new UIDocument(document);
+            UpdateTree();
+        }
+
+        #region tree state
+
+        private List<string> _expandedNodes = new List<string>();
+        private string _selectedNode;
+
+        /// <summary>Remembers the tree's expanded nodes and its selected node (by their paths), before the tree is built again.</summary>
+        public void CollectUiData()
+        {
+            _expandedNodes = AllNodes(treeView.Nodes).Where(n => n.IsExpanded).Select(n => n.FullPath).ToList();
+            _selectedNode = treeView.SelectedNode != null ? treeView.SelectedNode.FullPath : null;
+        }
+
+        /// <summary>Expands and selects again the nodes of the remembered paths.</summary>
+        public void SetUiData()
+        {
+            foreach (TreeNode node in AllNodes(treeView.Nodes))
+            {
+                if (_expandedNodes.Contains(node.FullPath))
+                {
+                    node.Expand();
+                }
+                if (node.FullPath == _selectedNode)
+                {
+                    treeView.SelectedNode = node;
+                }
+            }
+        }
+
+        private static IEnumerable<TreeNode> AllNodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(AllNodes(n.Nodes)));
+        }
+
+        #endregion
 
         #region rows by unique id
 

@@ -51,6 +51,9 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             set { miCalculateValue.Available = value; }
         }
 
+        /// <summary>The parameters that all the browser's elements have.</summary>
+        public HashSet<string> commonParameters = new HashSet<string>();
+
         /// <summary>Raised when the user has chosen the parameters for the columns.</summary>
         public event EventHandler AfterSelectParameters;
 
@@ -283,6 +286,14 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             {
                 RegenerateTree(keepSelectedNode);
             }
+        }
+
+        /// <summary>After the data were read again: groups the tree by the grouping the controller has stored now.</summary>
+        public void RefreshConfiguration()
+        {
+            controler.GetFilter(out DataSerializations.ElementFilter filter, out DataSerializations.ElementFilterSelected filterSelected);
+            bidBrowser.GroupFields = filterSelected.Fields;
+            RegenerateTree(true);
         }
 
         /// <summary>Rebuilds the tree; with keepSelectedNode, selects again the node of the same path.</summary>

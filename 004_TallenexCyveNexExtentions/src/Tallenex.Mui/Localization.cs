@@ -59,6 +59,12 @@ namespace Tallenex.Mui
             }
         }
 
+        /// <summary>The same as SetControlsText, for one control (a user control and its parts).</summary>
+        public static void SetControlText(Control control)
+        {
+            SetControlsText(control);
+        }
+
         private static string GetText(string key)
         {
             return Ac_Revit_CutOpening_MuiResource.ResourceManager.GetString(key, _culture);

@@ -16,15 +16,11 @@ using TeldaNex.ElementExtentions;
 
 using Tallenex.CyveNex.Extentions;
 using Tallenex.CyveNex.Extentions.Utilities;
-using Tallenex.CyveNex.Extentions.Utilities.CGuid;
 using Tallenex.CyveNex.Extentions.Common.Controls;
-using Tallenex.CyveNex.Extentions.Common.BIDBrowser;
 
 using Tallenex.CyveNex.UnitUtilities;
 
 using Tallenex.Gui;
-using Tallenex.GuiDataGridView;
-using Tallenex.GuiDataGridView.Configurator;
 
 using Tallenex.Products;
 
@@ -33,7 +29,6 @@ using Tallenex.CyveNex.Extentions.Common;
 
 using DbParameter = Autodesk.Revit.DB.Parameter;
 
-using Tallenex.CyveNex.CutOpeningPro.ProcessControllers;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 

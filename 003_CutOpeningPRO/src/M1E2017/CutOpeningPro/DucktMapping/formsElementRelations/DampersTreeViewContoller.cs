@@ -19,7 +19,6 @@ using Tallenex.CyveNex.Extentions.CutOpening;
 using Tallenex.CyveNex.Extentions.Utilities;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Tallenex.CyveNex.CutOpeningPro.Forms;
-using Tallenex.CyveNex.CutOpeningPro.Forms.Local;
 
 using Autodesk.Revit.DB.Mechanical;
 
