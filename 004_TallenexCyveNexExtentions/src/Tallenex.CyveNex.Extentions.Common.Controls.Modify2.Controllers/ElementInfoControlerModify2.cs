@@ -1,5 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using TeldaNex.ElementExtentions;
+using Tallenex.Mui;
 
 namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
 {
@@ -25,6 +29,27 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
         {
             this.serializationName = serializationName;
             SelectedParametersFile = selectedParametersFile;
+        }
+
+        /// <summary>
+        /// The file of the parameters chosen for the selected categories' columns: sp_[category].xml for one category (its name in
+        /// categoriesName), sp_Default.xml otherwise; null, with the message, when a category is not among those the form takes
+        /// (categoryIds, when given).
+        /// </summary>
+        public string GetCategorySelectedParameterXmlFile(HashSet<ElementId> categories, SelElementSet elements, ref string categoriesName, ref string msg, UIApplication uiApp, HashSet<int> categoryIds)
+        {
+            if (categoryIds != null && categories.Any(c => !categoryIds.Contains(c.IntegerValue)))
+            {
+                msg = Localization.GetString("messageCategoriesNotSupported");
+                return null;
+            }
+            if (categories.Count != 1)
+            {
+                categoriesName = "";
+                return "sp_Default.xml";
+            }
+            categoriesName = elements.Cast<Autodesk.Revit.DB.Element>().First(e => e.Category != null && categories.Contains(e.Category.Id)).Category.Name;
+            return "sp_" + categoriesName + ".xml";
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         private string _selectedParametersFile;
         public List<string> selectedParameters = new List<string>();
         public List<ParameterInfo> SelectedParametersInfoList;
-        public List<string> hiddenColumns = new List<string>();
+        public HashSet<string> hiddenColumns = new HashSet<string>();
         public HashSet<string> HiddenParameters = new HashSet<string>();
         public Dictionary<string, ParameterInfo> allParameters = new Dictionary<string, ParameterInfo>();
         public List<ElementInfoCS> _allElements;

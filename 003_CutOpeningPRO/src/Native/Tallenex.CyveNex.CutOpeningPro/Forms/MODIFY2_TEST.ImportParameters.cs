@@ -143,7 +143,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 
                     foreach (var item in _cut.Elements[0].Main.Parameters)
                     {
-                        if ((item != null) && (item.oBuiltInParameter == (BuiltInParameter)-1005318))
+                        if ((item != null) && (item.oBuiltInParameter == (BuiltInParameter)(-1005318)))
                         {
                             var itemField = filter.GetField(item.ParameterName);
                             if (itemField != null)

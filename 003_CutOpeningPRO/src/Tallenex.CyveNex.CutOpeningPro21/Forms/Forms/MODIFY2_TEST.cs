@@ -85,7 +85,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     {
                         CutOutToExtendedDataManager cutOpeningCreater = new CutOutToExtendedDataManager();
                         Progress.Show(true);
-                        Progress.SetStatus(Ac.Mui.Localization.GetString("messageProcesingFormTitle"));
+                        Progress.SetStatus(Tallenex.Mui.Localization.GetString("messageProcesingFormTitle"));
 
                         Progress.ProgressInit(elementBrowser.bidBrowser._dataTable.Rows.Count);
 

@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Ac.Mui;
+using Tallenex.Mui;
 using Autodesk.Revit.DB;
 using Tallenex.CyveNex.CutOpeningPro;
 using Tallenex.CyveNex.CutOpeningPro.Common;

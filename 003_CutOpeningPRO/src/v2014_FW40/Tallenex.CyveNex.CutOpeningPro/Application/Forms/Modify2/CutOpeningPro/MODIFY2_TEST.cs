@@ -8,7 +8,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 	using System.Text;
 	using System.Windows.Forms;
 	using Ac.Gui.Forms;
-	using Ac.Mui;
+	using Tallenex.Mui;
 	using Tallenex.CyveNex.Extentions.Common.Controls;
 	using Tallenex.CyveNex.Extentions.Common.Controls.Modify2;
 	using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
