@@ -334,7 +334,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                 if (!check4Delete)
                 {
                     using (new PerfTimer("RefreshAfterJoinUnjoin(true): OnNewFile"))
-                        OnNewFile(_cut, false, check4Delete, joinUnjoin: false);
+                        OnNewFile(_cut, false, check4Delete, false);
                     using (new PerfTimer("RefreshAfterJoinUnjoin(true): Build_CutOpening_DTREFACTORRRRR(false);"))
                         Build_CutOpening_DTREFACTORRRRR(false);
                 }

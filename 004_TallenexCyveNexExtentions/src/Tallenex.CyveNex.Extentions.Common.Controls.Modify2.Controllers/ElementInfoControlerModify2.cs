@@ -16,6 +16,17 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers
         public string SelectedParametersFile;
         public List<ParameterInfo> FormDefaultParameters;
 
+        /// <summary>The configuration the form falls back on, when one is set: it is told the categories of the selection it shows.</summary>
+        public ElementInfoControlerModify2 DefaultConfiguration;
+
+        /// <summary>The categories of the selection that the form shows (SetCategoryData).</summary>
+        public HashSet<ElementId> CategoryData;
+
+        public void SetCategoryData(HashSet<ElementId> categories)
+        {
+            CategoryData = categories;
+        }
+
         public ElementInfoControlerModify2()
         {
         }

@@ -151,8 +151,8 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
 
         #region tree state
 
-        private List<string> _expandedNodes = new List<string>();
-        private string _selectedNode;
+        internal List<string> _expandedNodes = new List<string>();
+        internal string _selectedNode;
 
         /// <summary>Remembers the tree's expanded nodes and its selected node (by their paths), before the tree is built again.</summary>
         public void CollectUiData()

@@ -7,6 +7,8 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Tallenex.CyveNex.CutOpeningPro.Forms;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Tallenex.CyveNex.Extentions.Utilities;
 using TeldaNex.ElementExtentions;
 
@@ -54,6 +56,12 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         /// <summary>The parameters that all the browser's elements have.</summary>
         public HashSet<string> commonParameters = new HashSet<string>();
 
+        /// <summary>Raised, with the categories' text as sender, when the browser's categories change.</summary>
+        public event EventHandler SelectedCategoriesChanged;
+
+        /// <summary>The tree's expanded nodes and selected node (their paths) when a browser of the parameters file was last hidden, for the session.</summary>
+        private static readonly Dictionary<string, Tuple<List<string>, string>> _formStates = new Dictionary<string, Tuple<List<string>, string>>();
+
         /// <summary>Raised when the user has chosen the parameters for the columns.</summary>
         public event EventHandler AfterSelectParameters;
 
@@ -75,6 +83,82 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             miCalculateValue.Click += miCalculateValue_Click;
             bidBrowser.cmGrid.Items.Insert(bidBrowser.cmGrid.Items.IndexOf(menuItemCopyValue) + 1, miCalculateValue);
             bidBrowser.dataGridView.CellBeginEdit += DataGridView_CellBeginEdit;
+            VisibleChanged += ElementBrowserModify2_VisibleChanged;
+        }
+
+        private void ElementBrowserModify2_VisibleChanged(object sender, EventArgs e)
+        {
+            if (!Visible && bidBrowser.treeView.Nodes.Count > 0)
+            {
+                bidBrowser.CollectUiData();
+                _formStates[_selectedParametersFile ?? ""] = Tuple.Create(bidBrowser._expandedNodes, bidBrowser._selectedNode);
+            }
+        }
+
+        /// <summary>Expands and selects the tree's nodes again as they were when a browser of the same parameters file was last hidden.</summary>
+        public void RestoreFormState()
+        {
+            Tuple<List<string>, string> state;
+            if (_formStates.TryGetValue(_selectedParametersFile ?? "", out state))
+            {
+                bidBrowser._expandedNodes = state.Item1;
+                bidBrowser._selectedNode = state.Item2;
+                bidBrowser.SetUiData();
+            }
+        }
+
+        /// <summary>
+        /// Shows the elements (of the categories, when given) a row each, with their parameters and, with bidGroupingInTable, their
+        /// grouping fields, the columns of the stored selected parameters (all when none are stored), the rows of the selected
+        /// elements selected; names the elements' categories in categoriesName when it is empty. False when there is no element.
+        /// Modeless, the element manager hands its view changes to Revit as queued tasks.
+        /// </summary>
+        public bool Init(UIApplication uiApp, List<Document> documents, List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements, HashSet<int> categoryIds, bool bidGroupingInTable, ref string categoriesName, bool modeless = false)
+        {
+            List<ElementInfoCS> shown = elements.Where(e => e.Element != null && e.Element.Category != null && (categoryIds == null || categoryIds.Contains(e.Element.Category.Id.IntegerValue))).ToList();
+            if (shown.Count == 0)
+            {
+                return false;
+            }
+            _allElements = shown;
+            ElementsToDataTableCutOpenig builder = new ElementsToDataTableCutOpenig();
+            DataTable table = builder.BuildDataTableForCutOpening(shown, new List<ElementInfoCS>(), shown, bidGroupingInTable);
+            allParameters = builder.allParameters;
+            HiddenParameters = builder.hiddenParameters;
+            hiddenColumns.UnionWith(builder.hiddenColumns);
+            SelectedParametersInfoList = LoadSelectedParameters() ?? DefaultColumnsInitialization(null);
+            selectedParameters = SelectedParametersInfoList.Select(p => p.Name).ToList();
+            bidBrowser.Init(uiApp, table, selectedParameters, controler);
+            _bem = modeless
+                ? new InterFerenceCheck_BidBrowserElementManager(bidBrowser, GlobalConstantsBid.BidBrowserField_AGAElementHid, uiApp, pnDynamicSection, ConfigAppDomain.GetComponentDisplayName(), TaskExecutor.ExecuteTaskModalOrModless)
+                : new BidBrowserElementManagerModify2(bidBrowser, GlobalConstantsBid.BidBrowserField_AGAElementHid, uiApp, pnDynamicSection);
+            _bem.GenerateElementSelectionFunction();
+            HashSet<ElementId> selectedIds = new HashSet<ElementId>(selectedElements.Where(e => e.Element != null).Select(e => e.Element.Id));
+            bidBrowser.dataGridView.ClearSelection();
+            foreach (DataGridViewRow row in bidBrowser.dataGridView.Rows)
+            {
+                ElementInfoCS info = ((DataRowView)row.DataBoundItem).Row[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS;
+                row.Selected = info != null && selectedIds.Contains(info.Element.Id);
+            }
+            if (string.IsNullOrEmpty(categoriesName))
+            {
+                categoriesName = string.Join(", ", shown.Select(e => e.Element.Category.Name).Distinct());
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Prepares the browser for the openings, whose rows the form builds from the cut-outs: the elements, the columns of the
+        /// stored selected parameters after the default visible ones. False when a document is a family document, where no opening is cut.
+        /// </summary>
+        public bool InitCutOpening(UIApplication uiApp, List<Document> documents, List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements, List<string> defaultVisibleColumns)
+        {
+            bidBrowser._uiApp = uiApp;
+            bidBrowser._uidoc = uiApp.ActiveUIDocument;
+            _allElements = elements;
+            SelectedParametersInfoList = LoadSelectedParameters();
+            selectedParameters = defaultVisibleColumns.Union(SelectedParametersInfoList != null ? SelectedParametersInfoList.Select(p => p.Name) : new string[0]).ToList();
+            return !documents.Any(d => d.IsFamilyDocument);
         }
 
         /// <summary>Sets the file of the parameters chosen for the columns.</summary>

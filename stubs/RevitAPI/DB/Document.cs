@@ -24,6 +24,7 @@ namespace Autodesk.Revit.DB
         public ProjectInfo ProjectInformation => _projectInfo ?? (_projectInfo = new ProjectInfo(this));
         private ProjectInfo _projectInfo;
         public bool IsLinked { get; internal set; }
+        public bool IsFamilyDocument { get; set; }
         public Units GetUnits() { return _units; }
         public void SetUnits(Units units) { _units = units; }
 

@@ -10,6 +10,37 @@ namespace Autodesk.Revit.DB
 
     public enum FailureResolutionType { Invalid, Default, DeleteElements, DetachElements, SkipElements, FixElements }
 
+    /// <summary>Stand-in: the id of a kind of failure (a GuidEnum in Revit), equal by its Guid.</summary>
+    public class FailureDefinitionId
+    {
+        public FailureDefinitionId(System.Guid guid) { Guid = guid; }
+        public System.Guid Guid { get; }
+        public override bool Equals(object obj) { return obj is FailureDefinitionId other && other.Guid == Guid; }
+        public override int GetHashCode() { return Guid.GetHashCode(); }
+        public static bool operator ==(FailureDefinitionId a, FailureDefinitionId b) { return Equals(a, b); }
+        public static bool operator !=(FailureDefinitionId a, FailureDefinitionId b) { return !Equals(a, b); }
+    }
+
+    /// <summary>Stand-in: Revit's built-in failures, of them the cut failures.</summary>
+    public static class BuiltInFailures
+    {
+        public static class CutFailures
+        {
+            public static FailureDefinitionId CannotCutGeometry { get; } = Id(1);
+            public static FailureDefinitionId CantCutHostWithInstance { get; } = Id(2);
+            public static FailureDefinitionId CannotCutInstanceOut { get; } = Id(3);
+            public static FailureDefinitionId CannotCutInstanceOutError { get; } = Id(4);
+            public static FailureDefinitionId CannotCutInstanceOutGen { get; } = Id(5);
+            public static FailureDefinitionId CannotCutInstanceOutGenError { get; } = Id(6);
+            public static FailureDefinitionId CannotCutInstanceOutGenWarn { get; } = Id(7);
+            public static FailureDefinitionId CannotCutInstanceOutWarn { get; } = Id(8);
+            public static FailureDefinitionId CutoutNotCuttingAnything { get; } = Id(9);
+            public static FailureDefinitionId HostCutoutForInsertionFailure { get; } = Id(10);
+
+            private static FailureDefinitionId Id(int n) { return new FailureDefinitionId(new System.Guid(n, 0, 0, new byte[8])); }
+        }
+    }
+
     public interface IFailuresPreprocessor
     {
         FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor);
@@ -20,13 +51,17 @@ namespace Autodesk.Revit.DB
         private readonly FailureSeverity _severity;
         private readonly string _description;
         private readonly ICollection<ElementId> _failingElementIds;
+        private readonly FailureDefinitionId _failureDefinitionId;
 
-        public FailureMessageAccessor(FailureSeverity severity, string description, ICollection<ElementId> failingElementIds = null)
+        public FailureMessageAccessor(FailureSeverity severity, string description, ICollection<ElementId> failingElementIds = null, FailureDefinitionId failureDefinitionId = null)
         {
             _severity = severity;
             _description = description;
             _failingElementIds = failingElementIds ?? new List<ElementId>();
+            _failureDefinitionId = failureDefinitionId;
         }
+
+        public FailureDefinitionId GetFailureDefinitionId() { return _failureDefinitionId; }
 
         public FailureSeverity GetSeverity() { return _severity; }
         public string GetDescriptionText() { return _description; }
@@ -38,11 +73,15 @@ namespace Autodesk.Revit.DB
     public class FailuresAccessor
     {
         private readonly List<FailureMessageAccessor> _messages;
+        private readonly string _transactionName;
 
-        public FailuresAccessor(IEnumerable<FailureMessageAccessor> messages)
+        public FailuresAccessor(IEnumerable<FailureMessageAccessor> messages, string transactionName = "")
         {
             _messages = messages.ToList();
+            _transactionName = transactionName;
         }
+
+        public string GetTransactionName() { return _transactionName; }
 
         public IList<FailureMessageAccessor> GetFailureMessages() { return _messages.ToList(); }
         public IList<FailureResolutionType> GetAttemptedResolutionTypes(FailureMessageAccessor failure) { return failure.AttemptedResolutions.ToList(); }

@@ -17,6 +17,7 @@ using Tallenex.CyveNex.Extentions.Common.Interfaces;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using TeldaNex.ElementExtentions;
+using CommonForPROandSimple = Tallenex.CyveNex.Extentions.Common.Openings.CommonForPROandSimple;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms
 {
@@ -129,7 +130,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     }
                 }
                 oElementPair.Main.CalculatedInsertPoint = new PelreLiaCutPoint(pnt);
-                CalculateInfoInsertedDimensionsOpening(pnt, pnts, null, oHostElement, oElementPair.Main);
+                CalculateInfoInsertedDimensionsOpening(pnt, pnts, null, oHostElement, oElementPair.Main, null);
             }
             return oNewInstance;
         }
@@ -203,7 +204,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                 _object_height = oElementPair.Main.Dimentions.Dim1 / 2;
                 _object_width = oElementPair.Main.Dimentions.Dim2 / 2;
                 oElementPair.Main.CalculatedInsertPoint = new PelreLiaCutPoint(pnt);
-                oNewInstance = CalculateInfoInsertedDimensionsOpening1(pnt, pnts, null, oHostElement, oElementPair.Main);
+                oNewInstance = CalculateInfoInsertedDimensionsOpening1(pnt, pnts, null, oHostElement, oElementPair.Main, laststop);
             }
 
             }

@@ -404,7 +404,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 
 
                     var parametersWithoutColumns =
-                        SetSelecteParametersByImportParametersParameterInfo(_cut, elementBrowser.allParameters, true, afterBrowseForXML: afterBrowseForXML);
+                        SetSelecteParametersByImportParametersParameterInfo(_cut, elementBrowser.allParameters, true, afterBrowseForXMl: afterBrowseForXML);
                     AddMissingColumnsByImportParametrs(allModificationDataTable, parametersWithoutColumns);
 
                     parametersWithoutColumnsGlobal = parametersWithoutColumns;
@@ -462,7 +462,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     if (elementBrowser.controler is CutOpeningMenuCommandController)
                         (elementBrowser.controler as CutOpeningMenuCommandController).CanShowReverse = hasAnyDucts;
 
-                    SetDefaultTreeViewControllerIfEmpty(shouldUpdateTree: false);
+                    SetDefaultTreeViewControllerIfEmpty(false);
 
                     #endregion DefaultVisibleCoulmn
 

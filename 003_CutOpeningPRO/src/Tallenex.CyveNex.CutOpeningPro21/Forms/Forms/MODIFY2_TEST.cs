@@ -268,7 +268,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
             // elementBrowser
             this.elementBrowser.Dock = System.Windows.Forms.DockStyle.Fill;
             this.elementBrowser.Location = new System.Drawing.Point(9, 9);
-            elementBrowser.bidBrowser.tableLayoutPanelButtons.Controls.Add(tableLayoutPanel1, 4, 0);
+            elementBrowser.bidBrowser.tableLayoutPanelButtons.Controls.Add(tableLayoutPanel1);
             this.elementBrowser.Margin = new System.Windows.Forms.Padding(0);
             this.elementBrowser.Name = "elementBrowser";
             this.elementBrowser.Size = new System.Drawing.Size(10, 10);

@@ -249,8 +249,8 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms {
                     _object_height = 0;
                     _object_width = 0;
 
-                    _object_height = this.elementBrowser.ModifyForm_CalculatedParameters.Height_rvt;
-                    _object_width = this.elementBrowser.ModifyForm_CalculatedParameters.Width_rvt;
+                    _object_height = oElementPair.Main.Dimentions.Dim1 / 2;
+                    _object_width = oElementPair.Main.Dimentions.Dim2 / 2;
 
                     if (this._horizontal_delta > 0.001 || this._vertical_d > 0.001) {
                         if (oElementPair.Main.CurrentElementForm == CORvtCutElementForm.Circle) {
@@ -388,8 +388,8 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms {
                     CommonForPROandSimple.GetPointAndFaceForRoofFloor(faceList, insWithWall, ref point);
                     _object_height = 0;
                     _object_width = 0;
-                    this._object_height = this.elementBrowser.ModifyForm_CalculatedParameters.Height_rvt;
-                    this._object_width = this.elementBrowser.ModifyForm_CalculatedParameters.Width_rvt;
+                    this._object_height = oElementPair.Main.Dimentions.Dim1 / 2;
+                    this._object_width = oElementPair.Main.Dimentions.Dim2 / 2;
 
                     oElementPair.Main.CalculatedInsertPoint = new PelreLiaCutPoint(point);
                     fi = CalculateInfoInsertedDimensionsOpening1(point, insWithWall, null, oHostElement, oElementPair.Main, faceList);
