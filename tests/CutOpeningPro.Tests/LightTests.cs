@@ -35,8 +35,11 @@ namespace CutOpeningPro.Tests
             CompoundStructureLayer[] layers = { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) };
             _wall = new Wall(_doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), new WallType(_doc, "W", layers), new Level(_doc, 0.0) { Name = "L1" }, 8);
             _floor = new Floor(_doc, new FloorType(_doc, "F", layers), new Level(_doc, 10) { Name = "L2" }, new XYZ(0, 2, 0), new XYZ(10, 10, 0));
-            new Pipe(_doc, Line.CreateBound(new XYZ(5, -3, 3), new XYZ(5, 3, 3)), 0.5);
-            new Duct(_doc, Line.CreateBound(new XYZ(2, 5, 8), new XYZ(2, 5, 12)), 1.0, 0.5);
+            foreach (Element mep in new Element[] { new Pipe(_doc, Line.CreateBound(new XYZ(5, -3, 3), new XYZ(5, 3, 3)), 0.5), new Duct(_doc, Line.CreateBound(new XYZ(2, 5, 8), new XYZ(2, 5, 12)), 1.0, 0.5) })
+            {
+                foreach (BuiltInParameter p in GlobalParametersOpenings.builtinForReadElements.Where(p => mep.get_Parameter(p) == null && p != BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS))
+                    mep.AddParameter(LabelUtils.GetLabelFor(p), StorageType.String, p).Set("");
+            }
             foreach (string[] names in new[] { new[] { GlobalParameters.M_Round_Face_Opening_RFA, GlobalParameters.M_Round_Face_Opening_Symbol },
                 new[] { GlobalParameters.M_Rectangular_Face_Opening_RFA, GlobalParameters.M_Rectangular_Face_Opening_Symbol } })
             {
@@ -48,6 +51,9 @@ namespace CutOpeningPro.Tests
             }
         }
 
+        /// <summary>Opens the file named in the file dialog (its Open button).</summary>
+        private static readonly (Type, Action<Form>) OpenFile = (typeof(FileDialog), f => f.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick());
+
         private static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -57,6 +63,7 @@ namespace CutOpeningPro.Tests
         private List<string> Run(Func<Result> command, out Result result, params (Type type, Action<Form> act)[] drivers)
         {
             Result r = Result.Failed;
+            Exception failure = null;
             HashSet<Form> driven = new HashSet<Form>();
             using (Timer timer = new Timer { Interval = 100 })
             using (Transaction transaction = new Transaction(_doc, "command"))
@@ -65,9 +72,13 @@ namespace CutOpeningPro.Tests
                 {
                     foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !driven.Contains(f)).ToList())
                     {
-                        var driver = drivers.FirstOrDefault(d => d.type.IsInstanceOfType(form) || (d.type == typeof(FileDialog) && form.GetType().Namespace == "System.Windows.Forms" && form.GetType().Name != "MessageBoxForm"));
+                        var driver = drivers.FirstOrDefault(d => d.type.IsInstanceOfType(form) || (d.type == typeof(FileDialog) && form.GetType().Name == "DialogForm"));
                         if (driver.act != null && driven.Add(form))
-                            form.BeginInvoke(new Action(() => driver.act(form)));
+                            form.BeginInvoke(new Action(() =>
+                            {
+                                try { driver.act(form); }
+                                catch (Exception ex) { failure = failure ?? ex; form.Close(); }
+                            }));
                     }
                 };
                 timer.Start();
@@ -75,6 +86,8 @@ namespace CutOpeningPro.Tests
                 List<string> texts = Dialogs.Capture(() => r = command());
                 transaction.Commit();
                 result = r;
+                if (failure != null)
+                    throw new Exception("driving " + failure.Message, failure);
                 return texts;
             }
         }
@@ -101,7 +114,7 @@ namespace CutOpeningPro.Tests
                     Field<Button>(f, "buttonAddOpenings").PerformClick();
                     Field<Button>(f, "buttonOk").PerformClick();
                 }),
-                (typeof(FileDialog), f => f.DialogResult = DialogResult.OK));
+                OpenFile);
         }
 
         [Fact]
@@ -152,11 +165,10 @@ namespace CutOpeningPro.Tests
                 {
                     Field<OpenFileDialog>(f, "dOpenFile").FileName = _file;
                     Field<Button>(f, "buttonBrowse").PerformClick();
-                    File.WriteAllText("/tmp/w10d.txt", ((AddOpeningsForm)f).textBoxInFileName.Text + "|" + Field<OpenFileDialog>(f, "dOpenFile").FileName);
                     Assert.False(Field<Button>(f, "buttonAddOpenings").Enabled);
                     Field<Button>(f, "buttonCancel").PerformClick();
                 }),
-                (typeof(FileDialog), f => f.DialogResult = DialogResult.OK));
+                OpenFile);
 
             Assert.Equal(Result.Cancelled, result);
             Assert.Contains(texts, t => t.EndsWith("Wrong file format. Only csv supported."));

@@ -30,7 +30,7 @@ namespace TeldaNex.ElementUtils
         }
 
         /// <summary>
-        /// The value of the double parameter; null when the element has no such parameter or it has no value.
+        /// The value of the element's double parameter; null when it has none or the parameter has no value.
         /// </summary>
         public static double? GetParameterValue(this Element element, BuiltInParameter parameterId)
         {
@@ -125,6 +125,11 @@ namespace TeldaNex.ElementUtils
         public static Element GetElement(this UIApplication uiApp, int elementId)
         {
             return CollectorUtils.GetElement(uiApp, elementId);
+        }
+
+        public static Element GetElement(this Document doc, int elementId)
+        {
+            return CollectorUtils.GetElement(doc, elementId);
         }
     }
 }

@@ -234,6 +234,12 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
             }
         }
 
+        /// <summary>The opening shape of its number among the shape captions (1 rectangular, 2 round).</summary>
+        public static CORvtCutElementForm GetOpeningsFormName(int number)
+        {
+            return Common.CommonMain.GetCORvtCutElementFormByInt(number);
+        }
+
         /// <summary>Gives the grid's columns of the crossings their header texts.</summary>
         public static void SetDataGridViewHeaderText(DataGridView dataGridView)
         {

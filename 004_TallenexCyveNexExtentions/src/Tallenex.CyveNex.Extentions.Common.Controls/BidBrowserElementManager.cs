@@ -77,11 +77,11 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         #region elements
 
         /// <summary>The elements of the selected rows (a cell holds an Element or an ElementInfoCS).</summary>
-        protected List<Element> GetSelectedElements()
+        protected List<Autodesk.Revit.DB.Element> GetSelectedElements()
         {
             return _formBidBrowser.dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => c.OwningRow).Distinct()
                 .Select(r => ((DataRowView)r.DataBoundItem).Row[_elementObjectColumnName])
-                .Select(o => o as Element ?? (o is ElementInfoCS ? ((ElementInfoCS)o).Element : null))
+                .Select(o => o as Autodesk.Revit.DB.Element ?? (o is ElementInfoCS ? ((ElementInfoCS)o).Element : null))
                 .Where(e => e != null).Distinct().ToList();
         }
 
@@ -99,7 +99,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         /// <summary>Selects the elements of the selected rows in Revit, fits the dynamic section box to them, and refreshes the view if asked.</summary>
         public void SelectElementsInProject(bool refreshView)
         {
-            List<Element> elements = GetSelectedElements();
+            List<Autodesk.Revit.DB.Element> elements = GetSelectedElements();
             if (!_linkedFile)
             {
                 _uidoc.Selection.SetElementIds(elements.Select(e => e.Id).ToList());
@@ -130,7 +130,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         }
 
         /// <summary>Selects the elements in Revit; shows them when none of the rows' elements was in a linked model.</summary>
-        public void ManageSelectedElements(List<Element> elements, bool containsLinkedElements)
+        public void ManageSelectedElements(List<Autodesk.Revit.DB.Element> elements, bool containsLinkedElements)
         {
             List<ElementId> ids = elements.Select(e => e.Id).ToList();
             _uidoc.Selection.SetElementIds(ids);
@@ -191,7 +191,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         }
 
         /// <summary>Fits the section box to the elements.</summary>
-        public void _bidBrowser_ElementAfterSelect(List<Element> elements)
+        public void _bidBrowser_ElementAfterSelect(List<Autodesk.Revit.DB.Element> elements)
         {
             if (_dynamicSectionBox != null && !_dynamicSectionBox.cantCreate)
             {
@@ -200,7 +200,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         }
 
         /// <summary>Fits the section box to an element of a linked model: its host and the point where it is cut.</summary>
-        public void _bidBrowser_ElementAfterSelectCutOpeningLinked(Element element, Element host, XYZ point)
+        public void _bidBrowser_ElementAfterSelectCutOpeningLinked(Autodesk.Revit.DB.Element element, Autodesk.Revit.DB.Element host, XYZ point)
         {
             if (_dynamicSectionBox != null && !_dynamicSectionBox.cantCreate)
             {

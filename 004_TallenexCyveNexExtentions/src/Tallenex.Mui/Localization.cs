@@ -43,20 +43,26 @@ namespace Tallenex.Mui
             return GetText(key) ?? defaultValue;
         }
 
-        /// <summary>Sets the control's text to the one the table has under the control's name, if it has one.</summary>
-        public static void SetControlText(Control control)
-        {
-            string text = string.IsNullOrEmpty(control.Name) ? null : GetText(control.Name);
-            if (text != null)
-                control.Text = text;
-        }
-
-        /// <summary>Sets the texts of the control and of all the controls it holds by their names.</summary>
+        /// <summary>
+        /// Gives the control and all controls inside it the text kept under their names, where there is one.
+        /// </summary>
         public static void SetControlsText(Control control)
         {
-            SetControlText(control);
+            string text = GetText(control.Name);
+            if (text != null)
+            {
+                control.Text = text;
+            }
             foreach (Control child in control.Controls)
+            {
                 SetControlsText(child);
+            }
+        }
+
+        /// <summary>The same as SetControlsText, for one control (a user control and its parts).</summary>
+        public static void SetControlText(Control control)
+        {
+            SetControlsText(control);
         }
 
         private static string GetText(string key)

@@ -24,6 +24,7 @@ namespace Autodesk.Revit.DB
         public ProjectInfo ProjectInformation => _projectInfo ?? (_projectInfo = new ProjectInfo(this));
         private ProjectInfo _projectInfo;
         public bool IsLinked { get; internal set; }
+        public bool IsFamilyDocument { get; set; }
         public Units GetUnits() { return _units; }
         public void SetUnits(Units units) { _units = units; }
 
@@ -87,8 +88,14 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> Delete(ElementId id)
         {
             List<ElementId> deleted = new List<ElementId>();
+            Element element = GetElement(id);
             if (_elements.Remove(id.IntegerValue))
             {
+                ConnectorManager manager = (element as MEPCurve)?.ConnectorManager ?? (element as FamilyInstance)?.MEPModel.ConnectorManager;
+                foreach (Connector connector in manager?.Connectors ?? new ConnectorSet())
+                {
+                    connector.AllRefs.ForEach(connector.DisconnectFrom);
+                }
                 deleted.Add(id);
             }
             return deleted;

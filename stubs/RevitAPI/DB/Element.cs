@@ -102,7 +102,20 @@ namespace Autodesk.Revit.DB
 
         public Parameter LookupParameter(string name)
         {
-            return _parameters.FirstOrDefault(p => p.Definition.Name == name);
+            return _parameters.FirstOrDefault(p => p.Definition.Name == name) ?? BoundParameter(name);
+        }
+
+        /// <summary>Stand-in: a parameter bound to the element's category in its document (ParameterBindings) is the element's.</summary>
+        private Parameter BoundParameter(string name)
+        {
+            Definition definition = Category == null ? null : Document.ParameterBindings.Where(b => b.Key.Name == name && b.Value.Categories.Contains(Category)).Select(b => b.Key).FirstOrDefault();
+            if (definition == null)
+            {
+                return null;
+            }
+            Parameter parameter = new Parameter(this, definition, definition.ParameterType == ParameterType.Text ? StorageType.String : StorageType.Double);
+            _parameters.Add(parameter);
+            return parameter;
         }
 
         /// <summary>Stand-in only: gives the element a parameter (Revit's elements come with theirs).</summary>
@@ -138,6 +151,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; }
         public string Name { get; }
+
+        public static ChangeType GetChangeTypeAny() { return new ChangeType(); }
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId)
         {
@@ -215,12 +230,22 @@ namespace Autodesk.Revit.DB
 
         public Family Family { get; }
         public bool IsActive { get; private set; }
+
+        /// <summary>Stand-in only: the connectors the family defines (an MEP family's), at points of the instance's own axes (hand, facing, up).</summary>
+        public System.Collections.Generic.List<(XYZ Point, ConnectorProfileType Shape, double Width, double Height)> Connectors { get; } =
+            new System.Collections.Generic.List<(XYZ, ConnectorProfileType, double, double)>();
         public void Activate() { IsActive = true; }
     }
 
     public abstract class Instance : Element
     {
         protected Instance(Document document) : base(document) { }
+
+        /// <summary>Stand-in: a linked model is placed at the host model's origin; a family instance by its location and orientation.</summary>
+        public virtual Transform GetTransform()
+        {
+            return new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
+        }
     }
 
     public class RevitLinkType : ElementType
@@ -252,7 +277,6 @@ namespace Autodesk.Revit.DB
     {
         public FamilyInstance(Document document, FamilySymbol symbol) : base(document)
         {
-            Symbol = symbol;
             if (symbol != null)
             {
                 ChangeTypeId(symbol.Id);
@@ -260,18 +284,32 @@ namespace Autodesk.Revit.DB
                 Name = symbol.Name;
                 foreach (KeyValuePair<string, StorageType> parameter in symbol.Family?.InstanceParameters ?? new Dictionary<string, StorageType>())
                     AddParameter(parameter.Key, parameter.Value);
+                foreach (var c in symbol.Connectors)
+                {
+                    MEPModel.ConnectorManager.Connectors.Add(new Connector(this, () => Place(c.Point), c.Shape, c.Width, c.Height));
+                }
             }
         }
 
-        public FamilySymbol Symbol { get; }
+        public FamilySymbol Symbol => Document.GetElement(GetTypeId()) as FamilySymbol;
         public Element Host { get; set; }
         public Reference HostFace { get; internal set; }
         public XYZ FacingOrientation { get; internal set; }
         public XYZ HandOrientation { get; internal set; }
+
+        public override Transform GetTransform()
+        {
+            return new Transform(((LocationPoint)Location).Point, HandOrientation, FacingOrientation, HandOrientation.CrossProduct(FacingOrientation));
+        }
         public MEPModel MEPModel => _mepModel ?? (_mepModel = new MEPModel(this));
         private MEPModel _mepModel;
         public Mechanical.Space Space { get; set; }
         public Architecture.Room Room { get; set; }
         public Element SuperComponent { get; set; }
+
+        private XYZ Place(XYZ point)
+        {
+            return ((LocationPoint)Location).Point + HandOrientation * point.X + FacingOrientation * point.Y + HandOrientation.CrossProduct(FacingOrientation) * point.Z;
+        }
     }
 }

@@ -105,6 +105,12 @@ namespace Autodesk.Revit.DB
             LevelId = level?.Id ?? ElementId.InvalidElementId;
         }
 
+        /// <summary>The family instances hosted by this element (the stand-in keeps no shadows or embedded walls apart).</summary>
+        public IList<ElementId> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts)
+        {
+            return Document.AllElements.OfType<FamilyInstance>().Where(i => i.Host == this).Select(i => i.Id).ToList();
+        }
+
         protected double Thickness => ((HostObjAttributes)Document.GetElement(GetTypeId())).GetCompoundStructure().GetWidth();
         internal override Solid GetSolid() { return _solid; }
 
@@ -124,14 +130,31 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    /// <summary>A wall made on a face of a mass; the stand-in's models have none.</summary>
+    public class FaceWall : HostObject
+    {
+        private FaceWall(Document document, HostObjAttributes type, Level level) : base(document, type, level)
+        {
+        }
+    }
+
     public class Wall : HostObject
     {
         /// <summary>Stand-in only: a straight wall centred on its location line, from the line's height up by height.</summary>
         public Wall(Document document, Line locationLine, WallType type, Level level, double height) : base(document, type, level)
         {
             Location = new LocationCurve(locationLine);
-            XYZ start = locationLine.GetEndPoint(0);
-            SetSolid(Solid.CreateBox(start + Orientation * (Width / 2), locationLine.Direction, -Orientation, locationLine.Length, Width, height));
+            _height = height;
+            Rebuild();
+        }
+
+        private readonly double _height;
+
+        /// <summary>Stand-in only: the wall's box along its location line (again, after the line moved).</summary>
+        internal void Rebuild()
+        {
+            Line locationLine = (Line)((LocationCurve)Location).Curve;
+            SetSolid(Solid.CreateBox(locationLine.GetEndPoint(0) + Orientation * (Width / 2), locationLine.Direction, -Orientation, locationLine.Length, Width, _height));
         }
 
         public WallType WallType => (WallType)Document.GetElement(GetTypeId());

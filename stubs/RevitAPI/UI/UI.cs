@@ -1,5 +1,6 @@
 // Stand-in for Autodesk Revit's API (RevitAPIUI): the UI application, the active document and its selection.
 // No user clicks in a model here: a pick (Selection.PickObject) is answered from the document's current selection.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -14,6 +15,11 @@ namespace Autodesk.Revit.UI
         Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
     }
 
+    public interface IExternalCommandAvailability
+    {
+        bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories);
+    }
+
     public class UIApplication
     {
         public UIApplication(ApplicationServices.Application application) { Application = application; }
@@ -22,6 +28,35 @@ namespace Autodesk.Revit.UI
 
         /// <summary>The document open in the active view; the host sets it when it opens one.</summary>
         public UIDocument ActiveUIDocument { get; set; }
+
+        public AddInId ActiveAddInId { get; set; } = new AddInId(Guid.Empty);
+
+        /// <summary>Raised when Revit is idle; the session keeps the handlers, as every UIApplication of it shares them.</summary>
+        public event EventHandler<Events.IdlingEventArgs> Idling
+        {
+            add { Application.IdlingHandlers += value; }
+            remove { Application.IdlingHandlers -= value; }
+        }
+
+        public event EventHandler<Events.DialogBoxShowingEventArgs> DialogBoxShowing
+        {
+            add { Application.DialogBoxShowingHandlers += value; }
+            remove { Application.DialogBoxShowingHandlers -= value; }
+        }
+
+        /// <summary>Stand-in only: the host says Revit is idle, and the Idling handlers run.</summary>
+        public void RaiseIdling()
+        {
+            Application.IdlingHandlers?.Invoke(this, new Events.IdlingEventArgs());
+        }
+
+        /// <summary>Stand-in only: Revit is about to show the dialog; the answer a handler overrode it with, or 0.</summary>
+        public int RaiseDialogBoxShowing(string dialogId)
+        {
+            Events.DialogBoxShowingEventArgs args = new Events.DialogBoxShowingEventArgs(dialogId);
+            Application.DialogBoxShowingHandlers?.Invoke(this, args);
+            return args.OverriddenResult;
+        }
     }
 
     public class UIDocument
@@ -40,18 +75,7 @@ namespace Autodesk.Revit.UI
         public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }
         public void RefreshActiveView() { }
         public void ShowElements(ICollection<ElementId> elementIds) { }
-    }
-
-    public enum TaskDialogResult { None = 0, Ok = 1, Cancel = 2, Retry = 4, Yes = 6, No = 7, Close = 8 }
-
-    /// <summary>Stand-in: Revit's task dialog is shown as a message box.</summary>
-    public class TaskDialog
-    {
-        public static TaskDialogResult Show(string title, string mainInstruction)
-        {
-            System.Windows.Forms.MessageBox.Show(mainInstruction, title);
-            return TaskDialogResult.Close;
-        }
+        public void ShowElements(Element element) { }
     }
 
     public class ExternalCommandData
@@ -81,6 +105,17 @@ namespace Autodesk.Revit.UI
             public ICollection<ElementId> GetElementIds() { return _ids.ToList(); }
             public void SetElementIds(ICollection<ElementId> elementIds) { _ids = elementIds.ToList(); }
 
+            /// <summary>The selected elements (Revit's older API).</summary>
+            public SelElementSet Elements
+            {
+                get
+                {
+                    SelElementSet set = new SelElementSet();
+                    set.AddRange(_ids.Select(_document.GetElement).Where(e => e != null));
+                    return set;
+                }
+            }
+
             /// <summary>Stand-in: the user's pick is the first selected element the filter allows; none is a cancelled pick.</summary>
             public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
             {
@@ -98,5 +133,9 @@ namespace Autodesk.Revit.DB
         public int Size => Count;
         public bool IsEmpty => Count == 0;
         public bool Insert(Element element) { if (Contains(element)) { return false; } Add(element); return true; }
+    }
+
+    public class SelElementSet : ElementSet
+    {
     }
 }

@@ -43,6 +43,7 @@ using TeldaNex.MepUtils;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using ExcludeReason = Tallenex.CyveNex.Extentions.Common.Openings.GlobalParametersOpenings.ExcludeReason;
 using ElementFilter = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.ElementFilter;
+using CommonForPROandSimple = Tallenex.CyveNex.Extentions.Common.Openings.CommonForPROandSimple;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms
 {
@@ -82,9 +83,9 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                 if (oPelreLiaElementPair != null)
                 {
                     var pelreLiaElementPairs = new List<PelreLiaElementPair>{oPelreLiaElementPair};
-                    if (check4Joined && CutOutComparer.IsOpeningJoined(oPelreLiaElementPair))
+                    if (check4Joined && Extentions.Common.Openings.CutOutComparer.IsOpeningJoined(oPelreLiaElementPair))
                     {
-                        var lowestLevelOpenings = CutOutComparer.GetLowestLevelOpenings(oPelreLiaElementPair);
+                        var lowestLevelOpenings = Extentions.Common.Openings.CutOutComparer.GetLowestLevelOpenings(oPelreLiaElementPair);
                         if (lowestLevelOpenings.Count > 0)
                             pelreLiaElementPairs = lowestLevelOpenings;
                     }
@@ -294,7 +295,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                 }
 
                 var elPAirr = oElementPair;
-                if (rvtOpenings != null && rvtOpenings.CutOuts != null && rvtOpenings.CutOuts.Any(x => CutOutComparer.IsEqualOrSubOpening(elPAirr, x.ElementPair)))
+                if (rvtOpenings != null && rvtOpenings.CutOuts != null && rvtOpenings.CutOuts.Any(x => Extentions.Common.Openings.CutOutComparer.IsEqualOrSubOpening(elPAirr, x.ElementPair)))
                 {
                     alreadyIn = true;
                 }
@@ -433,7 +434,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                     {
                                         var elPAirr2 = oElementPair;
                                         if (rvtOpenings != null && rvtOpenings.CutOuts != null && 
-                                            rvtOpenings.CutOuts.Any(x => CutOutComparer.IsEqual(x.ElementPair, elPAirr2)))
+                                            rvtOpenings.CutOuts.Any(x => Extentions.Common.Openings.CutOutComparer.IsEqual(x.ElementPair, elPAirr2)))
                                         {
                                             alreadyIn = true;
                                         }

@@ -244,7 +244,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                         {
                             var item2 = (PelreLiaElementPair)dtCutOut.Rows[i][ct.ElementPairColumnName];
 
-                            if (CutOutComparer.IsEqual(item2, item.o.ElementPair))
+                            if (Extentions.Common.Openings.CutOutComparer.IsEqual(item2, item.o.ElementPair))
                             {
                                 try
                                 {
@@ -286,7 +286,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                 var tmp = NeedProceeding(categoryName, cutCategoryName, originalHostElementId, cutElementID, item2);
                                 if (tmp != null) dtCutOut.Rows[i][Localization.GetString(ct.CutOutCheck_ColumnName)] = tmp;
                             }
-                            else if (CutOutComparer.IsEqualOrSubOpening(item2, item.o.ElementPair))
+                            else if (Extentions.Common.Openings.CutOutComparer.IsEqualOrSubOpening(item2, item.o.ElementPair))
                             {
                                 try
                                 {
@@ -404,7 +404,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 
 
                     var parametersWithoutColumns =
-                        SetSelecteParametersByImportParametersParameterInfo(_cut, elementBrowser.allParameters, true, afterBrowseForXML: afterBrowseForXML);
+                        SetSelecteParametersByImportParametersParameterInfo(_cut, elementBrowser.allParameters, true, afterBrowseForXMl: afterBrowseForXML);
                     AddMissingColumnsByImportParametrs(allModificationDataTable, parametersWithoutColumns);
 
                     parametersWithoutColumnsGlobal = parametersWithoutColumns;
@@ -462,7 +462,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     if (elementBrowser.controler is CutOpeningMenuCommandController)
                         (elementBrowser.controler as CutOpeningMenuCommandController).CanShowReverse = hasAnyDucts;
 
-                    SetDefaultTreeViewControllerIfEmpty(shouldUpdateTree: false);
+                    SetDefaultTreeViewControllerIfEmpty(false);
 
                     #endregion DefaultVisibleCoulmn
 

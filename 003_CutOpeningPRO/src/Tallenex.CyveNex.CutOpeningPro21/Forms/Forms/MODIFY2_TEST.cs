@@ -5,6 +5,7 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Tallenex.CyveNex.Extentions.Common.Openings;
+using Progress = Tallenex.Gui.Forms.Progress;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB;
@@ -84,7 +85,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     {
                         CutOutToExtendedDataManager cutOpeningCreater = new CutOutToExtendedDataManager();
                         Progress.Show(true);
-                        Progress.SetStatus(Ac.Mui.Localization.GetString("messageProcesingFormTitle"));
+                        Progress.SetStatus(Tallenex.Mui.Localization.GetString("messageProcesingFormTitle"));
 
                         Progress.ProgressInit(elementBrowser.bidBrowser._dataTable.Rows.Count);
 
@@ -267,7 +268,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
             // elementBrowser
             this.elementBrowser.Dock = System.Windows.Forms.DockStyle.Fill;
             this.elementBrowser.Location = new System.Drawing.Point(9, 9);
-            elementBrowser.bidBrowser.tableLayoutPanelButtons.Controls.Add(tableLayoutPanel1, 4, 0);
+            elementBrowser.bidBrowser.tableLayoutPanelButtons.Controls.Add(tableLayoutPanel1);
             this.elementBrowser.Margin = new System.Windows.Forms.Padding(0);
             this.elementBrowser.Name = "elementBrowser";
             this.elementBrowser.Size = new System.Drawing.Size(10, 10);

@@ -8,12 +8,14 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 	using System.Text;
 	using System.Windows.Forms;
 	using Ac.Gui.Forms;
-	using Ac.Mui;
+	using Tallenex.Mui;
 	using Tallenex.CyveNex.Extentions.Common.Controls;
 	using Tallenex.CyveNex.Extentions.Common.Controls.Modify2;
 	using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
 	using Tallenex.CyveNex.Extentions.Common.Interfaces;
 	using Tallenex.CyveNex.Extentions.Common.Openings;
+	using ModifyModlessFormControls = Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
+	using Progress = Tallenex.Gui.Forms.Progress;
 	using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 	using Tallenex.CyveNex.Extentions.Utilities;
 	using TeldaNex.ElementExtentions;
