@@ -26,6 +26,12 @@ namespace TeldaNex.ElementExtentions
         {
         }
 
+        public ParameterInfo(string name, StorageType storageType)
+        {
+            Name = name;
+            StorageType = storageType;
+        }
+
         public ParameterInfo(Parameter parameter, bool isInstance)
         {
             Name = parameter.Definition.Name;

@@ -20,6 +20,8 @@ namespace Tallenex.CyveNex.Extentions
         public static string ColumnName_PelreLiaElementPair = "PelreLiaElementPair";
 
         public static string GroupingParameter_Category = "Category";
+        public static string ParameterName_Category = "Category";
+        public static string ParameterName_Family = "Family";
         public static string GroupingParameter_Level = "Level";
         public static string GroupingParameter_Family = "Family";
         public static string GroupingParameter_Type = "Type";

@@ -84,6 +84,8 @@ namespace Autodesk.Revit.DB
         public TransactionGroup(Document document, string name) : base(document) { Name = name; }
 
         public string Name { get; set; }
+        public void SetName(string name) { Name = name; }
+        public TransactionStatus Start(string name) { Name = name; return Start(); }
         public TransactionStatus Assimilate() { return Commit(); }
     }
 }

@@ -18,7 +18,6 @@ using Tallenex.CyveNex.Extentions;
 using Tallenex.CyveNex.CutOpeningPro.Properties;
 using Tallenex.CyveNex.Extentions.Nlm;
 using Tallenex.Gui.Controls;
-using Tallenex.Mui.Tools;
 using TeldaNex.Utilities;
 using TeldaNex.ElementUtils;
 using Tallenex.CyveNex.Extentions.VersionCheck;
@@ -97,19 +96,19 @@ namespace Tallenex.CyveNex.CutOpeningPro.Menu
 
             if (Tallenex.CyveNex.Extentions.Common.Openings.GlobalParametersOpenings.LIGHT || Tallenex.CyveNex.Extentions.Common.Openings.GlobalParametersOpenings.AppCutLT)
             {
-                mainButton.Items.Add(new Command(typeof(cUpgradePro).FullName, Localization.GetString("commandUpgradePro"), executingAssemblyPathName, typeof(cUpgradePro).FullName, Resources.RecommendedUpdate));
+                mainButton.Items.Add(new Command(typeof(cUpgradePro).FullName, Localization.GetString("commandUpgradePro"), executingAssemblyPathName, typeof(cUpgradePro).FullName, Properties.Resources.RecommendedUpdate));
             }
 
-            mainButton.Items.Add(new Command(typeof(EHelpWeb).FullName, Localization.GetString("commandHelp"), executingAssemblyPathName, typeof(EHelpWeb).FullName, Resources.icon_16x16_Help));
+            mainButton.Items.Add(new Command(typeof(EHelpWeb).FullName, Localization.GetString("commandHelp"), executingAssemblyPathName, typeof(EHelpWeb).FullName, Properties.Resources.icon_16x16_Help));
 
             if(Nl.IsSingle(CurrentPackage.Package))
             {
-                mainButton.Items.Add(new Command(typeof(Commands.About).FullName, Localization.GetString("commandAbout"), executingAssemblyPathName, typeof(Commands.About).FullName, Resources.icon_16x16_about1));
+                mainButton.Items.Add(new Command(typeof(Commands.About).FullName, Localization.GetString("commandAbout"), executingAssemblyPathName, typeof(Commands.About).FullName, Properties.Resources.icon_16x16_about1));
             }
 
             if (update)
             {
-                mainButton.Items.Add(new Command(typeof(commandUpdate).FullName, VersionCheck.GetUpdateFunctionName(CurrentPackage.Package.Components.Count, CurrentPackage.Package.DisplayName), executingAssemblyPathName, typeof(commandUpdate).FullName, Resources.RecommendedUpdate));
+                mainButton.Items.Add(new Command(typeof(commandUpdate).FullName, VersionCheck.GetUpdateFunctionName(CurrentPackage.Package.Components.Count, CurrentPackage.Package.DisplayName), executingAssemblyPathName, typeof(commandUpdate).FullName, Properties.Resources.RecommendedUpdate));
             }
 
             //***************************

@@ -4,10 +4,6 @@ using Autodesk.Revit.Attributes;
 using Tallenex.Gui.Controls;
 using Tallenex.AppApi.Controllers.Interfaces;
 using Tallenex.CyveNex.Extentions.Common;
-using Tallenex.CyveNex.Common;
-using Tallenex.CyveNex.ConfigurationManager.Entities;
-using Tallenex.CyveNex.Common.SpecificSystems.Mechanical;
-using Tallenex.CyveNex.Common.SpecificSystems.Structural;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Commands
 {

@@ -4,14 +4,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Tallenex.CyveNex.CutOpeningPro;
 using System.Windows.Forms;
-using Tallenex.CyveNex.CutOpeningPro.Factories;
-using Tallenex.CyveNex.Extentions.ExceptionHandle;
-using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions;
 using TeldaNex.ElementUtils;
 using Tallenex.CyveNex.Extentions.CutOpening;
 using Tallenex.CyveNex.Extentions;
-using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions.Contexts;
-using Tallenex.CyveNex.UnitUtilities.CutOpeningOptions.Manager;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Commands
 {

@@ -2,11 +2,9 @@ using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using Tallenex.CyveNex.CutOpeningPro;
-using Tallenex.CyveNex.Extentions.ExceptionHandle;
 using System.Windows;
 using Autodesk.Revit.DB;
 using System.Windows.Forms;
-using Tallenex.CyveNex.Extentions.CutOpening.ElementConnection.ConnectionFamilyInstance;
 
 using Tallenex.CyveNex.Extentions.CutOpening;
 
