@@ -10,7 +10,6 @@ using Tallenex.CyveNex.Extentions.Common.Interfaces;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using ElementFilter = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
-using Tallenex.CyveNex.Extentions.Common.Openings.Serialization.Extentions;
 using Tallenex.CyveNex.Extentions.Utilities;
 using TeldaNex.ElementExtentions;
 using Autodesk.Revit.DB;

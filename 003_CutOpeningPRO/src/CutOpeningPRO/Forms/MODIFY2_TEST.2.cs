@@ -16,20 +16,16 @@ using Autodesk.Revit.DB;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Autodesk.Revit.UI;
 
-using Tallenex.CyveNex.Extentions.Export2Excel;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 
-using Tallenex.CyveNex.Extentions.Common.Serialize;
 
 using TeldaNex.ElementExtentions;
 
 using Autodesk.Revit;
 using Tallenex.CyveNex.Extentions.Common.Linq;
-using Tallenex.CyveNex.Extentions.Common.Controls.Toolbar;
 using Tallenex.CyveNex.Extentions;
 
-using Tallenex.CyveNex.Extentions.Export2Excel.Dialogs;
 using System.Windows.Forms.VisualStyles;
 using Tallenex.CyveNex.Extentions.Common.Interfaces;
 using Tallenex.CyveNex.UnitUtilities;

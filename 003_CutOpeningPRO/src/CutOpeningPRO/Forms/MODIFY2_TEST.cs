@@ -11,7 +11,6 @@ using Autodesk.Revit.DB;
 using Tallenex.CyveNex.Extentions.Utilities;
 using TeldaNex.Geometry;
 using TeldaNex.Utilities;
-using Tallenex.CyveNex.Extentions.Forms;
 using System.Windows.Forms;
 using Tallenex.CyveNex.Extentions.Common.Interfaces;
 using TeldaNex.ElementExtentions;

@@ -1,5 +1,4 @@
 using Tallenex.AppApi;
-using Tallenex.AppApi.Utilities;
 using TeldaNex.ElementExtentions;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Tallenex.CyveNex.CutOpeningPro.Forms.Common;
@@ -11,7 +10,6 @@ using Tallenex.CyveNex.Extentions.Common.Controls;
 using Tallenex.CyveNex.Extentions.Common.Interfaces;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
-using Tallenex.CyveNex.Extentions.Common.Openings.Values;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

@@ -21,21 +21,15 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
     using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
     using Tallenex.CyveNex.Extentions.Common.Interfaces;
     using Tallenex.CyveNex.Extentions.Common.Controls.Modify2;
-    using Tallenex.CyveNex.Extentions.Common.Controls.BidBrowser_Support;
     using Tallenex.Mui;
     using TeldaNex.ElementUtils;
-    using Tallenex.CyveNex.Parameters.Common;
-    using Tallenex.CyveNex.Extentions.Common.Controls.Dialog;
 
-    using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.ParameterSelection.Models;
     using Tallenex.Gui;
     using Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations;
     using Tallenex.CyveNex.Extentions.Common.Forms;
     using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Util;
     using TeldaNex.Utilities;
-    using Tallenex.CyveNex.Extentions.Common.Services;
     using Tallenex.CyveNex.Extentions.Utilities;
-    using Tallenex.CyveNex.Extentions.Common.Interfaces.Forms;
 
     /// <summary>
     /// Provides methods to manage insert, modify or delete openings.

@@ -20,10 +20,8 @@ using Tallenex.CyveNex.Extentions.Common.Controls.SortMark;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using ModifyModlessFormControls = Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
-using Tallenex.CyveNex.Extentions.UiApps;
 using Tallenex.CyveNex.Extentions.Utilities;
 using Tallenex.CyveNex.CutOpeningPro.Common;
-using Tallenex.CyveNex.CutOpeningPro.UiApp;
 
 using TeldaNex.Utilities;
 using TeldaNex.ElementUtils;

@@ -5,41 +5,16 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Autodesk.Revit.UI;
-using CORMatchings;
-using Tallenex.CyveNex.Extentions.Common.Openings.OpeningsGlobals;
 using Tallenex.CyveNex.Extentions.Utilities;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using TeldaNex.Utilities.SerializationUtils;
-using Structur;
-using Tallenex.CyveNex.Extentions.Common.Openings.OpeningsGlobals.OnCheckCloseDialogEvents;
 using Tallenex.CyveNex.CutOpeningPro.Forms.Common;
-using Tallenex.CyveNex.Extentions.Common.Interfaces.Openings;
 
 using Autodesk.Revit.DB;
 using Tallenex.Products.Licence;
-using Tallenex.CyveNex.Extentions.Utilities.RvtUtils.UnloadedDocumentsUtils;
-using Structur.Rvt1000.GlobalParameters.MappingStackFields.Persistance;
-using Tallenex.CyveNex.Extentions.Common.Openings.OpeningsGlobals.OpeningsPersistance;
-using Tallenex.CyveNex.CutOpeningPro.Forms.Openings.Managers;
-using Tallenex.CyveNex.CutOpeningPro.Forms.Common.Connections;
-using Tallenex.CyveNex.Extentions.Common.Capitalize;
-using Tallenex.CyveNex.Extentions.Common.Gui;
 using Tallenex.Products;
-using Tallenex.CyveNex.Extentions.UpdatePrjParameters;
-using Tallenex.CyveNex.Extentions.SchemaManager;
-using Tallenex.CyveNex.Extentions.SchemaManager.Appearences;
-using Tallenex.Revit.Mep.UserKey.Manager;
-using Tallenex.CyveNex.Extentions.ReviewFile;
-using Tallenex.CyveNex.Extentions.RunExternalCommand;
 using Tallenex.CyveNex.Extentions.Common.Interfaces;
-using Tallenex.CyveNex.Extentions.Utilities.RegistryProvider;
-using Tallenex.CyveNex.Extentions.Common.Views;
-using Tallenex.CyveNex.Extentions.ReferenceLevel;
-using Tallenex.CyveNex.Extentions.DigitalSignature;
-using Tallenex.CyveNex.Extentions.ObjectManager;
-using Tallenex.CyveNex.Extentions.Common.Space.Delegates;
-using Tallenex.CyveNex.CutOpeningPro.Common.Openings.Managers.ExecuteValidations;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms
 {

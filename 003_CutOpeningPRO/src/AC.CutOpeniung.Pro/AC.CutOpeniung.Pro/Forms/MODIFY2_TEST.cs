@@ -11,21 +11,16 @@ using Tallenex.CyveNex.Extentions.Common;
 using Tallenex.CyveNex.Extentions.Common.Interfaces;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
-using Tallenex.CyveNex.Extentions.Constants;
-using Tallenex.CyveNex.Extentions.Trees;
 using Tallenex.CyveNex.Extentions.Utilities;
-using Tallenex.CyveNex.Extentions.Utilities.F2B;
 using Tallenex.CyveNex.UnitUtilities;
 using TeldaNex.DebugUtilities;
 using TeldaNex.ElementExtentions;
 using TeldaNex.ElementUtils;
-using TeldaNex.GlobalConstants;
 using TeldaNex.Geometry;
 using TeldaNex.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Exception = System.Exception;
-using PelreLiaUtils = TeldaNex.ElementExtentions.PelreLiaUtils;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms
 {

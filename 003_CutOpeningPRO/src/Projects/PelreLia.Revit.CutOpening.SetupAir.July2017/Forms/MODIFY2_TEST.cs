@@ -17,21 +17,9 @@ using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using TeldaNex.ElementExtentions;
 using Tallenex.Mui;
 using ex = TeldaNex.ElementUtils.ElementExtentions;
-using ma = Tallenex.CyveNex.Extentions.ModifyArgs;
-using tr = Tallenex.CyveNex.Extentions.ModifyOpenings.ThreadRunning;
-using cof = Tallenex.CyveNex.Extentions.ModifyOpenings.ConfigMainForm;
-using fu = Tallenex.CyveNex.Extentions.FamilyManager.FamilyUtil;
-using vcol = Tallenex.CyveNex.Extentions.ModifyOpenings.VisibleColumnsUtil;
-using vmp = Tallenex.CyveNex.Extentions.ModifyOpenings.VariousMomentaryPerformances;
 using ui = Tallenex.CyveNex.UnitUtilities;
 using el = TeldaNex.ElementUtils.ElementExtentions;
-using pi = Tallenex.CyveNex.Extentions.ModifyArgs.PostOperation;
-using Sp.Distributed;
-using wm = Tallenex.CyveNex.Extentions.Wiring.WiringManager;
-using sfm = PelreLia.Revit.CutOpening.SetupAir.July2017.CommonUtilitiesCommands.SaveForWeb;
 using ct = Tallenex.CyveNex.CutOpeningPro.Common.GlobalParameters;
-using CutElementsChoise = Tallenex.CyveNex.Extentions.EnableDisableCutOpeningElements;
-using gp = Tallenex.CyveNex.GlobalParameters;
 
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms

@@ -14,12 +14,10 @@ using Tallenex.AppApi;
 using TeldaNex.ElementUtils;
 using TeldaNex.ElementExtentions;
 
-using Autodesk.PELRELIA.ExceptionService;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Autodesk.Revit.DB;
 using Tallenex.CyveNex.CutOpeningPro.Forms.Common;
 using Tallenex.CyveNex.Extentions;
-using Tallenex.CyveNex.Extentions.Forms.Common.Parameters;
 using Tallenex.CyveNex.Extentions.Common.Interfaces;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 

@@ -7,7 +7,6 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 	using System.Linq;
 	using System.Text;
 	using System.Windows.Forms;
-	using Ac.Gui.Forms;
 	using Tallenex.Mui;
 	using Tallenex.CyveNex.Extentions.Common.Controls;
 	using Tallenex.CyveNex.Extentions.Common.Controls.Modify2;
