@@ -1,7 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using Tallenex.CyveNex.CutOpeningPro.Forms.Common;
+using Tallenex.CyveNex.Extentions.Common.Controls;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
+using Tallenex.CyveNex.Extentions;
+using Tallenex.CyveNex.Extentions.Common.Interfaces;
+using Tallenex.CyveNex.Extentions.Common.Openings;
+using TeldaNex.ElementExtentions;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Tallenex.CyveNex.Extentions.Utilities;
 using WelvoDex;
@@ -35,6 +43,41 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
         private PelreLia_CutOut AddOpening(ref PelreLiaElementPair oElementPair, ref int proceededElements, ref int addedElements, bool writeParams = false)
         {
             return new AddOpeningsManager(uiApp).AddOpening(ref oElementPair, ref proceededElements, ref addedElements, _PelreLia_CutOuts, writeParams);
+        }
+
+        /// <summary>
+        /// Read elements: readies the form for an interference report (its browse button reads the report's crossings into the
+        /// grid, OK saves them as a cut-outs XML, "insert now" hands them to the insert form); false when the browser cannot start.
+        /// </summary>
+        public bool ShowDialogReadElementsModeless(UIApplication uiApp, string categorySelectedParametersXmlFile, bool useModelessDialog)
+        {
+            CutDocuments = new CutOpeningDocumentManager(uiApp);
+            this.uiApp = uiApp;
+            elementBrowser.Init(categorySelectedParametersXmlFile);
+            elementBrowser.controler = FormController;
+            FormController.Init("grouping_" + categorySelectedParametersXmlFile, categorySelectedParametersXmlFile);
+            defaultVisibleParams = GetDefaultCutOpeningVisibleParameters();
+            buttonAdjustView.Visible = false;
+            if (!elementBrowser.InitCutOpening(uiApp, new List<Document> { CutDocuments.CurrentProjectDocument }, new List<ElementInfoCS>(), new HashSet<ElementInfoCS>(), defaultVisibleParams))
+            {
+                return false;
+            }
+            elementBrowser._bem = useModelessDialog
+                ? new CutOpeningBidBrowserElementManager(elementBrowser.bidBrowser, GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid, uiApp,
+                    elementBrowser.pnDynamicSection, Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), TaskExecutor.ExecuteTaskModalOrModless)
+                : new BidBrowserElementManagerModify2(elementBrowser.bidBrowser, GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid, uiApp, elementBrowser.pnDynamicSection);
+            elementBrowser._bem.GenerateElementSelectionFunction();
+            (elementBrowser.controler as IModifyElementsController2)?.InitController(ref elementBrowser);
+
+            FormMultiConfigurationController = browseControl;
+            browseControl.InitController(ref elementBrowser, true);
+            browseControl.buttonBrowseClick = btBrowse_ClickReadElements;
+            elementBrowser.bidBrowser.GenericButton.Click += GenericButtonReadElements_Click;
+            buttonOK.Click -= buttonOK_Click;
+            buttonOK.Click += btSaveXML_Click;
+            buttonOK.Enabled = false;
+            EnableDisableControlsCutOpeningReadElements(false);
+            return true;
         }
     }
 }

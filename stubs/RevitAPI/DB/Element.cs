@@ -11,6 +11,8 @@ namespace Autodesk.Revit.DB
         private ElementId _typeId = ElementId.InvalidElementId;
         private readonly Dictionary<Guid, ExtensibleStorage.Entity> _entities = new Dictionary<Guid, ExtensibleStorage.Entity>();
 
+        public static ChangeType GetChangeTypeAny() { return new ChangeType(); }
+
         public Element(Document document)
         {
             Document = document;
@@ -151,8 +153,6 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; }
         public string Name { get; }
-
-        public static ChangeType GetChangeTypeAny() { return new ChangeType(); }
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId)
         {

@@ -9,7 +9,6 @@ using TeldaNex.ElementExtentions;
 using TeldaNex.ElementUtils;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Tallenex.CyveNex.Extentions.Common.Openings;
-using Tallenex.CyveNex.CutOpeningPro.CutOpening;
 
 using Tallenex.CyveNex.CutOpeningPro.Common;
 using Tallenex.CyveNex.CutOpeningPro.Forms.MenuControllers;

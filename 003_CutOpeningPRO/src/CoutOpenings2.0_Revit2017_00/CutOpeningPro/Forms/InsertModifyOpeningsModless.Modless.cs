@@ -17,27 +17,20 @@ using TeldaNex.ElementExtentions;
 using TeldaNex.MepUtils;
 
 using Tallenex.CyveNex.Extentions.Utilities;
-using Tallenex.CyveNex.Extentions.Utilities.CGuid;
 using Tallenex.CyveNex.Extentions.Common.Controls;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify2;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
-using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyControllerTypes;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
-using Tallenex.CyveNex.Extentions.Common.BIDBrowser;
 using Tallenex.CyveNex.Extentions.Common;
 
 using Tallenex.Gui;
 using Tallenex.Gui.Forms;
-using Tallenex.GuiDataGridView;
-using Tallenex.GuiDataGridView.Configurator;
 
 using Tallenex.Products;
 
 using DbParameter = Autodesk.Revit.DB.Parameter;
 
-using DataGridViewEmptyClasses;
 
-using Tallenex.CyveNex.CutOpeningPro.ProcessControllers;
 using Tallenex.CyveNex.CutOpeningPro.Common;
 
 using Tallenex.CyveNex.Extentions.Common.Openings;
