@@ -1,15 +1,72 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
 using Tallenex.CyveNex.CutOpeningPro.FailureHandling;
+using Tallenex.CyveNex.CutOpeningPro.Forms;
+using Tallenex.CyveNex.CutOpeningPro.Forms.MenuControllers;
+using Tallenex.CyveNex.Extentions.Common.Controls;
+using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Xunit;
+using GlobalParameters = Tallenex.CyveNex.CutOpeningPro.Common.GlobalParameters;
 
 namespace CutOpeningPro.Tests
 {
     /// <summary>Issue 8: the openings form MODIFY2_TEST and the jobs behind it.</summary>
     public class OpeningsFormTests
     {
+        private readonly Document _doc = new Document();
+        private readonly UIApplication _uiApp;
+        private readonly Wall _wall;
+        private readonly Floor _floor;
+        private readonly Pipe _pipe;
+        private readonly Duct _duct;
+        private readonly string _report = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".html");
+
+        /// <summary>A pipe through a wall and a duct through a floor.</summary>
+        public OpeningsFormTests()
+        {
+            _uiApp = new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) };
+            CompoundStructureLayer[] layers = { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) };
+            _wall = new Wall(_doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), new WallType(_doc, "W", layers), new Level(_doc, 0.0) { Name = "L1" }, 8);
+            _floor = new Floor(_doc, new FloorType(_doc, "F", layers), new Level(_doc, 10) { Name = "L2" }, new XYZ(0, 2, 0), new XYZ(10, 10, 0));
+            _pipe = new Pipe(_doc, Line.CreateBound(new XYZ(5, -3, 3), new XYZ(5, 3, 3)), 0.5);
+            _duct = new Duct(_doc, Line.CreateBound(new XYZ(2, 5, 8), new XYZ(2, 5, 12)), 1.0, 0.5);
+        }
+
+        /// <summary>
+        /// Read elements, the form as ReadHtmlManager readies it (ReadHtmlManager itself comes in with Core): the report's crossings
+        /// are listed with their hosts, grouped by host category in the tree, and saving is enabled.
+        /// </summary>
+        [Fact]
+        public void ReadElementsListsTheReportsCrossingsGroupedByHost()
+        {
+            File.WriteAllText(_report, "<html><body><table><tr><td></td><td><b>A</b></td><td><b>B</b></td></tr>"
+                + $"<tr><td>1</td><td>Pipes : Pipe Types : Default : id {_pipe.Id.IntegerValue}</td><td>Walls : Basic Wall : W : id {_wall.Id.IntegerValue}</td></tr>"
+                + $"<tr><td>2</td><td>Ducts : Rectangular Duct : Default : id {_duct.Id.IntegerValue}</td><td>Floors : Floor : F : id {_floor.Id.IntegerValue}</td></tr>"
+                + "<tr><td>End of Report</td></tr></table></body></html>");
+            MODIFY2_TEST form = new MODIFY2_TEST { Name = "ReadElementsModless", FormController = new ReadElementsMenuController() };
+            Assert.True(form.ShowDialogReadElementsModeless(_uiApp, "par.xml", true));
+            form.Show();
+            Assert.False(form.buttonOK.Enabled);
+            Assert.Empty(Dialogs.Capture(() => ((BrowseForFileControl)form.FormMultiConfigurationController).buttonBrowseClick(_report, false)));
+
+            List<PelreLiaElementPair> listed = form.elementBrowser._dataTable.Rows.Cast<DataRow>().Select(r => r[GlobalParameters.ElementPairColumnName] as PelreLiaElementPair).Where(p => p != null).ToList();
+            Assert.Equal(new[] { (_pipe.Id.IntegerValue, _wall.Id.IntegerValue, "Walls"), (_duct.Id.IntegerValue, _floor.Id.IntegerValue, "Floors") }.OrderBy(t => t.Item1),
+                listed.Select(p => (p.Main.Id, p.Linked.Id, p.Main.CutCategoryName)).OrderBy(t => t.Item1));
+            Assert.Equal(new[] { "Floors", "Walls" }, form.elementBrowser.bidBrowser.treeView.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+            Assert.True(form.buttonOK.Enabled);
+            form.Close();
+            File.Delete(_report);
+        }
+
         /// <summary>
         /// Adding openings: warnings are deleted, a cut failure is shown once (Skip stops the next ones) and resolved so that
         /// the openings are committed; a failure of another kind is left to Revit.

@@ -149,12 +149,13 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
 
         /// <summary>
         /// Prepares the browser for the openings, whose rows the form builds from the cut-outs: the elements, the columns of the
-        /// stored selected parameters after the default visible ones. False when a document is a family document, where no opening is cut.
+        /// stored selected parameters after the default visible ones; the grid's browser gets the controller. False when a document is a family document, where no opening is cut.
         /// </summary>
         public bool InitCutOpening(UIApplication uiApp, List<Document> documents, List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements, List<string> defaultVisibleColumns)
         {
             bidBrowser._uiApp = uiApp;
             bidBrowser._uidoc = uiApp.ActiveUIDocument;
+            bidBrowser._controler = controler;
             _allElements = elements;
             SelectedParametersInfoList = LoadSelectedParameters();
             selectedParameters = defaultVisibleColumns.Union(SelectedParametersInfoList != null ? SelectedParametersInfoList.Select(p => p.Name) : new string[0]).ToList();

@@ -8,15 +8,17 @@ namespace Tallenex.CyveNex.Extentions
         public static string ColumnName_UNIQUE_ID = "UNIQUE_ID";
         public static string ColumnName_JoinsToElementID = "JoinsToElementID";
         public static string ColumnName_IS_VIRTUAL_ROW = "IS_VIRTUAL_ROW";
-        public static string VIRTUAL_ROW = "VIRTUAL_ROW";
+        /// <summary>The same column as ColumnName_IS_VIRTUAL_ROW, under the name the openings table and its controllers use.</summary>
+        public static string VIRTUAL_ROW = "IS_VIRTUAL_ROW";
         public static string BidBrowserField_AGAElementHid = "AGAElementHid";
         public static string AGAElementHIDParameters_ParameterName = "AGAElementHIDParameters";
         public static string AGAElementHID_All_Parameters_ParameterName = "AGAElementHID_All_Parameters";
         public static string AGARowVisible_ParameterName = "AGARowVisible";
-        public static string BidBrowserField_ZALTEZAElementHid = "ZALTEZAElementHid";
-        public static string ZALTEZAElementHIDParameters_ParameterName = "ZALTEZAElementHIDParameters";
-        public static string ZALTEZAElementHID_All_Parameters_ParameterName = "ZALTEZAElementHID_All_Parameters";
-        public static string ZALTEZARowVisible_ParameterName = "ZALTEZARowVisible";
+        /// <summary>The AGA columns under the newer names the openings form uses with the tables ElementsToDataTableCutOpenig builds.</summary>
+        public static string BidBrowserField_ZALTEZAElementHid = BidBrowserField_AGAElementHid;
+        public static string ZALTEZAElementHIDParameters_ParameterName = AGAElementHIDParameters_ParameterName;
+        public static string ZALTEZAElementHID_All_Parameters_ParameterName = AGAElementHID_All_Parameters_ParameterName;
+        public static string ZALTEZARowVisible_ParameterName = AGARowVisible_ParameterName;
         public static string ColumnName_PelreLiaElementPair = "PelreLiaElementPair";
 
         public static string GroupingParameter_Category = "Category";
