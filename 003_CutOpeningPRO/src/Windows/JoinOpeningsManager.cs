@@ -31,6 +31,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Common
                 if (addedCutOut != null)
                 {
                     pelreLia_CutOuts.AddCutOut(addedCutOut);
+                    pelreLia_CutOuts.RemoveCutOuts(rvtOpenings);
                     Transaction trans = new Transaction(doc, Localization.GetString("commandJoinOpenings"));
                     Tallenex.CyveNex.Extentions.Utilities.FailureHandlingUtilities.SetFailureHandling(ref trans, new OpeningJoinerFailureSwallower());
                     trans.Start();
