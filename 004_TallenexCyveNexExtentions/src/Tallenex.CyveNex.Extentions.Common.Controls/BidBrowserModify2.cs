@@ -149,6 +149,12 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             UpdateTree();
         }
 
+        /// <summary>Shows the dampers' rows, the tree under the active document.</summary>
+        public void InitCutOpeningDampers(UIApplication uiApp, DataTable dataTable, List<string> visibleColumns, BidBrowserControler controler)
+        {
+            Init(uiApp, dataTable, visibleColumns, controler);
+        }
+
         #region tree state
 
         internal List<string> _expandedNodes = new List<string>();

@@ -25,6 +25,9 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public BidBrowserElementManager _bem;
         public bool IncludeCopyValue = true;
 
+        /// <summary>Whether the browser's table is built of the selected parameters only; the dampers' form builds its own.</summary>
+        public bool useCreateTableBySelectedParameters = true;
+
         #region columns and parameters
 
         /// <summary>The file (in the tool's folder) of the parameters chosen for the columns.</summary>
@@ -159,6 +162,12 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             SelectedParametersInfoList = LoadSelectedParameters();
             selectedParameters = defaultVisibleColumns.Union(SelectedParametersInfoList != null ? SelectedParametersInfoList.Select(p => p.Name) : new string[0]).ToList();
             return !documents.Any(d => d.IsFamilyDocument);
+        }
+
+        /// <summary>Prepares the browser for the dampers, whose rows the form builds from the dampers' records; as InitCutOpening.</summary>
+        public bool InitCutOpeningDampers(UIApplication uiApp, List<Document> documents, List<string> defaultVisibleColumns)
+        {
+            return InitCutOpening(uiApp, documents, new List<ElementInfoCS>(), new HashSet<ElementInfoCS>(), defaultVisibleColumns);
         }
 
         /// <summary>Sets the file of the parameters chosen for the columns.</summary>

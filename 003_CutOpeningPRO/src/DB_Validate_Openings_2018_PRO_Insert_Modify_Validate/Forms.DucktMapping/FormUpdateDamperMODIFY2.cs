@@ -13,7 +13,6 @@ namespace Tallenex.CyveNex.CutOpeningPro.DucktMapping.Forms
     using Tallenex.CyveNex.Extentions;
     using Tallenex.CyveNex.Extentions.Common;
     using Tallenex.CyveNex.Extentions.Common.Controls;
-    using Tallenex.CyveNex.Extentions.Common.Controls.AutoSynchronizeComboBox;
     using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
     using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
     using Tallenex.CyveNex.Extentions.Common.Interfaces;
@@ -1266,7 +1265,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.DucktMapping.Forms
             // 
             this.elementBrowser.Dock = System.Windows.Forms.DockStyle.Fill;
             this.elementBrowser.Location = new System.Drawing.Point(9, 9);        
-            this.elementBrowser.bidBrowser.tableLayoutPanelButtons.Controls.Add(this.tableLayoutPanel1, 4, 0);
+            this.elementBrowser.bidBrowser.tableLayoutPanelButtons.Controls.Add(this.tableLayoutPanel1);
             this.elementBrowser.Margin = new System.Windows.Forms.Padding(0);
             this.elementBrowser.Name = "elementBrowser";
             this.elementBrowser.Size = new System.Drawing.Size(10, 10);

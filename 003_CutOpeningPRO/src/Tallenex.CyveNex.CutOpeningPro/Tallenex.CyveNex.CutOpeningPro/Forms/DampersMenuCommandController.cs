@@ -19,6 +19,7 @@ using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Classes;
 using TeldaNex.Utilities;
 using ElementFilter = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 using Group = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.Group;
+using ModifyModlessFormControls = Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 namespace Tallenex.CyveNex.CutOpeningPro.Forms
 {
