@@ -6,6 +6,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Tallenex.CyveNex.CutOpeningPro.DucktMapping;
+using Tallenex.CyveNex.CutOpeningPro.DucktMapping.Forms;
+using Tallenex.CyveNex.CutOpeningPro.Forms;
+using Tallenex.CyveNex.Extentions;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Tallenex.CyveNex.Extentions.Common.Persistence;
@@ -15,6 +19,7 @@ using TeldaNex.ElementExtentions;
 using TeldaNex.MepUtils;
 using Xunit;
 using Utilities = Tallenex.CyveNex.Extentions.Common.Utilities;
+using GlobalParameters = Tallenex.CyveNex.CutOpeningPro.Common.GlobalParameters;
 
 namespace CutOpeningPro.Tests
 {
@@ -108,8 +113,8 @@ namespace CutOpeningPro.Tests
             Assert.Equal("Fire Damper: Rectangular", shown);
         }
 
-        /// <summary>Inserts the damper where the duct crosses the wall and records it, as the insertion does with a mapping saved.</summary>
-        private FamilyInstance InsertAndRecord()
+        /// <summary>Inserts the damper where the duct (the fixture's, at x = 5) crosses the wall and records it, as the insertion does with a mapping saved.</summary>
+        private FamilyInstance InsertAndRecord(Duct duct = null, double x = 5)
         {
             FamilyInstance damper = null;
             InTransaction(_doc, () =>
@@ -118,9 +123,9 @@ namespace CutOpeningPro.Tests
                     GlobalParametersOpenings.Mapping_Documentation, GlobalParametersOpenings.Mapping_Persistance_GUID).SetMappingInfo(new MappingInfo { MappingElementsInfo = {
                         new MappingElementInfo { Family = "Basic Wall", Type = "EI 90", mappedTo = { new MappingElementInfo { Family = "Fire Damper", Type = "Rectangular", connectorProfileType = 1 } } } } });
                 MEPCurve split = null;
-                damper = Utilities.InsertAccesory(_doc, _damper, new XYZ(5, 0, 3), _duct, ref split);
-                DampersProjectInfoPersistence records = DampersProjectInfoPersistence.Init(_doc, true);
-                records.SetDamperInfo(damper.UniqueId, new DamperInfo(damper, _wall, _duct, new PelreLiaCutPoint(new XYZ(5, 0, 3))) { hostOrigin = new PelreLiaCutPoint(XYZ.Zero) });
+                damper = Utilities.InsertAccesory(_doc, _damper, new XYZ(x, 0, 3), duct ?? _duct, ref split);
+                DampersProjectInfoPersistence records = DampersProjectInfoPersistence.InitIfExists(_doc) ?? DampersProjectInfoPersistence.Init(_doc, true);
+                records.SetDamperInfo(damper.UniqueId, new DamperInfo(damper, _wall, duct ?? _duct, new PelreLiaCutPoint(new XYZ(x, 0, 3))) { hostOrigin = new PelreLiaCutPoint(XYZ.Zero) });
                 records.Serialize(false);
             });
             return damper;
@@ -163,6 +168,38 @@ namespace CutOpeningPro.Tests
             manager = new FireDamperManager(_uiApp);
             InTransaction(_doc, () => Assert.Empty(manager.AnalyzeInsertedFireDampers()));
             Assert.Empty(DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo());
+        }
+
+        [Fact]
+        public void The_update_form_lists_the_changed_dampers_moves_the_one_whose_wall_moved_and_removes_the_one_whose_duct_was_deleted()
+        {
+            FamilyInstance moved = InsertAndRecord();
+            FamilyInstance orphan = InsertAndRecord(new Duct(_doc, Line.CreateBound(new XYZ(12, -10, 3), new XYZ(12, 10, 3)), 1.0, 0.5), 12);
+            ConnectorUtils.GetConnectedElementsByPointConnectorElement(orphan).ForEach(p => _doc.Delete(p.element.Id));
+            ElementTransformUtils.MoveElement(_doc, _wall.Id, new XYZ(0, 2, 0));
+            UpdateFireDampersModeless updater = new UpdateFireDampersModeless { uiApp = _uiApp };
+            TaskExecutor.SetModellesTaskExecutor(UpdateFireDampersModeless.EnqueueTask, "Tallenex.CyveNex.Extentions.Modeless_Task_Executor");
+            try
+            {
+                Assert.Empty(Dialogs.Capture(() => InTransaction(_doc, () => updater.ModifyElementsModless(GlobalParameters.File_SelectedParameterDampers))));
+                FormUpdateDamperMODIFY2 form = updater.modifyFormModless;
+                form.Show(); // Mono's Form.Show(owner) finds no WinForms control for Revit's window (FormWrapper), so the form is shown here as the Idling handler would
+                _uiApp.RaiseIdling();
+                Assert.Equal(new[] { (moved.UniqueId, ElementChangeType.PositionChange), (orphan.UniqueId, ElementChangeType.ConnectedElementNotFound) },
+                    form.elementBrowser.bidBrowser.AdditionalInfo.Rows.Cast<DataRow>().Select(r => ((string)r[0], (ElementChangeType)r[1])));
+
+                ((DampersMenuCommandController)form.FormController).DeleteDampersFunction(form.elementBrowser._dataTable.Rows.Cast<DataRow>().Where(r => (string)r[GlobalConstantsBid.ColumnName_UNIQUE_ID] == orphan.UniqueId).ToList());
+                form.buttonOK.PerformClick();
+                _uiApp.RaiseIdling();
+                Assert.True(form.IsDisposed);
+            }
+            finally
+            {
+                TaskExecutor.SetModellesTaskExecutor(null, "Tallenex.CyveNex.Extentions.Modeless_Task_Executor");
+            }
+            Assert.True(((LocationPoint)moved.Location).Point.IsAlmostEqualTo(new XYZ(5, 2, 3)));
+            Assert.Null(_doc.GetElement(orphan.Id));
+            Assert.Equal(moved.UniqueId, DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Single().damperUID);
         }
 
         [Fact]

@@ -164,9 +164,10 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             return !documents.Any(d => d.IsFamilyDocument);
         }
 
-        /// <summary>Prepares the browser for the dampers, whose rows the form builds from the dampers' records; as InitCutOpening.</summary>
+        /// <summary>Prepares the browser for the dampers, whose rows the form builds from the dampers' records, as InitCutOpening; its grid takes the controller.</summary>
         public bool InitCutOpeningDampers(UIApplication uiApp, List<Document> documents, List<string> defaultVisibleColumns)
         {
+            bidBrowser._controler = controler;
             return InitCutOpening(uiApp, documents, new List<ElementInfoCS>(), new HashSet<ElementInfoCS>(), defaultVisibleColumns);
         }
 

@@ -8,7 +8,8 @@ namespace Tallenex.CyveNex.Extentions
         public static string ColumnName_UNIQUE_ID = "UNIQUE_ID";
         public static string ColumnName_JoinsToElementID = "JoinsToElementID";
         public static string ColumnName_IS_VIRTUAL_ROW = "IS_VIRTUAL_ROW";
-        public static string VIRTUAL_ROW = "VIRTUAL_ROW";
+        /// <summary>The same column as ColumnName_IS_VIRTUAL_ROW: the files add it under one name and fill or read it under the other.</summary>
+        public static string VIRTUAL_ROW = "IS_VIRTUAL_ROW";
         public static string BidBrowserField_AGAElementHid = "AGAElementHid";
         public static string AGAElementHIDParameters_ParameterName = "AGAElementHIDParameters";
         public static string AGAElementHID_All_Parameters_ParameterName = "AGAElementHID_All_Parameters";
