@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
@@ -113,15 +114,21 @@ namespace CutOpeningPro.Tests
             Assert.Equal("Fire Damper: Rectangular", shown);
         }
 
+        /// <summary>Saves the mapping of the wall type to the rectangular damper type.</summary>
+        private void SaveMapping()
+        {
+            MappingProjectInfoPersistance.InitPersistance(_doc, GlobalParametersOpenings.Mapping_SchemaName, GlobalParametersOpenings.Mapping_FieldName,
+                GlobalParametersOpenings.Mapping_Documentation, GlobalParametersOpenings.Mapping_Persistance_GUID).SetMappingInfo(new MappingInfo { MappingElementsInfo = {
+                    new MappingElementInfo { Family = "Basic Wall", Type = "EI 90", mappedTo = { new MappingElementInfo { Family = "Fire Damper", Type = "Rectangular", connectorProfileType = 1 } } } } });
+        }
+
         /// <summary>Inserts the damper where the duct (the fixture's, at x = 5) crosses the wall and records it, as the insertion does with a mapping saved.</summary>
         private FamilyInstance InsertAndRecord(Duct duct = null, double x = 5)
         {
             FamilyInstance damper = null;
             InTransaction(_doc, () =>
             {
-                MappingProjectInfoPersistance.InitPersistance(_doc, GlobalParametersOpenings.Mapping_SchemaName, GlobalParametersOpenings.Mapping_FieldName,
-                    GlobalParametersOpenings.Mapping_Documentation, GlobalParametersOpenings.Mapping_Persistance_GUID).SetMappingInfo(new MappingInfo { MappingElementsInfo = {
-                        new MappingElementInfo { Family = "Basic Wall", Type = "EI 90", mappedTo = { new MappingElementInfo { Family = "Fire Damper", Type = "Rectangular", connectorProfileType = 1 } } } } });
+                SaveMapping();
                 MEPCurve split = null;
                 damper = Utilities.InsertAccesory(_doc, _damper, new XYZ(x, 0, 3), duct ?? _duct, ref split);
                 DampersProjectInfoPersistence records = DampersProjectInfoPersistence.InitIfExists(_doc) ?? DampersProjectInfoPersistence.Init(_doc, true);
@@ -132,16 +139,47 @@ namespace CutOpeningPro.Tests
         }
 
         [Fact]
-        public void Insert_puts_the_damper_in_the_duct_at_the_crossing_splits_and_joins_the_duct_and_records_it()
+        public void Insert_reads_the_interference_report_and_puts_the_mapped_damper_in_the_duct_at_the_crossing_splits_and_joins_the_duct_and_records_it()
         {
-            FamilyInstance damper = InsertAndRecord();
+            string report = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".html");
+            File.WriteAllText(report, "<html><head><title>Interference Report</title></head><body><table><tr><td></td><td><b>A</b></td><td><b>B</b></td></tr>"
+                + $"<tr><td>1</td><td>Ducts : Rectangular Duct : Default : id {_duct.Id.IntegerValue}</td><td>Walls : Basic Wall : EI 90 : id {_wall.Id.IntegerValue}</td></tr>"
+                + "<tr><td>End of Report</td></tr></table></body></html>");
+            Result result = Result.Failed;
+            List<string> texts = null;
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+                    if (dialog != null)
+                    {
+                        timer.Stop();
+                        dialog.BeginInvoke(new System.Action(() =>
+                        {
+                            dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = report;
+                            dialog.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+                        }));
+                    }
+                };
+                timer.Start();
+                InTransaction(_doc, () =>
+                {
+                    SaveMapping();
+                    texts = Dialogs.Capture(() => result = new FireDamperManager(_uiApp).InsertDuctAccesories());
+                });
+            }
+            File.Delete(report);
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Empty(texts);
+            FamilyInstance damper = (FamilyInstance)_doc.GetElement(new ElementId(DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Single().damperID));
+            Assert.Equal(_damper.Id, damper.Symbol.Id);
             List<Connector> ends = ConnectorUtils.GetConnectors(damper);
             Assert.True(ends.OrderBy(c => c.Origin.Y).Zip(new[] { new XYZ(5, -0.5, 3), new XYZ(5, 0.5, 3) }, (c, p) => c.Origin.IsAlmostEqualTo(p)).All(b => b));
             Assert.All(ends, c => Assert.Equal((1.0, 0.5), (c.Width, c.Height)));
             Duct rest = (Duct)ConnectorUtils.GetConnectedElements(ends.Single(c => c.Origin.Y > 0), (BuiltInCategory?)null).Single();
             Assert.All(new[] { _duct, rest }, d => Assert.Equal(9.5, ((LocationCurve)d.Location).Curve.Length, 9));
             Assert.Equal(new[] { _duct.Id, rest.Id }, ConnectorUtils.GetConnectedElementsByPointConnectorElement(damper).Select(p => p.element.Id).OrderBy(i => i.IntegerValue));
-            Assert.Equal(damper.UniqueId, DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Single().damperUID);
         }
 
         [Fact]
