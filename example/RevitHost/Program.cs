@@ -38,9 +38,11 @@ namespace RevitHost
             Assembly addIn = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AddInAssembly));
             Console.WriteLine("Model '" + args[0] + "': " + new FilteredElementCollector(document).GetElementCount() + " elements");
 
-            // Revit shows an add-in's dialogs to a user; here each is printed and closed.
+            // Revit's main window owns the add-in's forms; the dialogs it shows a user are printed here and closed.
+            Form mainWindow = new Form { Text = "Revit (stand-in host)", ShowInTaskbar = false, WindowState = FormWindowState.Minimized };
+            mainWindow.Show();
             Timer dialogs = new Timer { Interval = 100 };
-            dialogs.Tick += (sender, e) => CloseDialogs();
+            dialogs.Tick += (sender, e) => CloseDialogs(mainWindow);
             dialogs.Start();
 
             UIControlledApplication application = new UIControlledApplication();
@@ -61,9 +63,9 @@ namespace RevitHost
             return 0;
         }
 
-        private static void CloseDialogs()
+        private static void CloseDialogs(Form mainWindow)
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != mainWindow).ToList())
             {
                 FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 Console.WriteLine("Dialog '" + form.Text + "': " + (text?.GetValue(form) ?? form.GetType().Name));
