@@ -17,7 +17,7 @@ namespace RevitHost
     /// <summary>
     /// Does Revit's part for the add-in, with Revit's stand-in: opens a model from a text file, loads the add-in as Revit's
     /// manifest names it, starts it, prints its ribbon and docked menu, and runs a command on the model.
-    /// Usage: RevitHost.exe model.txt [command class name]
+    /// Usage: RevitHost.exe model.txt [command class name] [--light]   (--light: the add-in's LIGHT edition)
     /// </summary>
     public static class Program
     {
@@ -25,8 +25,14 @@ namespace RevitHost
         private const string StartUpClass = "Tallenex.CyveNex.CutOpeningPro.Applications.StartUp";
         private const string DocableMenuClass = "Tallenex.CyveNex.CutOpeningPro.Menu.DocableAppLauncher";
 
-        public static int Main(string[] args)
+        public static int Main(string[] arguments)
         {
+            string[] args = arguments.Where(a => a != "--light").ToArray();
+            if (arguments.Contains("--light"))
+            {
+                Tallenex.CyveNex.Extentions.Common.Openings.GlobalParametersOpenings.PRO = false;
+                Tallenex.CyveNex.Extentions.Common.Openings.GlobalParametersOpenings.LIGHT = true;
+            }
             if (args.Length < 1)
             {
                 Console.WriteLine("Usage: RevitHost.exe <model file> [command class name]");

@@ -60,9 +60,9 @@ namespace CutOpeningPro.Tests
 
         public string[] CheckPackage()
         {
-            bool ok = false;
-            List<string> texts = Dialogs.Capture(() => ok = Tallenex.CyveNex.CutOpeningPro.CheckCurrentPackageAndSoftware.Check());
-            return new[] { ok.ToString() }.Concat(texts).ToArray();
+            Autodesk.Revit.UI.Result result = Autodesk.Revit.UI.Result.Succeeded;
+            List<string> texts = Dialogs.Capture(() => result = new Tallenex.CyveNex.CutOpeningPro.Applications.StartUp().OnStartup(new Autodesk.Revit.UI.UIControlledApplication()));
+            return new[] { result.ToString() }.Concat(texts).ToArray();
         }
 
         public string[] Addresses()

@@ -34,10 +34,10 @@ namespace CutOpeningPro.Tests
         }
 
         [Fact]
-        public void A_product_without_this_component_or_without_a_definition_fails_the_check_with_the_code_s_error()
+        public void A_product_without_this_component_or_without_a_definition_makes_OnStartup_fail_with_the_code_s_error()
         {
             string[] noComponent = Sandbox.Run(ProductXml("OtherTool"), sandbox => sandbox.CheckPackage());
-            Assert.Equal("False", noComponent[0]);
+            Assert.Equal("Failed", noComponent[0]);
             Assert.Contains("Unable to load product information", noComponent[1]);
             Assert.Contains("Software 'CutOpeningPro' not found in product 'Tools4Revit.CutOpening'", noComponent[2]);
 

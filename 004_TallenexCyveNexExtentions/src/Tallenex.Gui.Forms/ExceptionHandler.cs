@@ -6,13 +6,17 @@ namespace Tallenex.Gui.Forms
     public class ExceptionHandler
     {
         /// <summary>
-        /// Shows an unexpected error with its type, message and where it happened.
+        /// Shows an unexpected error: its message and those of its causes, with where the first cause happened.
         /// </summary>
         public static void Show(Exception exception)
         {
-            Exception inner = exception.InnerException ?? exception;
-            MessageBox.Show(inner.GetType().Name + ": " + inner.Message + Environment.NewLine + Environment.NewLine + inner.StackTrace,
-                "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            string text = exception.GetType().Name + ": " + exception.Message;
+            Exception cause = exception;
+            for (; cause.InnerException != null; cause = cause.InnerException)
+            {
+                text += Environment.NewLine + cause.InnerException.GetType().Name + ": " + cause.InnerException.Message;
+            }
+            MessageBox.Show(text + Environment.NewLine + Environment.NewLine + cause.StackTrace, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
 }
