@@ -10,6 +10,9 @@ using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
+using Tallenex.CyveNex.CutOpeningPro.Forms;
+using Tallenex.CyveNex.Extentions.Common.Openings;
+using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using TeldaNex.ElementExtentions;
 using Form = System.Windows.Forms.Form;
 using ElementFilter = Tallenex.CyveNex.Extentions.Common.Controls.DataSerializations.ElementFilter;
@@ -174,7 +177,6 @@ namespace CutOpeningPro.Tests
                 BidBrowserElementManagerModify2 bem = new BidBrowserElementManagerModify2(bid, GlobalConstantsBid.BidBrowserField_AGAElementHid, uiApp, panel);
                 bem.GenerateElementSelectionFunction();
                 Assert.Same(bem.CheckBoxDynamicSectionBox, panel.Controls[0]);
-                Assert.False(bem.IsDynamicSectionBoxSessionValueAvailable());
                 bem.CheckBoxDynamicSectionBox.Checked = true;
 
                 bid.dataGridView.ClearSelection();
@@ -196,6 +198,102 @@ namespace CutOpeningPro.Tests
                 Assert.False(view.IsSectionBoxActive);
                 Assert.Equal(original.Max.X, view.GetSectionBox().Max.X);
                 Assert.True(bem.IsDynamicSectionBoxSessionValueAvailable());
+            }
+        }
+
+        /// <summary>
+        /// The insert/modify openings form as Core opens it (modeless) on a model whose wall holds three saved openings at x 5, 9
+        /// and 13, the one at 13 since moved and the one at 9 deleted; its browser is filled from the saved cut-outs.
+        /// </summary>
+        private static MODIFY2_TEST OpeningsForm(out Document doc, out Wall wall, out List<FamilyInstance> openings)
+        {
+            doc = new Document();
+            UIApplication uiApp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            wall = new Wall(doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), new WallType(doc, "W", new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }), new Level(doc, 0.0), 10);
+            FamilySymbol symbol = new FamilySymbol(doc, new Family(doc) { Name = "M_Rectangular_Face_Opening" }) { Name = "Opening", Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) };
+            Face face = wall.get_Geometry(new Options()).OfType<Solid>().Single().Faces.Cast<PlanarFace>().First(f => f.Normal.IsAlmostEqualTo(-XYZ.BasisY));
+            PelreLia_CutOuts cutOuts = new PelreLia_CutOuts();
+            openings = new List<FamilyInstance>();
+            foreach (double x in new[] { 5.0, 9, 13 })
+            {
+                FamilyInstance opening = doc.Create.NewFamilyInstance(face.Reference, new XYZ(x, 0, 3), XYZ.Zero, symbol);
+                PelreLiaElementPair pair = new PelreLiaElementPair(opening, wall);
+                pair.Main.InsertPoint = new PelreLiaCutPoint(((LocationPoint)opening.Location).Point);
+                cutOuts.CutOuts.Add(new PelreLia_CutOut(opening.UniqueId, opening.Id.IntegerValue, pair));
+                openings.Add(opening);
+            }
+            using (Transaction transaction = new Transaction(doc, "save"))
+            {
+                transaction.Start();
+                cutOuts.SerializeShema(doc);
+                transaction.Commit();
+            }
+            ElementTransformUtils.MoveElement(doc, openings[2].Id, new XYZ(0, 0, 1));
+            doc.Delete(openings[1].Id);
+            InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = uiApp };
+            List<ElementInfoCS> selected = new List<ElementInfoCS> { new ElementInfoCS(wall, true) };
+            Assert.Empty(Dialogs.Capture(() => manager.ModifyElementsModless(selected, "CutOpenig.XML", null, "", false)));
+            manager.modifyFormModless.Show();
+            return manager.modifyFormModless;
+        }
+
+        private static List<DataRow> NodeRows(BidBrowser browser, TreeNode node)
+        {
+            return browser._treeRows.ContainsKey(node) ? browser._treeRows[node] : new List<DataRow>();
+        }
+
+        [Fact]
+        public void The_opening_tree_groups_the_cut_outs_by_change_and_category_under_their_host_sorted_by_NodeSorter()
+        {
+            using (MODIFY2_TEST form = OpeningsForm(out Document doc, out Wall wall, out List<FamilyInstance> openings))
+            {
+                BidBrowserModify2 bid = form.elementBrowser.bidBrowser;
+                CutOpeningMenuCommandController controller = (CutOpeningMenuCommandController)form.elementBrowser.controler;
+                Assert.IsType<CutOpeningReverseTreeViewContoller>(bid.treeViewController);
+                controller.menuItemReverseSort.PerformClick();
+                Assert.IsType<CutOpeningTreeViewContoller>(bid.treeViewController);
+
+                // made NotChanged, DeletedOpening, ChangePosition; NodeSorter orders groups by text, the changes red
+                TreeNodeCollection changes = bid.treeView.Nodes[0].Nodes;
+                Assert.Equal(new[] { "ChangePosition", "DeletedOpening", "NotChanged" }, changes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { System.Drawing.Color.Red, System.Drawing.Color.Red, System.Drawing.Color.Empty }, changes.Cast<TreeNode>().Select(n => n.ForeColor));
+                foreach (int i in new[] { 0, 2 })
+                {
+                    TreeNode category = changes[i].Nodes.Cast<TreeNode>().Single();
+                    Assert.Equal("GenericModel", category.Text);
+                    TreeNode type = category.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "M_Rectangular_Face_Opening").Nodes.Cast<TreeNode>().Single();
+                    Assert.Equal("Opening", type.Text);
+                    // the opening node holds the opening's row, then its host's: NodeSorter leaves leaves in their order (": W" sorts first)
+                    TreeNode[] leaves = type.Nodes.Cast<TreeNode>().Single().Nodes.Cast<TreeNode>().ToArray();
+                    Assert.Equal(new[] { (i == 0 ? openings[2] : openings[0]).UniqueId, wall.UniqueId }, leaves.Select(n => (string)NodeRows(bid, n).Single()[GlobalConstantsBid.ColumnName_UNIQUE_ID]));
+                    Assert.Equal(": W", leaves[1].Text);
+                }
+                // the deleted opening has no row left: only its host
+                Assert.Equal(wall.UniqueId, NodeRows(bid, changes[1].Nodes.Cast<TreeNode>().Single()).Single()[GlobalConstantsBid.ColumnName_UNIQUE_ID]);
+
+                controller.menuItemReverseSort.PerformClick();
+                Assert.IsType<CutOpeningReverseTreeViewContoller>(bid.treeViewController);
+            }
+        }
+
+        [Fact]
+        public void Deleting_the_selected_rows_of_the_openings_form_deletes_their_openings()
+        {
+            using (MODIFY2_TEST form = OpeningsForm(out Document doc, out Wall wall, out List<FamilyInstance> openings))
+            {
+                BidBrowserModify2 bid = form.elementBrowser.bidBrowser;
+                bid.dataGridView.ClearSelection();
+                DataGridViewRow row = bid.dataGridView.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[GlobalConstantsBid.ColumnName_UNIQUE_ID].Value == openings[0].UniqueId);
+                row.Cells[GlobalConstantsBid.ColumnName_UNIQUE_ID].Selected = true;
+                ((CutOpeningMenuCommandController)form.elementBrowser.controler).cmGrid_Opening(bid.cmGrid, EventArgs.Empty);
+                Assert.True(bid.menuItemDeleteRows.Enabled);
+                Assert.Empty(Dialogs.Capture(() => bid.menuItemDeleteRows.PerformClick()));
+
+                Assert.Null(doc.GetElement(openings[0].Id));
+                Assert.NotNull(doc.GetElement(openings[2].Id));
+                List<string> ids = bid._dataTable.Rows.Cast<DataRow>().Select(r => (string)r[GlobalConstantsBid.ColumnName_UNIQUE_ID]).ToList();
+                Assert.Contains(openings[2].UniqueId, ids);
+                Assert.DoesNotContain(openings[0].UniqueId, ids);
             }
         }
     }

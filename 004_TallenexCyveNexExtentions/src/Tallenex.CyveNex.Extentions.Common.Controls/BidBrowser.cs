@@ -60,7 +60,8 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             splitContainer.Panel2.Controls.Add(tableLayoutPanel);
             Controls.Add(splitContainer);
 
-            cmGrid.Items.AddRange(new ToolStripItem[] { menuItemChangeValue, menuItemSelectColumn, menuItemFilterBySelectedData, menuItemRemoveFilter, new ToolStripSeparator(), menuItemDeleteRows });
+            // the controllers put their commands two places after "delete rows", before the filters
+            cmGrid.Items.AddRange(new ToolStripItem[] { menuItemChangeValue, menuItemSelectColumn, new ToolStripSeparator(), menuItemDeleteRows, new ToolStripSeparator(), menuItemFilterBySelectedData, menuItemRemoveFilter });
             dataGridView.ContextMenuStrip = cmGrid;
             menuItemChangeValue.Click += miChangeValue_Click;
             menuItemSelectColumn.Click += (s, e) => SelectColumn();

@@ -8,6 +8,7 @@ using Autodesk.Revit.UI;
 using TeldaNex.ElementExtentions;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify3.Interfaces;
+using Tallenex.CyveNex.Extentions.Common.Openings;
 
 namespace Tallenex.CyveNex.Extentions.Common.Controls
 {
@@ -229,26 +230,41 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
 
         #region change nodes
 
-        /// <summary>Under the parent, the node of each of the fields' values in the additional info row in turn, made where missing; the last one.</summary>
+        /// <summary>
+        /// Under the parent, the node of each of the fields' values in the additional info row in turn, made where missing; the last one.
+        /// A change type's node is captioned with its name and styled as ElementChangeTypeUtils marks it.
+        /// </summary>
         public TreeNode FindCreteChangeRow(TreeNode parent, DataRow additionalInfoRow, List<string> fields)
         {
-            foreach (string field in fields.Where(f => additionalInfoRow.Table.Columns.Contains(f)))
+            return FindCreateChangeRow(parent, additionalInfoRow, fields, ElementChangeTypeUtils.GetName);
+        }
+
+        /// <summary>As FindCreteChangeRow, a change type captioned as the dampers' tree names it.</summary>
+        public TreeNode FindCreateChangeRowDamper(TreeNode parent, DataRow additionalInfoRow, List<string> fields)
+        {
+            return FindCreateChangeRow(parent, additionalInfoRow, fields, ElementChangeTypeUtils.GetNameForDamper);
+        }
+
+        private static TreeNode FindCreateChangeRow(TreeNode parent, DataRow additionalInfoRow, List<string> fields, Func<ElementChangeType, string> changeTypeName)
+        {
+            foreach (DataColumn column in fields.Where(f => additionalInfoRow.Table.Columns.Contains(f)).Select(f => additionalInfoRow.Table.Columns[f]))
             {
-                object value = additionalInfoRow[field];
-                TreeNode match = parent.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Tag is TreeViewTag && ((TreeViewTag)n.Tag).FieldName == field && Equals(((TreeViewTag)n.Tag).FieldValue, value));
+                object value = additionalInfoRow[column];
+                TreeNode match = parent.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Tag is TreeViewTag && ((TreeViewTag)n.Tag).FieldName == column.ColumnName && Equals(((TreeViewTag)n.Tag).FieldValue, value));
                 if (match == null)
                 {
-                    match = parent.Nodes.Add(value.ToString());
-                    match.Tag = new TreeViewTag(field, value, value.ToString());
+                    // a column of an enumeration keeps its values as numbers: the tag keeps the number, the caption names the member
+                    object member = column.DataType.IsEnum && value != DBNull.Value ? Enum.ToObject(column.DataType, value) : value;
+                    bool isChangeType = member is ElementChangeType;
+                    string caption = isChangeType ? changeTypeName((ElementChangeType)member) : member.ToString();
+                    TreeViewTag tag = new TreeViewTag(column.ColumnName, value, caption, isChangeType ? ElementChangeTypeUtils.GetTreeViewNodeStyle((ElementChangeType)member) : null);
+                    match = parent.Nodes.Add(caption);
+                    match.Tag = tag;
+                    tag.ApplyStyleToNode(match);
                 }
                 parent = match;
             }
             return parent;
-        }
-
-        public TreeNode FindCreateChangeRowDamper(TreeNode parent, DataRow additionalInfoRow, List<string> fields)
-        {
-            return FindCreteChangeRow(parent, additionalInfoRow, fields);
         }
 
         #endregion

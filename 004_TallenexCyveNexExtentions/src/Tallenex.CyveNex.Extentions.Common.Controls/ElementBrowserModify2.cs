@@ -152,10 +152,12 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
 
         /// <summary>
         /// Prepares the browser for the openings, whose rows the form builds from the cut-outs: the elements, the columns of the
-        /// stored selected parameters after the default visible ones. False when a document is a family document, where no opening is cut.
+        /// stored selected parameters after the default visible ones; its grid takes the controller. False when a document is a family
+        /// document, where no opening is cut.
         /// </summary>
         public bool InitCutOpening(UIApplication uiApp, List<Document> documents, List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements, List<string> defaultVisibleColumns)
         {
+            bidBrowser._controler = controler;
             bidBrowser._uiApp = uiApp;
             bidBrowser._uidoc = uiApp.ActiveUIDocument;
             _allElements = elements;
@@ -164,10 +166,9 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             return !documents.Any(d => d.IsFamilyDocument);
         }
 
-        /// <summary>Prepares the browser for the dampers, whose rows the form builds from the dampers' records, as InitCutOpening; its grid takes the controller.</summary>
+        /// <summary>Prepares the browser for the dampers, whose rows the form builds from the dampers' records, as InitCutOpening.</summary>
         public bool InitCutOpeningDampers(UIApplication uiApp, List<Document> documents, List<string> defaultVisibleColumns)
         {
-            bidBrowser._controler = controler;
             return InitCutOpening(uiApp, documents, new List<ElementInfoCS>(), new HashSet<ElementInfoCS>(), defaultVisibleColumns);
         }
 

@@ -14,10 +14,11 @@ namespace Tallenex.CyveNex.Extentions
         public static string AGAElementHIDParameters_ParameterName = "AGAElementHIDParameters";
         public static string AGAElementHID_All_Parameters_ParameterName = "AGAElementHID_All_Parameters";
         public static string AGARowVisible_ParameterName = "AGARowVisible";
-        public static string BidBrowserField_ZALTEZAElementHid = "ZALTEZAElementHid";
-        public static string ZALTEZAElementHIDParameters_ParameterName = "ZALTEZAElementHIDParameters";
-        public static string ZALTEZAElementHID_All_Parameters_ParameterName = "ZALTEZAElementHID_All_Parameters";
-        public static string ZALTEZARowVisible_ParameterName = "ZALTEZARowVisible";
+        /// <summary>The same columns as the AGA ones: the browser's table adds them under the AGA names, the forms read them under these.</summary>
+        public static string BidBrowserField_ZALTEZAElementHid = "AGAElementHid";
+        public static string ZALTEZAElementHIDParameters_ParameterName = "AGAElementHIDParameters";
+        public static string ZALTEZAElementHID_All_Parameters_ParameterName = "AGAElementHID_All_Parameters";
+        public static string ZALTEZARowVisible_ParameterName = "AGARowVisible";
         public static string ColumnName_PelreLiaElementPair = "PelreLiaElementPair";
 
         public static string GroupingParameter_Category = "Category";

@@ -149,7 +149,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
         private bool _lockCutOffset = false;
         private bool _lockOpeningShape = false;
         private CORvtCut _cut;
-        private bool _isFraction = true;
+        private bool _isFraction = false;
 
         #endregion FIELDS
 
