@@ -77,3 +77,24 @@ namespace CutOpeningPro.Tests
         }
     }
 }
+
+namespace CutOpeningPro.Tests
+{
+    /// <summary>Each test run keeps the tool's application-data files (settings the forms save) in a folder of its own.</summary>
+    internal static class TestRun
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void UseFreshApplicationData()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "CutOpeningPro.Tests." + Guid.NewGuid()));
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
+}
