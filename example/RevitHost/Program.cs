@@ -17,7 +17,7 @@ namespace RevitHost
     /// <summary>
     /// Does Revit's part for the add-in, with Revit's stand-in: opens a model from a text file, loads the add-in as Revit's
     /// manifest names it, starts it, prints its ribbon and docked menu, and runs a command on the model.
-    /// Usage: RevitHost.exe model.txt [command class name]
+    /// Usage: RevitHost.exe model.txt [command class name] [--light]   (--light: the add-in's LIGHT edition)
     /// </summary>
     public static class Program
     {
@@ -25,8 +25,14 @@ namespace RevitHost
         private const string StartUpClass = "Tallenex.CyveNex.CutOpeningPro.Applications.StartUp";
         private const string DocableMenuClass = "Tallenex.CyveNex.CutOpeningPro.Menu.DocableAppLauncher";
 
-        public static int Main(string[] args)
+        public static int Main(string[] arguments)
         {
+            string[] args = arguments.Where(a => a != "--light").ToArray();
+            if (arguments.Contains("--light"))
+            {
+                Tallenex.CyveNex.Extentions.Common.Openings.GlobalParametersOpenings.PRO = false;
+                Tallenex.CyveNex.Extentions.Common.Openings.GlobalParametersOpenings.LIGHT = true;
+            }
             if (args.Length < 1)
             {
                 Console.WriteLine("Usage: RevitHost.exe <model file> [command class name]");
@@ -38,9 +44,11 @@ namespace RevitHost
             Assembly addIn = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AddInAssembly));
             Console.WriteLine("Model '" + args[0] + "': " + new FilteredElementCollector(document).GetElementCount() + " elements");
 
-            // Revit shows an add-in's dialogs to a user; here each is printed and closed.
+            // Revit's main window owns the add-in's forms; the dialogs it shows a user are printed here and closed.
+            Form mainWindow = new Form { Text = "Revit (stand-in host)", ShowInTaskbar = false, WindowState = FormWindowState.Minimized };
+            mainWindow.Show();
             Timer dialogs = new Timer { Interval = 100 };
-            dialogs.Tick += (sender, e) => CloseDialogs();
+            dialogs.Tick += (sender, e) => CloseDialogs(mainWindow);
             dialogs.Start();
 
             UIControlledApplication application = new UIControlledApplication();
@@ -61,9 +69,9 @@ namespace RevitHost
             return 0;
         }
 
-        private static void CloseDialogs()
+        private static void CloseDialogs(Form mainWindow)
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != mainWindow).ToList())
             {
                 FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 Console.WriteLine("Dialog '" + form.Text + "': " + (text?.GetValue(form) ?? form.GetType().Name));

@@ -60,9 +60,9 @@ namespace CutOpeningPro.Tests
 
         public string[] CheckPackage()
         {
-            bool ok = false;
-            List<string> texts = Dialogs.Capture(() => ok = Tallenex.CyveNex.CutOpeningPro.CheckCurrentPackageAndSoftware.Check());
-            return new[] { ok.ToString() }.Concat(texts).ToArray();
+            Autodesk.Revit.UI.Result result = Autodesk.Revit.UI.Result.Succeeded;
+            List<string> texts = Dialogs.Capture(() => result = new Tallenex.CyveNex.CutOpeningPro.Applications.StartUp().OnStartup(new Autodesk.Revit.UI.UIControlledApplication()));
+            return new[] { result.ToString() }.Concat(texts).ToArray();
         }
 
         public string[] Addresses()
@@ -75,5 +75,26 @@ namespace CutOpeningPro.Tests
         {
             return Tallenex.CyveNex.Extentions.VersionCheck.VersionCheck.IsUpdateRequiredForCurrentBuild("Tools4Revit.CutOpening", minor, major, build);
         }
+    }
+}
+
+namespace CutOpeningPro.Tests
+{
+    /// <summary>Each test run keeps the tool's application-data files (settings the forms save) in a folder of its own.</summary>
+    internal static class TestRun
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void UseFreshApplicationData()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "CutOpeningPro.Tests." + Guid.NewGuid()));
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }

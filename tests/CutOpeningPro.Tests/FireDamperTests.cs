@@ -1,11 +1,16 @@
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Tallenex.CyveNex.CutOpeningPro.DucktMapping;
+using Tallenex.CyveNex.CutOpeningPro.DucktMapping.Forms;
+using Tallenex.CyveNex.CutOpeningPro.Forms;
+using Tallenex.CyveNex.Extentions;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Tallenex.CyveNex.Extentions.Common.Persistence;
@@ -15,6 +20,7 @@ using TeldaNex.ElementExtentions;
 using TeldaNex.MepUtils;
 using Xunit;
 using Utilities = Tallenex.CyveNex.Extentions.Common.Utilities;
+using GlobalParameters = Tallenex.CyveNex.CutOpeningPro.Common.GlobalParameters;
 
 namespace CutOpeningPro.Tests
 {
@@ -108,35 +114,72 @@ namespace CutOpeningPro.Tests
             Assert.Equal("Fire Damper: Rectangular", shown);
         }
 
-        /// <summary>Inserts the damper where the duct crosses the wall and records it, as the insertion does with a mapping saved.</summary>
-        private FamilyInstance InsertAndRecord()
+        /// <summary>Saves the mapping of the wall type to the rectangular damper type.</summary>
+        private void SaveMapping()
+        {
+            MappingProjectInfoPersistance.InitPersistance(_doc, GlobalParametersOpenings.Mapping_SchemaName, GlobalParametersOpenings.Mapping_FieldName,
+                GlobalParametersOpenings.Mapping_Documentation, GlobalParametersOpenings.Mapping_Persistance_GUID).SetMappingInfo(new MappingInfo { MappingElementsInfo = {
+                    new MappingElementInfo { Family = "Basic Wall", Type = "EI 90", mappedTo = { new MappingElementInfo { Family = "Fire Damper", Type = "Rectangular", connectorProfileType = 1 } } } } });
+        }
+
+        /// <summary>Inserts the damper where the duct (the fixture's, at x = 5) crosses the wall and records it, as the insertion does with a mapping saved.</summary>
+        private FamilyInstance InsertAndRecord(Duct duct = null, double x = 5)
         {
             FamilyInstance damper = null;
             InTransaction(_doc, () =>
             {
-                MappingProjectInfoPersistance.InitPersistance(_doc, GlobalParametersOpenings.Mapping_SchemaName, GlobalParametersOpenings.Mapping_FieldName,
-                    GlobalParametersOpenings.Mapping_Documentation, GlobalParametersOpenings.Mapping_Persistance_GUID).SetMappingInfo(new MappingInfo { MappingElementsInfo = {
-                        new MappingElementInfo { Family = "Basic Wall", Type = "EI 90", mappedTo = { new MappingElementInfo { Family = "Fire Damper", Type = "Rectangular", connectorProfileType = 1 } } } } });
+                SaveMapping();
                 MEPCurve split = null;
-                damper = Utilities.InsertAccesory(_doc, _damper, new XYZ(5, 0, 3), _duct, ref split);
-                DampersProjectInfoPersistence records = DampersProjectInfoPersistence.Init(_doc, true);
-                records.SetDamperInfo(damper.UniqueId, new DamperInfo(damper, _wall, _duct, new PelreLiaCutPoint(new XYZ(5, 0, 3))) { hostOrigin = new PelreLiaCutPoint(XYZ.Zero) });
+                damper = Utilities.InsertAccesory(_doc, _damper, new XYZ(x, 0, 3), duct ?? _duct, ref split);
+                DampersProjectInfoPersistence records = DampersProjectInfoPersistence.InitIfExists(_doc) ?? DampersProjectInfoPersistence.Init(_doc, true);
+                records.SetDamperInfo(damper.UniqueId, new DamperInfo(damper, _wall, duct ?? _duct, new PelreLiaCutPoint(new XYZ(x, 0, 3))) { hostOrigin = new PelreLiaCutPoint(XYZ.Zero) });
                 records.Serialize(false);
             });
             return damper;
         }
 
         [Fact]
-        public void Insert_puts_the_damper_in_the_duct_at_the_crossing_splits_and_joins_the_duct_and_records_it()
+        public void Insert_reads_the_interference_report_and_puts_the_mapped_damper_in_the_duct_at_the_crossing_splits_and_joins_the_duct_and_records_it()
         {
-            FamilyInstance damper = InsertAndRecord();
+            string report = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".html");
+            File.WriteAllText(report, "<html><head><title>Interference Report</title></head><body><table><tr><td></td><td><b>A</b></td><td><b>B</b></td></tr>"
+                + $"<tr><td>1</td><td>Ducts : Rectangular Duct : Default : id {_duct.Id.IntegerValue}</td><td>Walls : Basic Wall : EI 90 : id {_wall.Id.IntegerValue}</td></tr>"
+                + "<tr><td>End of Report</td></tr></table></body></html>");
+            Result result = Result.Failed;
+            List<string> texts = null;
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+                    if (dialog != null)
+                    {
+                        timer.Stop();
+                        dialog.BeginInvoke(new System.Action(() =>
+                        {
+                            dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = report;
+                            dialog.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+                        }));
+                    }
+                };
+                timer.Start();
+                InTransaction(_doc, () =>
+                {
+                    SaveMapping();
+                    texts = Dialogs.Capture(() => result = new FireDamperManager(_uiApp).InsertDuctAccesories());
+                });
+            }
+            File.Delete(report);
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Empty(texts);
+            FamilyInstance damper = (FamilyInstance)_doc.GetElement(new ElementId(DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Single().damperID));
+            Assert.Equal(_damper.Id, damper.Symbol.Id);
             List<Connector> ends = ConnectorUtils.GetConnectors(damper);
             Assert.True(ends.OrderBy(c => c.Origin.Y).Zip(new[] { new XYZ(5, -0.5, 3), new XYZ(5, 0.5, 3) }, (c, p) => c.Origin.IsAlmostEqualTo(p)).All(b => b));
             Assert.All(ends, c => Assert.Equal((1.0, 0.5), (c.Width, c.Height)));
             Duct rest = (Duct)ConnectorUtils.GetConnectedElements(ends.Single(c => c.Origin.Y > 0), (BuiltInCategory?)null).Single();
             Assert.All(new[] { _duct, rest }, d => Assert.Equal(9.5, ((LocationCurve)d.Location).Curve.Length, 9));
             Assert.Equal(new[] { _duct.Id, rest.Id }, ConnectorUtils.GetConnectedElementsByPointConnectorElement(damper).Select(p => p.element.Id).OrderBy(i => i.IntegerValue));
-            Assert.Equal(damper.UniqueId, DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Single().damperUID);
         }
 
         [Fact]
@@ -163,6 +206,38 @@ namespace CutOpeningPro.Tests
             manager = new FireDamperManager(_uiApp);
             InTransaction(_doc, () => Assert.Empty(manager.AnalyzeInsertedFireDampers()));
             Assert.Empty(DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo());
+        }
+
+        [Fact]
+        public void The_update_form_lists_the_changed_dampers_moves_the_one_whose_wall_moved_and_removes_the_one_whose_duct_was_deleted()
+        {
+            FamilyInstance moved = InsertAndRecord();
+            FamilyInstance orphan = InsertAndRecord(new Duct(_doc, Line.CreateBound(new XYZ(12, -10, 3), new XYZ(12, 10, 3)), 1.0, 0.5), 12);
+            ConnectorUtils.GetConnectedElementsByPointConnectorElement(orphan).ForEach(p => _doc.Delete(p.element.Id));
+            ElementTransformUtils.MoveElement(_doc, _wall.Id, new XYZ(0, 2, 0));
+            UpdateFireDampersModeless updater = new UpdateFireDampersModeless { uiApp = _uiApp };
+            TaskExecutor.SetModellesTaskExecutor(UpdateFireDampersModeless.EnqueueTask, "Tallenex.CyveNex.Extentions.Modeless_Task_Executor");
+            try
+            {
+                Assert.Empty(Dialogs.Capture(() => InTransaction(_doc, () => updater.ModifyElementsModless(GlobalParameters.File_SelectedParameterDampers))));
+                FormUpdateDamperMODIFY2 form = updater.modifyFormModless;
+                form.Show(); // Mono's Form.Show(owner) finds no WinForms control for Revit's window (FormWrapper), so the form is shown here as the Idling handler would
+                _uiApp.RaiseIdling();
+                Assert.Equal(new[] { (moved.UniqueId, ElementChangeType.PositionChange), (orphan.UniqueId, ElementChangeType.ConnectedElementNotFound) },
+                    form.elementBrowser.bidBrowser.AdditionalInfo.Rows.Cast<DataRow>().Select(r => ((string)r[0], (ElementChangeType)r[1])));
+
+                ((DampersMenuCommandController)form.FormController).DeleteDampersFunction(form.elementBrowser._dataTable.Rows.Cast<DataRow>().Where(r => (string)r[GlobalConstantsBid.ColumnName_UNIQUE_ID] == orphan.UniqueId).ToList());
+                form.buttonOK.PerformClick();
+                _uiApp.RaiseIdling();
+                Assert.True(form.IsDisposed);
+            }
+            finally
+            {
+                TaskExecutor.SetModellesTaskExecutor(null, "Tallenex.CyveNex.Extentions.Modeless_Task_Executor");
+            }
+            Assert.True(((LocationPoint)moved.Location).Point.IsAlmostEqualTo(new XYZ(5, 2, 3)));
+            Assert.Null(_doc.GetElement(orphan.Id));
+            Assert.Equal(moved.UniqueId, DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Single().damperUID);
         }
 
         [Fact]

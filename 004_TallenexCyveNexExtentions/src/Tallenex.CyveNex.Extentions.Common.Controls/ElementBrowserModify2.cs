@@ -25,6 +25,9 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         public BidBrowserElementManager _bem;
         public bool IncludeCopyValue = true;
 
+        /// <summary>Whether the browser's table is built of the selected parameters only; the dampers' form builds its own.</summary>
+        public bool useCreateTableBySelectedParameters = true;
+
         #region columns and parameters
 
         /// <summary>The file (in the tool's folder) of the parameters chosen for the columns.</summary>
@@ -149,17 +152,24 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
 
         /// <summary>
         /// Prepares the browser for the openings, whose rows the form builds from the cut-outs: the elements, the columns of the
-        /// stored selected parameters after the default visible ones; the grid's browser gets the controller. False when a document is a family document, where no opening is cut.
+        /// stored selected parameters after the default visible ones; its grid takes the controller. False when a document is a family
+        /// document, where no opening is cut.
         /// </summary>
         public bool InitCutOpening(UIApplication uiApp, List<Document> documents, List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements, List<string> defaultVisibleColumns)
         {
+            bidBrowser._controler = controler;
             bidBrowser._uiApp = uiApp;
             bidBrowser._uidoc = uiApp.ActiveUIDocument;
-            bidBrowser._controler = controler;
             _allElements = elements;
             SelectedParametersInfoList = LoadSelectedParameters();
             selectedParameters = defaultVisibleColumns.Union(SelectedParametersInfoList != null ? SelectedParametersInfoList.Select(p => p.Name) : new string[0]).ToList();
             return !documents.Any(d => d.IsFamilyDocument);
+        }
+
+        /// <summary>Prepares the browser for the dampers, whose rows the form builds from the dampers' records, as InitCutOpening.</summary>
+        public bool InitCutOpeningDampers(UIApplication uiApp, List<Document> documents, List<string> defaultVisibleColumns)
+        {
+            return InitCutOpening(uiApp, documents, new List<ElementInfoCS>(), new HashSet<ElementInfoCS>(), defaultVisibleColumns);
         }
 
         /// <summary>Sets the file of the parameters chosen for the columns.</summary>

@@ -8,17 +8,17 @@ namespace Tallenex.CyveNex.Extentions
         public static string ColumnName_UNIQUE_ID = "UNIQUE_ID";
         public static string ColumnName_JoinsToElementID = "JoinsToElementID";
         public static string ColumnName_IS_VIRTUAL_ROW = "IS_VIRTUAL_ROW";
-        /// <summary>The same column as ColumnName_IS_VIRTUAL_ROW, under the name the openings table and its controllers use.</summary>
+        /// <summary>The same column as ColumnName_IS_VIRTUAL_ROW: the files add it under one name and fill or read it under the other.</summary>
         public static string VIRTUAL_ROW = "IS_VIRTUAL_ROW";
         public static string BidBrowserField_AGAElementHid = "AGAElementHid";
         public static string AGAElementHIDParameters_ParameterName = "AGAElementHIDParameters";
         public static string AGAElementHID_All_Parameters_ParameterName = "AGAElementHID_All_Parameters";
         public static string AGARowVisible_ParameterName = "AGARowVisible";
-        /// <summary>The AGA columns under the newer names the openings form uses with the tables ElementsToDataTableCutOpenig builds.</summary>
-        public static string BidBrowserField_ZALTEZAElementHid = BidBrowserField_AGAElementHid;
-        public static string ZALTEZAElementHIDParameters_ParameterName = AGAElementHIDParameters_ParameterName;
-        public static string ZALTEZAElementHID_All_Parameters_ParameterName = AGAElementHID_All_Parameters_ParameterName;
-        public static string ZALTEZARowVisible_ParameterName = AGARowVisible_ParameterName;
+        /// <summary>The same columns as the AGA ones: the browser's table adds them under the AGA names, the forms read them under these.</summary>
+        public static string BidBrowserField_ZALTEZAElementHid = "AGAElementHid";
+        public static string ZALTEZAElementHIDParameters_ParameterName = "AGAElementHIDParameters";
+        public static string ZALTEZAElementHID_All_Parameters_ParameterName = "AGAElementHID_All_Parameters";
+        public static string ZALTEZARowVisible_ParameterName = "AGARowVisible";
         public static string ColumnName_PelreLiaElementPair = "PelreLiaElementPair";
 
         public static string GroupingParameter_Category = "Category";
