@@ -10,7 +10,6 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Tallenex.CyveNex.CutOpeningPro.FailureHandling;
 using Tallenex.CyveNex.CutOpeningPro.Forms;
-using Tallenex.CyveNex.CutOpeningPro.Forms.MenuControllers;
 using Tallenex.CyveNex.Extentions.Common.Controls;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Xunit;
@@ -41,7 +40,7 @@ namespace CutOpeningPro.Tests
         }
 
         /// <summary>
-        /// Read elements, the form as ReadHtmlManager readies it (ReadHtmlManager itself comes in with Core): the report's crossings
+        /// Read elements (Core → ReadHtmlManager.ShowForm, modeless): the report's crossings
         /// are listed with their hosts, grouped by host category in the tree, and saving is enabled.
         /// </summary>
         [Fact]
@@ -51,9 +50,11 @@ namespace CutOpeningPro.Tests
                 + $"<tr><td>1</td><td>Pipes : Pipe Types : Default : id {_pipe.Id.IntegerValue}</td><td>Walls : Basic Wall : W : id {_wall.Id.IntegerValue}</td></tr>"
                 + $"<tr><td>2</td><td>Ducts : Rectangular Duct : Default : id {_duct.Id.IntegerValue}</td><td>Floors : Floor : F : id {_floor.Id.IntegerValue}</td></tr>"
                 + "<tr><td>End of Report</td></tr></table></body></html>");
-            MODIFY2_TEST form = new MODIFY2_TEST { Name = "ReadElementsModless", FormController = new ReadElementsMenuController() };
-            Assert.True(form.ShowDialogReadElementsModeless(_uiApp, "par.xml", true));
-            form.Show();
+            ReadHtmlManager manager = new ReadHtmlManager(_uiApp);
+            Assert.Equal(Result.Succeeded, manager.ShowForm());
+            MODIFY2_TEST form = manager.modifyFormModless;
+            form.Show(); // Mono's Form.Show(owner) finds no WinForms control for Revit's window, so the form is shown as the Idling handler would
+            _uiApp.RaiseIdling();
             Assert.False(form.buttonOK.Enabled);
             Assert.Empty(Dialogs.Capture(() => ((BrowseForFileControl)form.FormMultiConfigurationController).buttonBrowseClick(_report, false)));
 
