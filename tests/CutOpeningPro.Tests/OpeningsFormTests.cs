@@ -11,6 +11,9 @@ using Autodesk.Revit.UI;
 using Tallenex.CyveNex.CutOpeningPro.FailureHandling;
 using Tallenex.CyveNex.CutOpeningPro.Forms;
 using Tallenex.CyveNex.Extentions.Common.Controls;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
+using Tallenex.CyveNex.Extentions.Common.Openings;
+using TeldaNex.ElementExtentions;
 using Tallenex.CyveNex.Extentions.Common.Openings.Serialization;
 using Xunit;
 using GlobalParameters = Tallenex.CyveNex.CutOpeningPro.Common.GlobalParameters;
@@ -66,6 +69,92 @@ namespace CutOpeningPro.Tests
             Assert.True(form.buttonOK.Enabled);
             form.Close();
             File.Delete(_report);
+        }
+
+        private const string Executor = "Tallenex.CyveNex.Extentions.Modeless_Task_Executor";
+
+        /// <summary>The face-based opening families, and the cut-outs XML of the two crossings as the read job writes it.</summary>
+        private string CutOutsXml()
+        {
+            foreach (string[] names in new[] { new[] { GlobalParameters.M_Round_Face_Opening_RFA, GlobalParameters.M_Round_Face_Opening_Symbol, GlobalParametersOpenings.D_ParameterName },
+                new[] { GlobalParameters.M_Rectangular_Face_Opening_RFA, GlobalParameters.M_Rectangular_Face_Opening_Symbol, GlobalParametersOpenings.b_ParameterName, GlobalParametersOpenings.h_ParameterName } })
+            {
+                Family family = new Family(_doc) { Name = names[0] };
+                foreach (string name in names.Skip(2).Concat(new[] { GlobalParametersOpenings.ParameterName_CutOffset, GlobalParametersOpenings.ParameterName_Depth }.Select(Tallenex.Mui.Localization.GetString)))
+                    family.InstanceParameters[name] = StorageType.Double;
+                new FamilySymbol(_doc, family) { Name = names[1], Category = _doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) };
+            }
+            CORvtCut cut = new CORvtCut { CutDocumentsManager = new CutOpeningDocumentManager(_uiApp) };
+            cut.Elements.Add(new PelreLiaElementPair(_pipe, _wall));
+            cut.Elements.Add(new PelreLiaElementPair(_duct, _floor));
+            cut.GetModelData(false, true);
+            cut.GetProfileShapesForElements();
+            cut.CalculateInsertionPoints(true);
+            string file = Path.ChangeExtension(_report, ".xml");
+            WelvoDex.CORvtUtilities.SerializeXml(cut, file);
+            return file;
+        }
+
+        /// <summary>
+        /// Runs a modeless openings job as Core sets it up (work queued for Revit's Idling), with a hidden form standing in
+        /// for Revit's main window (the owner FormWrapper gives); returns the texts of the message boxes shown.
+        /// </summary>
+        private List<string> Modeless(Action job)
+        {
+            TaskExecutor.SetModellesTaskExecutor(ModlessInsertUpdate.EnqueueTask, Executor);
+            using (Form revit = new Form { ShowInTaskbar = false, WindowState = FormWindowState.Minimized })
+            {
+                try
+                {
+                    revit.Show();
+                    return Dialogs.Capture(job);
+                }
+                finally
+                {
+                    TaskExecutor.SetModellesTaskExecutor(TaskExecutor.ExecuteTask, Executor);
+                    foreach (MODIFY2_TEST form in Application.OpenForms.OfType<MODIFY2_TEST>().ToList())
+                        form.Close();
+                }
+            }
+        }
+
+        private List<FamilyInstance> Openings()
+        {
+            return new FilteredElementCollector(_doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+        }
+
+        /// <summary>Insert/modify openings on the read job's XML: OK queues the work, Revit's Idling inserts an opening in each host at its crossing.</summary>
+        [Fact]
+        public void InsertOpeningsOnTheCutOutsXmlAddsAnOpeningInEachHostAtTheCrossing()
+        {
+            string xml = CutOutsXml();
+            InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = _uiApp };
+            List<string> texts = Modeless(() =>
+            {
+                using (Transaction transaction = new Transaction(_doc, "Core"))
+                {
+                    transaction.Start();
+                    Assert.Equal(Result.Succeeded, manager.ModifyElementsModless(new List<ElementInfoCS>(), "CutOpenig.XML", null, xml, false));
+                    transaction.Commit();
+                }
+                _uiApp.RaiseIdling();
+                Assert.True(manager.modifyFormModless.Visible);
+                manager.modifyFormModless.buttonOK.PerformClick();
+                Assert.Empty(Openings());
+                _uiApp.RaiseIdling();
+            });
+            List<FamilyInstance> openings = Openings();
+            Assert.Equal(new[] { _wall.Id, _floor.Id }.OrderBy(i => i.IntegerValue), openings.Select(o => o.Host.Id).OrderBy(i => i.IntegerValue));
+            foreach (FamilyInstance o in openings)
+            {
+                bool wall = o.Host.Id == _wall.Id;
+                Assert.True(((LocationPoint)o.Location).Point.IsAlmostEqualTo(wall ? new XYZ(5, 0, 3) : new XYZ(2, 5, 10)));
+                Assert.Equal(wall ? new[] { 0.5 } : new[] { 1.0, 0.5 }, (wall ? new[] { GlobalParametersOpenings.D_ParameterName } : new[] { GlobalParametersOpenings.b_ParameterName, GlobalParametersOpenings.h_ParameterName })
+                    .Select(n => o.LookupParameter(n).AsDouble()));
+                Assert.Equal(0.0, o.LookupParameter(Tallenex.Mui.Localization.GetString(GlobalParametersOpenings.ParameterName_CutOffset)).AsDouble());
+            }
+            Assert.EndsWith("2/2", Assert.Single(texts));
+            File.Delete(xml);
         }
 
         /// <summary>
