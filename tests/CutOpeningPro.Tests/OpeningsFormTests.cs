@@ -10,7 +10,9 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Tallenex.CyveNex.CutOpeningPro.FailureHandling;
 using Tallenex.CyveNex.CutOpeningPro.Forms;
+using Tallenex.CyveNex.Extentions;
 using Tallenex.CyveNex.Extentions.Common.Controls;
+using Tallenex.CyveNex.Extentions.Common.Controls.Modify2;
 using Tallenex.CyveNex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Tallenex.CyveNex.Extentions.Common.Openings;
 using TeldaNex.ElementExtentions;
@@ -118,14 +120,18 @@ namespace CutOpeningPro.Tests
             }
         }
 
+        private static IEnumerable<TreeNode> Leaves(TreeNode node)
+        {
+            return node.Nodes.Count == 0 ? new[] { node } : node.Nodes.Cast<TreeNode>().SelectMany(Leaves);
+        }
+
         private List<FamilyInstance> Openings()
         {
             return new FilteredElementCollector(_doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
         }
 
-        /// <summary>Insert/modify openings on the read job's XML: OK queues the work, Revit's Idling inserts an opening in each host at its crossing.</summary>
-        [Fact]
-        public void InsertOpeningsOnTheCutOutsXmlAddsAnOpeningInEachHostAtTheCrossing()
+        /// <summary>Insert/modify openings (as Core opens it) on the read job's XML, all rows inserted with OK and Revit's Idling.</summary>
+        private List<string> Insert()
         {
             string xml = CutOutsXml();
             InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = _uiApp };
@@ -143,6 +149,15 @@ namespace CutOpeningPro.Tests
                 Assert.Empty(Openings());
                 _uiApp.RaiseIdling();
             });
+            File.Delete(xml);
+            return texts;
+        }
+
+        /// <summary>Insert/modify openings on the read job's XML: OK queues the work, Revit's Idling inserts an opening in each host at its crossing.</summary>
+        [Fact]
+        public void InsertOpeningsOnTheCutOutsXmlAddsAnOpeningInEachHostAtTheCrossing()
+        {
+            List<string> texts = Insert();
             List<FamilyInstance> openings = Openings();
             Assert.Equal(new[] { _wall.Id, _floor.Id }.OrderBy(i => i.IntegerValue), openings.Select(o => o.Host.Id).OrderBy(i => i.IntegerValue));
             foreach (FamilyInstance o in openings)
@@ -154,7 +169,41 @@ namespace CutOpeningPro.Tests
                 Assert.Equal(0.0, o.LookupParameter(Tallenex.Mui.Localization.GetString(GlobalParametersOpenings.ParameterName_CutOffset)).AsDouble());
             }
             Assert.EndsWith("2/2", Assert.Single(texts));
-            File.Delete(xml);
+        }
+
+        /// <summary>Check for deleted: once the pipe is deleted, its opening is listed as deleted; deleting the listed rows deletes it.</summary>
+        [Fact]
+        public void CheckForDeletedListsTheOpeningOfADeletedElement()
+        {
+            Insert();
+            FamilyInstance orphan = Openings().Single(o => o.Host.Id == _wall.Id);
+            _doc.Delete(_pipe.Id);
+            InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = _uiApp };
+            List<string> texts = Modeless(() =>
+            {
+                using (Transaction transaction = new Transaction(_doc, "Core"))
+                {
+                    transaction.Start();
+                    manager.Check4Deleted(new List<ElementInfoCS>(), "CutOpenig.XML", null, "", true);
+                    transaction.Commit();
+                }
+                _uiApp.RaiseIdling();
+                BidBrowserModify2 bid = manager.modifyFormModless.elementBrowser.bidBrowser;
+                TreeNode deleted = bid.treeView.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Deleted");
+                Assert.Contains(orphan.UniqueId, deleted.Nodes.Cast<TreeNode>().SelectMany(Leaves).SelectMany(n => bid._treeRows.ContainsKey(n) ? bid._treeRows[n] : new List<DataRow>()).Select(r => (string)r[GlobalConstantsBid.ColumnName_UNIQUE_ID]));
+                bid.dataGridView.ClearSelection();
+                bid.dataGridView.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[GlobalConstantsBid.ColumnName_UNIQUE_ID].Value == orphan.UniqueId).Cells[GlobalConstantsBid.ColumnName_UNIQUE_ID].Selected = true;
+                bid.menuItemDeleteRows.PerformClick();
+                using (Transaction transaction = new Transaction(_doc, "close"))
+                {
+                    transaction.Start();
+                    manager.modifyFormModless.Close();
+                    transaction.Commit();
+                }
+            });
+            Assert.Empty(texts);
+            Assert.Null(_doc.GetElement(orphan.Id));
+            Assert.Equal(_floor.Id, Openings().Single().Host.Id);
         }
 
         /// <summary>
