@@ -206,6 +206,45 @@ namespace CutOpeningPro.Tests
             Assert.Equal(_floor.Id, Openings().Single().Host.Id);
         }
 
+        /// <summary>Inspect changes: once the wall's opening is moved, the form shown at Revit's Idling lists it (with its host) under ChangePosition.</summary>
+        [Fact]
+        public void InspectChangesListsAMovedOpeningAsChangePosition()
+        {
+            Insert();
+            FamilyInstance moved = Openings().Single(o => o.Host.Id == _wall.Id);
+            ElementTransformUtils.MoveElement(_doc, moved.Id, new XYZ(0, 0, 1));
+            List<string> texts = Modeless(() =>
+            {
+                Assert.Equal(Result.Succeeded, new ModlessInsertUpdate(_uiApp) { UseModelessDialog = true }.InspectStructuralOpeningsChanges(false));
+                _uiApp.RaiseIdling();
+                MODIFY2_TEST form = Application.OpenForms.OfType<MODIFY2_TEST>().Single();
+                Assert.True(form.Visible);
+                BidBrowserModify2 bid = form.elementBrowser.bidBrowser;
+                TreeNode changed = bid.treeView.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "ChangePosition");
+                Assert.Equal(new[] { moved.UniqueId, _wall.UniqueId }.OrderBy(u => u), Leaves(changed).SelectMany(n => bid._treeRows.ContainsKey(n) ? bid._treeRows[n] : new List<DataRow>())
+                    .Select(r => (string)r[GlobalConstantsBid.ColumnName_UNIQUE_ID]).Distinct().OrderBy(u => u));
+            });
+            Assert.Empty(texts);
+        }
+
+        /// <summary>Insert/modify openings on a cut-outs XML that does not exist: the wrong-format message; the form opens with no rows, and OK inserts nothing.</summary>
+        [Fact]
+        public void InsertOpeningsOnAMissingXmlSaysWrongFormatAndInsertsNothing()
+        {
+            InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = _uiApp };
+            List<string> texts = Modeless(() =>
+            {
+                Assert.Equal(Result.Succeeded, manager.ModifyElementsModless(new List<ElementInfoCS>(), "CutOpenig.XML", null, _report, false));
+                _uiApp.RaiseIdling();
+                Assert.True(manager.modifyFormModless.Visible);
+                Assert.Null(manager.modifyFormModless.elementBrowser._dataTable);
+                manager.modifyFormModless.buttonOK.PerformClick();
+                _uiApp.RaiseIdling();
+            });
+            Assert.Equal(new[] { ": Wrong file format. Only csv supported." }, texts.Select(t => t.Substring(t.IndexOf(':'))));
+            Assert.Empty(Openings());
+        }
+
         /// <summary>
         /// Adding openings: warnings are deleted, a cut failure is shown once (Skip stops the next ones) and resolved so that
         /// the openings are committed; a failure of another kind is left to Revit.
