@@ -69,8 +69,29 @@ namespace CutOpeningPro.Tests
             Assert.Equal(new[] { "Floors", "Walls" }, form.elementBrowser.bidBrowser.treeView.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
 
             Assert.True(form.buttonOK.Enabled);
+            string xml = Path.ChangeExtension(_report, ".xml");
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible);
+                    if (dialog != null)
+                    {
+                        timer.Stop();
+                        dialog.BeginInvoke(new Action(() =>
+                        {
+                            dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = xml;
+                            dialog.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+                        }));
+                    }
+                };
+                timer.Start();
+                Assert.Single(Dialogs.Capture(() => form.buttonOK.PerformClick()));
+            }
+            Assert.Equal(listed.Select(p => p.Main.Id).OrderBy(i => i), ((CORvtCut)WelvoDex.CORvtUtilities.DeserializeXml(typeof(CORvtCut), xml)).Elements.Select(p => p.Main.Id).OrderBy(i => i));
             form.Close();
             File.Delete(_report);
+            File.Delete(xml);
         }
 
         private const string Executor = "Tallenex.CyveNex.Extentions.Modeless_Task_Executor";

@@ -22,10 +22,11 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
         }
 
         /// <summary>
-        /// The pair of an element (an opening made without a cutting element) and its host.
+        /// The pair of an element (an opening made without a cutting element) and its host, under a new pseudo id (the read job's rows find their pairs by it).
         /// </summary>
         public PelreLiaElementPair(Element main, Element host)
         {
+            PseudoUID = System.Guid.NewGuid().ToString();
             Init(Main, main);
             Init(Linked, host);
             Linked.originalHostId = host.Id.IntegerValue;
