@@ -67,6 +67,7 @@ namespace CutOpeningPro.Tests
             Assert.Equal(new[] { (_pipe.Id.IntegerValue, _wall.Id.IntegerValue, "Walls"), (_duct.Id.IntegerValue, _floor.Id.IntegerValue, "Floors") }.OrderBy(t => t.Item1),
                 listed.Select(p => (p.Main.Id, p.Linked.Id, p.Main.CutCategoryName)).OrderBy(t => t.Item1));
             Assert.Equal(new[] { "Floors", "Walls" }, form.elementBrowser.bidBrowser.treeView.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.True(listed.Single(p => p.Main.Id == _pipe.Id.IntegerValue).Main.Dimentions?.Dim1 > 0);
 
             Assert.True(form.buttonOK.Enabled);
             string xml = Path.ChangeExtension(_report, ".xml");

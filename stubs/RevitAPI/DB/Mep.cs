@@ -128,7 +128,12 @@ namespace Autodesk.Revit.DB
     {
         public class Pipe : MEPCurve
         {
-            public Pipe(Document document, Line line, double diameter) : base(document, BuiltInCategory.OST_PipeCurves, line, ConnectorProfileType.Round, diameter, diameter) { }
+            /// <summary>Stand-in only: a pipe along the line; like Revit's, it carries its outside and inside diameter (no wall thickness here).</summary>
+            public Pipe(Document document, Line line, double diameter) : base(document, BuiltInCategory.OST_PipeCurves, line, ConnectorProfileType.Round, diameter, diameter)
+            {
+                AddParameter("Outside Diameter", StorageType.Double, BuiltInParameter.RBS_PIPE_OUTER_DIAMETER).Set(diameter);
+                AddParameter("Inside Diameter", StorageType.Double, BuiltInParameter.RBS_PIPE_INNER_DIAM_PARAM).Set(diameter);
+            }
         }
     }
 }
