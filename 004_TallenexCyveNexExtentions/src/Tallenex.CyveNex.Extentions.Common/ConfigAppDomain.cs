@@ -12,13 +12,12 @@ namespace Tallenex.CyveNex.Extentions.Common
         private static string _componentName = string.Empty;
         private static string _componentDisplayName;
 
-        internal static string Language { get; private set; }
         internal static string Product { get; private set; }
         internal static string SubProduct { get; private set; }
 
         public static void InitAppDomain(string language, string product, string subProduct, string helpAddress, string componentDisplayName = null)
         {
-            Language = language;
+            Tallenex.Mui.Localization.Language = language;
             Product = product;
             SubProduct = subProduct;
             _helpAddress = helpAddress;

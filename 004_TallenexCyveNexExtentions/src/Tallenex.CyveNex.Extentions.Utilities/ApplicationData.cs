@@ -10,10 +10,14 @@ namespace Tallenex.CyveNex.Extentions.Utilities
     /// </summary>
     public class ApplicationData
     {
+        /// <summary>
+        /// The product's and tool's folder the tool was set up with (ConfigAppDomain), else Tallenex and the tool's assembly name.
+        /// </summary>
         public static string GetApplicationDataAndToolFolder()
         {
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Tallenex",
-                typeof(ApplicationData).Assembly.GetName().Name);
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                string.IsNullOrEmpty(Common.ConfigAppDomain.Product) ? "Tallenex" : Common.ConfigAppDomain.Product,
+                string.IsNullOrEmpty(Common.ConfigAppDomain.SubProduct) ? typeof(ApplicationData).Assembly.GetName().Name : Common.ConfigAppDomain.SubProduct);
             Directory.CreateDirectory(folder);
             return folder;
         }
