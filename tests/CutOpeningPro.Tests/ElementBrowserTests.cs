@@ -268,8 +268,12 @@ namespace CutOpeningPro.Tests
                     Assert.Equal(new[] { (i == 0 ? openings[2] : openings[0]).UniqueId, wall.UniqueId }, leaves.Select(n => (string)NodeRows(bid, n).Single()[GlobalConstantsBid.ColumnName_UNIQUE_ID]));
                     Assert.Equal(": W", leaves[1].Text);
                 }
-                // the deleted opening has no row left: only its host
-                Assert.Equal(wall.UniqueId, NodeRows(bid, changes[1].Nodes.Cast<TreeNode>().Single()).Single()[GlobalConstantsBid.ColumnName_UNIQUE_ID]);
+                // the deleted opening has no row left: only its host, under the empty captions of the opening's category and type
+                TreeNode deleted = changes[1];
+                while (deleted.Nodes.Count > 0)
+                    deleted = deleted.Nodes.Cast<TreeNode>().Single();
+                Assert.Equal(wall.UniqueId, NodeRows(bid, deleted).Single()[GlobalConstantsBid.ColumnName_UNIQUE_ID]);
+                Assert.Equal("(empty)", deleted.Parent.Text);
 
                 controller.menuItemReverseSort.PerformClick();
                 Assert.IsType<CutOpeningReverseTreeViewContoller>(bid.treeViewController);

@@ -111,6 +111,7 @@ namespace CutOpeningPro.Tests
             CORvtCut cut = new CORvtCut { CutDocumentsManager = new CutOpeningDocumentManager(_uiApp) };
             cut.Elements.Add(new PelreLiaElementPair(_pipe, _wall));
             cut.Elements.Add(new PelreLiaElementPair(_duct, _floor));
+            cut.Elements.ForEach(p => p.Main.CutCategoryName = _doc.GetElement(new ElementId(p.Linked.Id)).Category.Name); // as the report names the host
             cut.GetModelData(false, true);
             cut.GetProfileShapesForElements();
             cut.CalculateInsertionPoints(true);
@@ -191,6 +192,44 @@ namespace CutOpeningPro.Tests
                 Assert.Equal(0.0, o.LookupParameter(Tallenex.Mui.Localization.GetString(GlobalParametersOpenings.ParameterName_CutOffset)).AsDouble());
             }
             Assert.EndsWith("2/2", Assert.Single(texts));
+        }
+
+        /// <summary>
+        /// Insert/modify openings opened with no XML (as Core opens it from the ribbon) lists the model's openings; a cut offset
+        /// changed in the grid (Change value) and applied with OK is set on the wall's opening at Revit's Idling.
+        /// </summary>
+        [Fact]
+        public void ModifyOpeningsSetsTheCutOffsetChangedInTheGrid()
+        {
+            Insert();
+            FamilyInstance opening = Openings().Single(o => o.Host.Id == _wall.Id);
+            InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = _uiApp };
+            List<string> texts = Modeless(() =>
+            {
+                Assert.Equal(Result.Succeeded, manager.ModifyElementsModless(new List<ElementInfoCS>(), "CutOpenig.XML", null, "", false));
+                _uiApp.RaiseIdling();
+                BidBrowserModify2 bid = manager.modifyFormModless.elementBrowser.bidBrowser;
+                bid.dataGridView.ClearSelection();
+                bid.dataGridView.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[GlobalConstantsBid.ColumnName_UNIQUE_ID].Value == opening.UniqueId).Cells[GlobalParameters.CutOffset_ColumnName].Selected = true;
+                using (Timer timer = new Timer { Interval = 50 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        FormGetValue dialog = Application.OpenForms.OfType<FormGetValue>().FirstOrDefault(f => f.Visible);
+                        if (dialog != null)
+                        {
+                            timer.Stop();
+                            dialog.BeginInvoke(new Action(() => { dialog.tbValue.Text = "50"; dialog.DialogResult = DialogResult.OK; }));
+                        }
+                    };
+                    timer.Start();
+                    bid.menuItemChangeValue.PerformClick();
+                }
+                manager.modifyFormModless.buttonOK.PerformClick();
+                _uiApp.RaiseIdling();
+            });
+            Assert.Empty(texts);
+            Assert.Equal(50.0 / 304.8, opening.LookupParameter(Tallenex.Mui.Localization.GetString(GlobalParametersOpenings.ParameterName_CutOffset)).AsDouble(), 9);
         }
 
         /// <summary>Check for deleted: once the pipe is deleted, its opening is listed as deleted; deleting the listed rows deletes it.</summary>

@@ -59,7 +59,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                     EnumerableRowCollection<DataRow> existingRows =
                         from myRow in additionalData.AsEnumerable()
                         let _element = myRow[GlobalParameters.ElementPairColumnName] as PelreLiaElementPair
-                        where _element != null
+                        where _element != null && myRow[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString() == item.uniqueID
                         select myRow;
 
                     DataRow existingRow = null;
