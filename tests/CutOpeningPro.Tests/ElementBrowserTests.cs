@@ -210,7 +210,8 @@ namespace CutOpeningPro.Tests
             doc = new Document();
             UIApplication uiApp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
             wall = new Wall(doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), new WallType(doc, "W", new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }), new Level(doc, 0.0), 10);
-            FamilySymbol symbol = new FamilySymbol(doc, new Family(doc) { Name = "M_Rectangular_Face_Opening" }) { Name = "Opening", Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) };
+            Tallenex.CyveNex.CutOpeningPro.Forms.Common.CommonMain.LoadFamilyFromTemplates(doc, Tallenex.CyveNex.CutOpeningPro.Common.GlobalParameters.M_Rectangular_Face_Opening_RFA);
+            FamilySymbol symbol = new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().Single();
             Face face = wall.get_Geometry(new Options()).OfType<Solid>().Single().Faces.Cast<PlanarFace>().First(f => f.Normal.IsAlmostEqualTo(-XYZ.BasisY));
             PelreLia_CutOuts cutOuts = new PelreLia_CutOuts();
             openings = new List<FamilyInstance>();
@@ -261,8 +262,8 @@ namespace CutOpeningPro.Tests
                 {
                     TreeNode category = changes[i].Nodes.Cast<TreeNode>().Single();
                     Assert.Equal("GenericModel", category.Text);
-                    TreeNode type = category.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "M_Rectangular_Face_Opening").Nodes.Cast<TreeNode>().Single();
-                    Assert.Equal("Opening", type.Text);
+                    TreeNode type = category.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "M_Rectangular Face Opening").Nodes.Cast<TreeNode>().Single();
+                    Assert.Equal("Rectangular Face Opening", type.Text);
                     // the opening node holds the opening's row, then its host's: NodeSorter leaves leaves in their order (": W" sorts first)
                     TreeNode[] leaves = type.Nodes.Cast<TreeNode>().Single().Nodes.Cast<TreeNode>().ToArray();
                     Assert.Equal(new[] { (i == 0 ? openings[2] : openings[0]).UniqueId, wall.UniqueId }, leaves.Select(n => (string)NodeRows(bid, n).Single()[GlobalConstantsBid.ColumnName_UNIQUE_ID]));

@@ -28,7 +28,7 @@ namespace CutOpeningPro.Tests
         private readonly Floor _floor;
         private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
 
-        /// <summary>A pipe through a wall, a duct through a floor, and the face-based opening families.</summary>
+        /// <summary>A pipe through a wall and a duct through a floor.</summary>
         public LightTests()
         {
             _uiApp = new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) };
@@ -39,15 +39,6 @@ namespace CutOpeningPro.Tests
             {
                 foreach (BuiltInParameter p in GlobalParametersOpenings.builtinForReadElements.Where(p => mep.get_Parameter(p) == null && p != BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS))
                     mep.AddParameter(LabelUtils.GetLabelFor(p), StorageType.String, p).Set("");
-            }
-            foreach (string[] names in new[] { new[] { GlobalParameters.M_Round_Face_Opening_RFA, GlobalParameters.M_Round_Face_Opening_Symbol },
-                new[] { GlobalParameters.M_Rectangular_Face_Opening_RFA, GlobalParameters.M_Rectangular_Face_Opening_Symbol } })
-            {
-                Family family = new Family(_doc) { Name = names[0] };
-                foreach (string name in new[] { GlobalParametersOpenings.b_ParameterName, GlobalParametersOpenings.h_ParameterName, GlobalParametersOpenings.D_ParameterName,
-                    Tallenex.Mui.Localization.GetString(GlobalParametersOpenings.ParameterName_CutOffset), Tallenex.Mui.Localization.GetString(GlobalParametersOpenings.ParameterName_Depth) })
-                    family.InstanceParameters[name] = StorageType.Double;
-                new FamilySymbol(_doc, family) { Name = names[1], Category = _doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) };
             }
         }
 

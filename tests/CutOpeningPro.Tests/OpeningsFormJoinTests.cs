@@ -20,7 +20,7 @@ namespace CutOpeningPro.Tests
         private readonly Wall _wall;
         private readonly Wall _otherWall;
 
-        /// <summary>Two walls along X, at y 0 and 10, and the face-based opening families.</summary>
+        /// <summary>Two walls along X, at y 0 and 10.</summary>
         public OpeningsFormJoinTests()
         {
             _uiApp = new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) };
@@ -28,17 +28,9 @@ namespace CutOpeningPro.Tests
             Level level = new Level(_doc, 0.0) { Name = "L1" };
             _wall = new Wall(_doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), new WallType(_doc, "W", layers), level, 8);
             _otherWall = new Wall(_doc, Line.CreateBound(new XYZ(0, 10, 0), new XYZ(20, 10, 0)), _wall.WallType, level, 8);
-            foreach (string[] names in new[] { new[] { GlobalParameters.M_Round_Face_Opening_RFA, GlobalParameters.M_Round_Face_Opening_Symbol, GlobalParametersOpenings.D_ParameterName },
-                new[] { GlobalParameters.M_Rectangular_Face_Opening_RFA, GlobalParameters.M_Rectangular_Face_Opening_Symbol, GlobalParametersOpenings.b_ParameterName, GlobalParametersOpenings.h_ParameterName } })
-            {
-                Family family = new Family(_doc) { Name = names[0] };
-                foreach (string name in names.Skip(2).Concat(new[] { GlobalParametersOpenings.ParameterName_CutOffset, GlobalParametersOpenings.ParameterName_Depth }.Select(Tallenex.Mui.Localization.GetString)))
-                    family.InstanceParameters[name] = StorageType.Double;
-                new FamilySymbol(_doc, family) { Name = names[1], Category = _doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) };
-            }
         }
 
-        /// <summary>Openings for pipes through the wall at the given x, read, inserted on the wall's face and saved as cut-outs.</summary>
+        /// <summary>Openings for pipes through the wall at the given x, read, inserted (the families loaded from the product's library) and saved as cut-outs.</summary>
         private List<PelreLia_CutOut> Insert(Wall wall, params double[] xs)
         {
             double y = ((LocationCurve)wall.Location).Curve.GetEndPoint(0).Y;
@@ -47,12 +39,12 @@ namespace CutOpeningPro.Tests
             cut.GetModelData(false, true);
             cut.GetProfileShapesForElements();
             cut.CalculateInsertionPoints(true);
-            cut.Elements.ForEach(p => p.Main.FaceObject = true);
             PelreLia_CutOuts cutOuts = PelreLia_CutOuts.DeserializeSchema(_doc);
             List<PelreLia_CutOut> added = new List<PelreLia_CutOut>();
             using (Transaction transaction = new Transaction(_doc, "add"))
             {
                 transaction.Start();
+                CommonMain.CheckOrCreateAddingElements(_uiApp, _doc); // as the insert form does before adding
                 int proceeded = 0, count = 0;
                 foreach (PelreLiaElementPair pair in cut.Elements.ToList())
                 {

@@ -97,17 +97,9 @@ namespace CutOpeningPro.Tests
 
         private const string Executor = "Tallenex.CyveNex.Extentions.Modeless_Task_Executor";
 
-        /// <summary>The face-based opening families, and the cut-outs XML of the two crossings as the read job writes it.</summary>
+        /// <summary>The cut-outs XML of the two crossings as the read job writes it.</summary>
         private string CutOutsXml()
         {
-            foreach (string[] names in new[] { new[] { GlobalParameters.M_Round_Face_Opening_RFA, GlobalParameters.M_Round_Face_Opening_Symbol, GlobalParametersOpenings.D_ParameterName },
-                new[] { GlobalParameters.M_Rectangular_Face_Opening_RFA, GlobalParameters.M_Rectangular_Face_Opening_Symbol, GlobalParametersOpenings.b_ParameterName, GlobalParametersOpenings.h_ParameterName } })
-            {
-                Family family = new Family(_doc) { Name = names[0] };
-                foreach (string name in names.Skip(2).Concat(new[] { GlobalParametersOpenings.ParameterName_CutOffset, GlobalParametersOpenings.ParameterName_Depth }.Select(Tallenex.Mui.Localization.GetString)))
-                    family.InstanceParameters[name] = StorageType.Double;
-                new FamilySymbol(_doc, family) { Name = names[1], Category = _doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) };
-            }
             CORvtCut cut = new CORvtCut { CutDocumentsManager = new CutOpeningDocumentManager(_uiApp) };
             cut.Elements.Add(new PelreLiaElementPair(_pipe, _wall));
             cut.Elements.Add(new PelreLiaElementPair(_duct, _floor));
@@ -176,7 +168,10 @@ namespace CutOpeningPro.Tests
             return texts;
         }
 
-        /// <summary>Insert/modify openings on the read job's XML: OK queues the work, Revit's Idling inserts an opening in each host at its crossing.</summary>
+        /// <summary>
+        /// Insert/modify openings on the read job's XML: OK queues the work, Revit's Idling loads the opening families from the
+        /// product's library and inserts an opening on a face of each host at its crossing.
+        /// </summary>
         [Fact]
         public void InsertOpeningsOnTheCutOutsXmlAddsAnOpeningInEachHostAtTheCrossing()
         {
@@ -186,7 +181,8 @@ namespace CutOpeningPro.Tests
             foreach (FamilyInstance o in openings)
             {
                 bool wall = o.Host.Id == _wall.Id;
-                Assert.True(((LocationPoint)o.Location).Point.IsAlmostEqualTo(wall ? new XYZ(5, 0, 3) : new XYZ(2, 5, 10)));
+                Assert.Equal(o.Host.Id, o.HostFace.ElementId);
+                Assert.True(((LocationPoint)o.Location).Point.IsAlmostEqualTo(wall ? new XYZ(5, -0.5, 3) : new XYZ(2, 5, 10)));
                 Assert.Equal(wall ? new[] { 0.5 } : new[] { 1.0, 0.5 }, (wall ? new[] { GlobalParametersOpenings.D_ParameterName } : new[] { GlobalParametersOpenings.b_ParameterName, GlobalParametersOpenings.h_ParameterName })
                     .Select(n => o.LookupParameter(n).AsDouble()));
                 Assert.Equal(0.0, o.LookupParameter(Tallenex.Mui.Localization.GetString(GlobalParametersOpenings.ParameterName_CutOffset)).AsDouble());

@@ -18,14 +18,14 @@ namespace CutOpeningPro.Tests
         private readonly Wall _wall;
         private readonly FamilySymbol _symbol;
 
-        /// <summary>A wall along X, 1 ft thick, and the rectangular face-based opening family.</summary>
+        /// <summary>A wall along X, 1 ft thick, and the rectangular face-based opening family loaded from the product's library.</summary>
         public OpeningsTests()
         {
             Level level = new Level(_doc, 0.0) { Name = "L1" };
             WallType wallType = new WallType(_doc, "Wall 1ft", new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) });
             _wall = new Wall(_doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), wallType, level, 10);
-            _symbol = new FamilySymbol(_doc, new Family(_doc) { Name = "M_Rectangular_Face_Opening" }) { Name = "Opening" };
-            _symbol.Category = _doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel);
+            Tallenex.CyveNex.CutOpeningPro.Forms.Common.CommonMain.LoadFamilyFromTemplates(_doc, Tallenex.CyveNex.CutOpeningPro.Common.GlobalParameters.M_Rectangular_Face_Opening_RFA);
+            _symbol = new FilteredElementCollector(_doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().Single();
         }
 
         /// <summary>An opening of 1 x 2 ft on the wall's face at x, saved as a cut-out as it was inserted.</summary>
@@ -33,9 +33,9 @@ namespace CutOpeningPro.Tests
         {
             Face face = _wall.get_Geometry(new Options()).OfType<Solid>().Single().Faces.Cast<PlanarFace>().First(f => f.Normal.IsAlmostEqualTo(-XYZ.BasisY));
             FamilyInstance opening = _doc.Create.NewFamilyInstance(face.Reference, new XYZ(x, 0, 3), XYZ.Zero, _symbol);
-            opening.AddParameter("Width", StorageType.Double).Set(1.0);
-            opening.AddParameter("Height", StorageType.Double).Set(2.0);
-            opening.AddParameter("Cut Offset", StorageType.Double).Set(0.1);
+            opening.LookupParameter("Width").Set(1.0);
+            opening.LookupParameter("Height").Set(2.0);
+            opening.LookupParameter("Cut Offset").Set(0.1);
             PelreLiaElementPair pair = new PelreLiaElementPair(opening, _wall);
             pair.Main.CurrentElementForm = CORvtCutElementForm.Rectangular;
             pair.Main.InsertedDimentions = new PelreLiaOpeningDimentions { Dim1 = 2.0, Dim2 = 1.0 };

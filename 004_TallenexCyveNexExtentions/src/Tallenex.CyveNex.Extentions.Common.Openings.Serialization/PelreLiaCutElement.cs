@@ -34,7 +34,9 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
         public PelreLiaCutPoint HeightVector;
         public PelreLiaCutPoint InsertPoint;
         public PelreLiaCutPoint CalculatedInsertPoint;
-        public bool FaceObject;
+
+        /// <summary>Openings are face-based: every opening family the add-in places is a face opening.</summary>
+        public bool FaceObject = true;
 
         #endregion
 

@@ -74,14 +74,29 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>Stand-in: loads the family file as a family named after the file; Revit refuses a file that does not exist.</summary>
+        /// <summary>
+        /// Stand-in: loads the family file as a family named after the file, with its type. No Revit family can be made here: the
+        /// file is plain text that stands for one, a "name: value" a line after its first: Type, Category (a BuiltInCategory),
+        /// Placement (a FamilyPlacementType) and Instance parameters (lengths, separated by ';'). Revit refuses a file that does not exist.
+        /// </summary>
         public bool LoadFamily(string filename)
         {
             if (!System.IO.File.Exists(filename))
             {
                 throw new Exceptions.ArgumentException("The file " + filename + " does not exist.");
             }
-            new Family(this) { Name = System.IO.Path.GetFileNameWithoutExtension(filename) };
+            Dictionary<string, string> values = System.IO.File.ReadAllLines(filename).Skip(1).Where(l => l.Contains(": "))
+                .ToDictionary(l => l.Substring(0, l.IndexOf(": ")), l => l.Substring(l.IndexOf(": ") + 2).Trim());
+            Family family = new Family(this)
+            {
+                Name = System.IO.Path.GetFileNameWithoutExtension(filename),
+                FamilyPlacementType = (FamilyPlacementType)System.Enum.Parse(typeof(FamilyPlacementType), values["Placement"])
+            };
+            foreach (string parameter in values["Instance parameters"].Split(';'))
+            {
+                family.InstanceParameters[parameter.Trim()] = StorageType.Double;
+            }
+            new FamilySymbol(this, family) { Name = values["Type"], Category = Settings.Categories.get_Item((BuiltInCategory)System.Enum.Parse(typeof(BuiltInCategory), values["Category"])) };
             return true;
         }
 

@@ -216,6 +216,9 @@ namespace Autodesk.Revit.DB
     {
         public Family(Document document) : base(document) { }
 
+        /// <summary>How an instance is placed: a face-based family (WorkPlaneBased) only on a face.</summary>
+        public FamilyPlacementType FamilyPlacementType { get; set; } = FamilyPlacementType.OneLevelBased;
+
         /// <summary>Stand-in only: the instance parameters the family file defines, which each of its instances gets.</summary>
         public IDictionary<string, StorageType> InstanceParameters { get; } = new Dictionary<string, StorageType>();
     }

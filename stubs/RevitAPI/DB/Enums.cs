@@ -70,6 +70,8 @@ namespace Autodesk.Revit.DB
         SPACE_ZONE_NAME = -1150429,
     }
 
+    public enum FamilyPlacementType { Invalid = -1, OneLevelBased, OneLevelBasedHosted, TwoLevelsBased, ViewBased, WorkPlaneBased, CurveBased, CurveBasedDetail, CurveDrivenStructural, Adaptive }
+
     public enum StorageType { None, Integer, Double, String, ElementId }
 
     public enum ParameterType { Invalid, Text, Integer, Number, Length, Area, Volume, YesNo }

@@ -112,9 +112,13 @@ namespace Autodesk.Revit.Creation
             return new FamilyInstance(_document, symbol) { FacingOrientation = XYZ.BasisY, HandOrientation = XYZ.BasisX, Location = new LocationPoint(location) };
         }
 
-        /// <summary>An instance in the host at the point; in a wall it faces the wall's orientation.</summary>
+        /// <summary>An instance in the host at the point; in a wall it faces the wall's orientation. Revit places a face-based family only on a face.</summary>
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType)
         {
+            if (symbol.Family?.FamilyPlacementType == FamilyPlacementType.WorkPlaneBased)
+            {
+                throw new Exceptions.ArgumentException("The family " + symbol.Family.Name + " is face-based: it is placed on a face.");
+            }
             XYZ facing = (host as Wall)?.Orientation ?? XYZ.BasisY;
             return new FamilyInstance(_document, symbol)
             {
