@@ -263,10 +263,10 @@ namespace CutOpeningPro.Tests
                     Assert.Equal("GenericModel", category.Text);
                     TreeNode type = category.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "M_Rectangular_Face_Opening").Nodes.Cast<TreeNode>().Single();
                     Assert.Equal("Opening", type.Text);
-                    // the opening node holds the opening's row, then its host's: NodeSorter leaves leaves in their order (": W" sorts first)
+                    // the opening node holds the opening's row, then its host's: NodeSorter leaves leaves in their order ("Basic Wall: W" sorts first)
                     TreeNode[] leaves = type.Nodes.Cast<TreeNode>().Single().Nodes.Cast<TreeNode>().ToArray();
                     Assert.Equal(new[] { (i == 0 ? openings[2] : openings[0]).UniqueId, wall.UniqueId }, leaves.Select(n => (string)NodeRows(bid, n).Single()[GlobalConstantsBid.ColumnName_UNIQUE_ID]));
-                    Assert.Equal(": W", leaves[1].Text);
+                    Assert.Equal("Basic Wall: W", leaves[1].Text);
                 }
                 // the deleted opening has no row left: only its host, under the empty captions of the opening's category and type
                 TreeNode deleted = changes[1];

@@ -36,12 +36,24 @@ namespace CutOpeningPro.Tests
         public FireDamperTests()
         {
             _uiApp = new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) };
-            WallType wallType = new WallType(_doc, "EI 90", new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }) { FamilyName = "Basic Wall" };
-            _wall = new Wall(_doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), wallType, new Level(_doc, 0.0), 10);
+            _wall = NewWall("EI 90", XYZ.Zero);
             _duct = new Duct(_doc, Line.CreateBound(new XYZ(5, -10, 3), new XYZ(5, 10, 3)), 1.0, 0.5);
-            _damper = new FamilySymbol(_doc, new Family(_doc) { Name = "Fire Damper" }) { Name = "Rectangular", Category = _doc.Settings.Categories.get_Item(BuiltInCategory.OST_DuctAccessory) };
-            _damper.Connectors.Add((new XYZ(-0.5, 0, 0), ConnectorProfileType.Rectangular, 0.8, 0.8));
-            _damper.Connectors.Add((new XYZ(0.5, 0, 0), ConnectorProfileType.Rectangular, 0.8, 0.8));
+            _damper = LoadDamperType("Fire Damper", "Rectangular", ConnectorProfileType.Rectangular);
+        }
+
+        private Wall NewWall(string type, XYZ start)
+        {
+            WallType wallType = new WallType(_doc, type, new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) });
+            return new Wall(_doc, Line.CreateBound(start, start + new XYZ(20, 0, 0)), wallType, new Level(_doc, 0.0), 10);
+        }
+
+        /// <summary>A damper type of a family loaded from its family document, whose two connector elements of the shape stand 1 ft apart.</summary>
+        private FamilySymbol LoadDamperType(string family, string type, ConnectorProfileType shape)
+        {
+            Document familyDocument = new Document(family) { IsFamilyDocument = true };
+            new ConnectorElement(familyDocument, new XYZ(-0.5, 0, 0), shape, 0.8, 0.8);
+            new ConnectorElement(familyDocument, new XYZ(0.5, 0, 0), shape, 0.8, 0.8);
+            return new FamilySymbol(_doc, new Family(_doc, familyDocument) { Name = family }) { Name = type, Category = _doc.Settings.Categories.get_Item(BuiltInCategory.OST_DuctAccessory) };
         }
 
         private static void InTransaction(Document doc, System.Action action)
@@ -75,10 +87,11 @@ namespace CutOpeningPro.Tests
         }
 
         [Fact]
-        public void Map_types_lists_the_host_types_against_the_damper_types_by_shape_and_keeps_the_mapping_in_the_document()
+        public void Map_types_lists_the_host_types_against_the_damper_types_by_the_shape_of_their_families_and_keeps_the_mapping_in_the_document()
         {
+            LoadDamperType("Fire Damper Round", "Round", ConnectorProfileType.Round);
             List<ElementInfoCS> dampers = ElementInfoCS.ConvertElementsToElementInfoCSList(_doc, DamperUtils.GetDamperElementTypes(_doc), true);
-            dampers.ForEach(d => d.connectorProfileType = ConnectorProfileType.Rectangular);
+            dampers.ForEach(d => d.connectorProfileType = ConnectorUtils.GetShape((FamilySymbol)d.Element));
             MappingManager manager = new MappingManager(_uiApp)
             {
                 Mapping_SchemaName = GlobalParametersOpenings.Mapping_SchemaName, Mapping_FieldName = GlobalParametersOpenings.Mapping_FieldName,
@@ -87,7 +100,7 @@ namespace CutOpeningPro.Tests
                 AllDocuments = new List<Document> { _doc }, PredefinedCategories = new HashSet<int> { (int)BuiltInCategory.OST_Walls },
                 File_SelectedParametersFile = "DamperMappingTest.xml", DefaultParameterColumns = new List<ParameterInfo>(),
                 DefaulGroupingFields = new List<string> { "Category", "Family", "Type" },
-                mappingColumnData = new List<MappingColumnData> { new MappingColumnData(new DataColumn("Rectangular", typeof(MappingElementInfo)), MappingElementInfo.CreateMappingElementsInfo(dampers)) }
+                mappingColumnData = dampers.GroupBy(d => d.connectorProfileType).Select(g => new MappingColumnData(new DataColumn(g.Key.ToString(), typeof(MappingElementInfo)), MappingElementInfo.CreateMappingElementsInfo(g.ToList()))).ToList()
             };
             string[] header = null;
             DialogResult result = DialogResult.None;
@@ -96,43 +109,48 @@ namespace CutOpeningPro.Tests
                 transaction.Start();
                 OnMappingForm(grid =>
                 {
-                    header = grid.Columns.Cast<DataGridViewColumn>().Select(c => c.Name).OrderBy(n => n)
-                        .Concat(((DataGridViewComboBoxColumn)grid.Columns["Rectangular"]).Items.Cast<string>()).Concat(grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["Type"].Value)).ToArray();
+                    header = grid.Columns.Cast<DataGridViewColumn>().Select(c => c.Name).OrderBy(n => n).Concat(new[] { "Rectangular", "Round" }.SelectMany(n => ((DataGridViewComboBoxColumn)grid.Columns[n]).Items.Cast<string>()))
+                        .Concat(grid.Rows.Cast<DataGridViewRow>().SelectMany(r => new[] { (string)r.Cells["Family"].Value, (string)r.Cells["Type"].Value })).ToArray();
                     grid.Rows[0].Cells["Rectangular"].Value = "Fire Damper: Rectangular";
+                    grid.Rows[0].Cells["Round"].Value = "Fire Damper Round: Round";
                 }, () => result = manager.ShowMappingForm("Map"));
                 transaction.Commit();
             }
             Assert.Equal(DialogResult.OK, result);
-            Assert.Equal(new[] { "Category", "Family", "Rectangular", "Type", "", "Fire Damper: Rectangular", "EI 90" }, header);
+            Assert.Equal(new[] { "Category", "Family", "Rectangular", "Round", "Type", "", "Fire Damper: Rectangular", "", "Fire Damper Round: Round", "Basic Wall", "EI 90" }, header);
             MappingElementInfo saved = MappingProjectInfoPersistance.InitIfExists(_doc, GlobalParametersOpenings.Mapping_SchemaName, GlobalParametersOpenings.Mapping_FieldName,
                 GlobalParametersOpenings.Mapping_Documentation, GlobalParametersOpenings.Mapping_Persistance_GUID).GetMappingInfo().MappingElementsInfo.Single();
             Assert.Equal("Basic Wall: EI 90", saved.FamilyAndType);
-            Assert.Equal(("Fire Damper: Rectangular", (int)ConnectorProfileType.Rectangular), (saved.mappedTo.Single().FamilyAndType, saved.mappedTo.Single().connectorProfileType));
+            Assert.Equal(new[] { ("Fire Damper Round: Round", (int)ConnectorProfileType.Round), ("Fire Damper: Rectangular", (int)ConnectorProfileType.Rectangular) },
+                saved.mappedTo.Select(m => (m.FamilyAndType, m.connectorProfileType)).OrderBy(m => m.connectorProfileType));
 
             object shown = null;
             InTransaction(_doc, () => OnMappingForm(grid => shown = grid.Rows[0].Cells["Rectangular"].Value, () => manager.ShowMappingForm("Map")));
             Assert.Equal("Fire Damper: Rectangular", shown);
         }
 
-        /// <summary>Saves the mapping of the wall type to the rectangular damper type.</summary>
+        /// <summary>Saves the mapping of the wall types to the rectangular damper type (its shape read from its family, as the map types does).</summary>
         private void SaveMapping()
         {
-            MappingProjectInfoPersistance.InitPersistance(_doc, GlobalParametersOpenings.Mapping_SchemaName, GlobalParametersOpenings.Mapping_FieldName,
+            int shape = (int)ConnectorUtils.GetShape(_damper);
+            InTransaction(_doc, () => MappingProjectInfoPersistance.InitPersistance(_doc, GlobalParametersOpenings.Mapping_SchemaName, GlobalParametersOpenings.Mapping_FieldName,
                 GlobalParametersOpenings.Mapping_Documentation, GlobalParametersOpenings.Mapping_Persistance_GUID).SetMappingInfo(new MappingInfo { MappingElementsInfo = {
-                    new MappingElementInfo { Family = "Basic Wall", Type = "EI 90", mappedTo = { new MappingElementInfo { Family = "Fire Damper", Type = "Rectangular", connectorProfileType = 1 } } } } });
+                    new MappingElementInfo { Family = "Basic Wall", Type = "EI 90", mappedTo = { new MappingElementInfo { Family = "Fire Damper", Type = "Rectangular", connectorProfileType = shape } } } } }));
         }
 
-        /// <summary>Inserts the damper where the duct (the fixture's, at x = 5) crosses the wall and records it, as the insertion does with a mapping saved.</summary>
-        private FamilyInstance InsertAndRecord(Duct duct = null, double x = 5)
+        /// <summary>Inserts the damper where the duct (the fixture's, at x = 5) crosses the wall (the fixture's) and records it, as the insertion does with a mapping saved.</summary>
+        private FamilyInstance InsertAndRecord(Duct duct = null, double x = 5, Wall wall = null)
         {
             FamilyInstance damper = null;
+            SaveMapping();
+            wall = wall ?? _wall;
+            XYZ origin = ((LocationCurve)wall.Location).Curve.GetEndPoint(0), at = new XYZ(x, origin.Y, 3);
             InTransaction(_doc, () =>
             {
-                SaveMapping();
                 MEPCurve split = null;
-                damper = Utilities.InsertAccesory(_doc, _damper, new XYZ(x, 0, 3), duct ?? _duct, ref split);
+                damper = Utilities.InsertAccesory(_doc, _damper, at, duct ?? _duct, ref split);
                 DampersProjectInfoPersistence records = DampersProjectInfoPersistence.InitIfExists(_doc) ?? DampersProjectInfoPersistence.Init(_doc, true);
-                records.SetDamperInfo(damper.UniqueId, new DamperInfo(damper, _wall, duct ?? _duct, new PelreLiaCutPoint(new XYZ(x, 0, 3))) { hostOrigin = new PelreLiaCutPoint(XYZ.Zero) });
+                records.SetDamperInfo(damper.UniqueId, new DamperInfo(damper, wall, duct ?? _duct, new PelreLiaCutPoint(at)) { hostOrigin = new PelreLiaCutPoint(origin) });
                 records.Serialize(false);
             });
             return damper;
@@ -163,11 +181,8 @@ namespace CutOpeningPro.Tests
                     }
                 };
                 timer.Start();
-                InTransaction(_doc, () =>
-                {
-                    SaveMapping();
-                    texts = Dialogs.Capture(() => result = new FireDamperManager(_uiApp).InsertDuctAccesories());
-                });
+                SaveMapping();
+                InTransaction(_doc, () => texts = Dialogs.Capture(() => result = new FireDamperManager(_uiApp).InsertDuctAccesories()));
             }
             File.Delete(report);
             Assert.Equal(Result.Succeeded, result);
@@ -209,10 +224,11 @@ namespace CutOpeningPro.Tests
         }
 
         [Fact]
-        public void The_update_form_lists_the_changed_dampers_moves_the_one_whose_wall_moved_and_removes_the_one_whose_duct_was_deleted()
+        public void The_update_form_lists_the_changed_dampers_moves_the_one_whose_wall_moved_removes_the_one_whose_duct_was_deleted_and_leaves_the_unchanged_one()
         {
             FamilyInstance moved = InsertAndRecord();
             FamilyInstance orphan = InsertAndRecord(new Duct(_doc, Line.CreateBound(new XYZ(12, -10, 3), new XYZ(12, 10, 3)), 1.0, 0.5), 12);
+            FamilyInstance unchanged = InsertAndRecord(new Duct(_doc, Line.CreateBound(new XYZ(8, 10, 3), new XYZ(8, 30, 3)), 1.0, 0.5), 8, NewWall("EI 60", new XYZ(0, 20, 0)));
             ConnectorUtils.GetConnectedElementsByPointConnectorElement(orphan).ForEach(p => _doc.Delete(p.element.Id));
             ElementTransformUtils.MoveElement(_doc, _wall.Id, new XYZ(0, 2, 0));
             UpdateFireDampersModeless updater = new UpdateFireDampersModeless { uiApp = _uiApp };
@@ -223,7 +239,8 @@ namespace CutOpeningPro.Tests
                 FormUpdateDamperMODIFY2 form = updater.modifyFormModless;
                 form.Show(); // Mono's Form.Show(owner) finds no WinForms control for Revit's window (FormWrapper), so the form is shown here as the Idling handler would
                 _uiApp.RaiseIdling();
-                Assert.Equal(new[] { (moved.UniqueId, ElementChangeType.PositionChange), (orphan.UniqueId, ElementChangeType.ConnectedElementNotFound) },
+                Assert.Equal(new[] { (moved.UniqueId, ElementChangeType.PositionChange), (orphan.UniqueId, ElementChangeType.ConnectedElementNotFound),
+                    (unchanged.UniqueId, ElementChangeType.NONE) },
                     form.elementBrowser.bidBrowser.AdditionalInfo.Rows.Cast<DataRow>().Select(r => ((string)r[0], (ElementChangeType)r[1])));
 
                 ((DampersMenuCommandController)form.FormController).DeleteDampersFunction(form.elementBrowser._dataTable.Rows.Cast<DataRow>().Where(r => (string)r[GlobalConstantsBid.ColumnName_UNIQUE_ID] == orphan.UniqueId).ToList());
@@ -236,8 +253,9 @@ namespace CutOpeningPro.Tests
                 TaskExecutor.SetModellesTaskExecutor(null, "Tallenex.CyveNex.Extentions.Modeless_Task_Executor");
             }
             Assert.True(((LocationPoint)moved.Location).Point.IsAlmostEqualTo(new XYZ(5, 2, 3)));
+            Assert.True(((LocationPoint)unchanged.Location).Point.IsAlmostEqualTo(new XYZ(8, 20, 3)));
             Assert.Null(_doc.GetElement(orphan.Id));
-            Assert.Equal(moved.UniqueId, DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Single().damperUID);
+            Assert.Equal(new[] { moved.UniqueId, unchanged.UniqueId }.OrderBy(u => u), DampersProjectInfoPersistence.InitIfExists(_doc).GetAllDamperInfo().Select(d => d.damperUID).OrderBy(u => u));
         }
 
         [Fact]

@@ -14,11 +14,11 @@ namespace TeldaNex.ElementUtils
         }
 
         /// <summary>
-        /// The element's family and type names, the two as "family: type", and the space a family instance stands in.
+        /// The element's family and type names (an element type's own), the two as "family: type", and the space a family instance stands in.
         /// </summary>
         public static void GetFamilyAndTypeInfo(Element element, out string family, out string type, out string familyAndType, out Space space)
         {
-            ElementType elementType = GetObjectTypeAsElement(element) as ElementType;
+            ElementType elementType = element as ElementType ?? GetObjectTypeAsElement(element) as ElementType;
             family = elementType?.FamilyName ?? element.Category?.Name ?? string.Empty;
             type = elementType?.Name ?? element.Name;
             familyAndType = family + ": " + type;

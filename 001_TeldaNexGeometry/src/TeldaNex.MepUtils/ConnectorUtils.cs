@@ -42,13 +42,21 @@ namespace TeldaNex.MepUtils
         }
 
         /// <summary>
-        /// The profile of the symbol's connectors, read off a placed instance of it; Invalid when none is placed.
+        /// The profile of the symbol's connectors, as its family defines them: the first connector element with a profile in the family's
+        /// document (opened with EditFamily, outside a transaction, and closed); Invalid when it has none.
         /// </summary>
         public static ConnectorProfileType GetShape(FamilySymbol symbol)
         {
-            FamilyInstance instance = new FilteredElementCollector(symbol.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
-                .FirstOrDefault(i => i.Symbol?.Id == symbol.Id && GetConnectors(i).Count > 0);
-            return instance == null ? ConnectorProfileType.Invalid : GetBiggestConnectorByArea(GetConnectors(instance)).Shape;
+            Document familyDocument = symbol.Document.EditFamily(symbol.Family);
+            try
+            {
+                return new FilteredElementCollector(familyDocument).OfClass(typeof(ConnectorElement)).Cast<ConnectorElement>()
+                    .FirstOrDefault(c => c.Shape != ConnectorProfileType.Invalid)?.Shape ?? ConnectorProfileType.Invalid;
+            }
+            finally
+            {
+                familyDocument.Close(false);
+            }
         }
 
         /// <summary>

@@ -85,6 +85,32 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        /// <summary>Stand-in: opens in the session a copy of the loaded family's document (its connector elements); Revit refuses it while a transaction is open.</summary>
+        public Document EditFamily(Family loadedFamily)
+        {
+            if (IsModifiable)
+            {
+                throw new Exceptions.InvalidOperationException("The document is modifiable: a transaction is open.");
+            }
+            Document familyDocument = new Document(loadedFamily.Name, Application) { IsFamilyDocument = true };
+            foreach (ConnectorElement connector in loadedFamily.ConnectorElements)
+            {
+                new ConnectorElement(familyDocument, connector.Origin, connector.Shape, connector.Width, connector.Height);
+            }
+            return familyDocument;
+        }
+
+        /// <summary>Stand-in: closes the document (nothing is saved here); Revit refuses it while a transaction is open.</summary>
+        public bool Close(bool saveModified)
+        {
+            if (IsModifiable)
+            {
+                throw new Exceptions.InvalidOperationException("The document has an open transaction.");
+            }
+            Application.CloseDocument(this);
+            return true;
+        }
+
         public ICollection<ElementId> Delete(ElementId id)
         {
             List<ElementId> deleted = new List<ElementId>();

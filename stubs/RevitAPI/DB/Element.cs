@@ -209,12 +209,18 @@ namespace Autodesk.Revit.DB
     public class ElementType : Element
     {
         public ElementType(Document document) : base(document) { }
-        public string FamilyName { get; set; } = string.Empty;
+        public string FamilyName { get; internal set; } = string.Empty;
     }
 
     public class Family : Element
     {
         public Family(Document document) : base(document) { }
+
+        /// <summary>Stand-in only: a family loaded from its family document (the family file), whose elements, its connector elements among them, it keeps.</summary>
+        public Family(Document document, Document familyDocument) : this(document) { FamilyDocument = familyDocument; }
+
+        internal Document FamilyDocument { get; }
+        internal IEnumerable<ConnectorElement> ConnectorElements => FamilyDocument?.AllElements.OfType<ConnectorElement>() ?? Enumerable.Empty<ConnectorElement>();
 
         /// <summary>Stand-in only: the instance parameters the family file defines, which each of its instances gets.</summary>
         public IDictionary<string, StorageType> InstanceParameters { get; } = new Dictionary<string, StorageType>();
@@ -230,10 +236,6 @@ namespace Autodesk.Revit.DB
 
         public Family Family { get; }
         public bool IsActive { get; private set; }
-
-        /// <summary>Stand-in only: the connectors the family defines (an MEP family's), at points of the instance's own axes (hand, facing, up).</summary>
-        public System.Collections.Generic.List<(XYZ Point, ConnectorProfileType Shape, double Width, double Height)> Connectors { get; } =
-            new System.Collections.Generic.List<(XYZ, ConnectorProfileType, double, double)>();
         public void Activate() { IsActive = true; }
     }
 
@@ -284,9 +286,9 @@ namespace Autodesk.Revit.DB
                 Name = symbol.Name;
                 foreach (KeyValuePair<string, StorageType> parameter in symbol.Family?.InstanceParameters ?? new Dictionary<string, StorageType>())
                     AddParameter(parameter.Key, parameter.Value);
-                foreach (var c in symbol.Connectors)
+                foreach (ConnectorElement c in symbol.Family?.ConnectorElements ?? Enumerable.Empty<ConnectorElement>())
                 {
-                    MEPModel.ConnectorManager.Connectors.Add(new Connector(this, () => Place(c.Point), c.Shape, c.Width, c.Height));
+                    MEPModel.ConnectorManager.Connectors.Add(new Connector(this, () => Place(c.Origin), c.Shape, c.Width, c.Height));
                 }
             }
         }

@@ -43,16 +43,17 @@ namespace Autodesk.Revit.DB
         public double GetWidth() { return _layers.Sum(l => l.Width); }
     }
 
-    /// <summary>Stand-in: a host type holds its layers; the stand-in's constructors take them and set the thickness parameter Revit derives from them.</summary>
+    /// <summary>Stand-in: a host type holds its layers; the stand-in's constructors take them and set the thickness parameter Revit derives from them. Its family is the system family Revit names.</summary>
     public class HostObjAttributes : ElementType
     {
         private CompoundStructure _structure;
 
-        protected HostObjAttributes(Document document, BuiltInCategory category, string name, IList<CompoundStructureLayer> layers, BuiltInParameter thicknessParameter)
+        protected HostObjAttributes(Document document, BuiltInCategory category, string name, IList<CompoundStructureLayer> layers, BuiltInParameter thicknessParameter, string familyName)
             : base(document)
         {
             Category = document.Settings.Categories.get_Item(category);
             Name = name;
+            FamilyName = familyName;
             SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(layers));
             Parameter thickness = AddParameter(thicknessParameter.ToString(), StorageType.Double, thicknessParameter);
             thickness.Set(_structure.GetWidth());
@@ -66,7 +67,7 @@ namespace Autodesk.Revit.DB
     public class WallType : HostObjAttributes
     {
         public WallType(Document document, string name, IList<CompoundStructureLayer> layers, WallKind kind = WallKind.Basic)
-            : base(document, BuiltInCategory.OST_Walls, name, layers, BuiltInParameter.WALL_ATTR_WIDTH_PARAM)
+            : base(document, BuiltInCategory.OST_Walls, name, layers, BuiltInParameter.WALL_ATTR_WIDTH_PARAM, kind == WallKind.Curtain ? "Curtain Wall" : kind == WallKind.Stacked ? "Stacked Wall" : "Basic Wall")
         {
             Kind = kind;
         }
@@ -78,19 +79,19 @@ namespace Autodesk.Revit.DB
     public class FloorType : HostObjAttributes
     {
         public FloorType(Document document, string name, IList<CompoundStructureLayer> layers)
-            : base(document, BuiltInCategory.OST_Floors, name, layers, BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM) { }
+            : base(document, BuiltInCategory.OST_Floors, name, layers, BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM, "Floor") { }
     }
 
     public class CeilingType : HostObjAttributes
     {
         public CeilingType(Document document, string name, IList<CompoundStructureLayer> layers)
-            : base(document, BuiltInCategory.OST_Ceilings, name, layers, BuiltInParameter.CEILING_THICKNESS) { }
+            : base(document, BuiltInCategory.OST_Ceilings, name, layers, BuiltInParameter.CEILING_THICKNESS, "Compound Ceiling") { }
     }
 
     public class RoofType : HostObjAttributes
     {
         public RoofType(Document document, string name, IList<CompoundStructureLayer> layers)
-            : base(document, BuiltInCategory.OST_Roofs, name, layers, BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM) { }
+            : base(document, BuiltInCategory.OST_Roofs, name, layers, BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM, "Basic Roof") { }
     }
 
     /// <summary>Stand-in: a host object of a type, on a level, whose solid is a box.</summary>

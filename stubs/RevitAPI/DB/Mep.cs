@@ -1,4 +1,4 @@
-// Stand-in for Autodesk Revit's API: MEP curves (pipes, ducts, cable trays) with their sizes and end connectors, spaces and rooms.
+// Stand-in for Autodesk Revit's API: MEP curves (pipes, ducts, cable trays) with their sizes and end connectors, families' connector elements, spaces and rooms.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -31,6 +31,28 @@ namespace Autodesk.Revit.DB
 
         public void ConnectTo(Connector other) { _connected.Add(other); other._connected.Add(this); }
         public void DisconnectFrom(Connector other) { _connected.Remove(other); other._connected.Remove(this); }
+    }
+
+    /// <summary>A connector of a family, an element of its family document.</summary>
+    public class ConnectorElement : Element
+    {
+        /// <summary>Stand-in only (Revit's families make theirs on a face): a connector at a point of the family's axes (hand, facing, up), of the profile and size.</summary>
+        public ConnectorElement(Document familyDocument, XYZ origin, ConnectorProfileType shape, double width, double height) : base(familyDocument)
+        {
+            if (!familyDocument.IsFamilyDocument)
+            {
+                throw new Exceptions.ArgumentException("The document is not a family document.");
+            }
+            Origin = origin;
+            Shape = shape;
+            Width = width;
+            Height = height;
+        }
+
+        public XYZ Origin { get; }
+        public ConnectorProfileType Shape { get; }
+        internal double Width { get; }
+        internal double Height { get; }
     }
 
     public class ConnectorSet : List<Connector>

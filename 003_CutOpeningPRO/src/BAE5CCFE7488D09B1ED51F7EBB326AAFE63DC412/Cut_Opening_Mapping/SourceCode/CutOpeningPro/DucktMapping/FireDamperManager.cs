@@ -455,6 +455,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.DucktMapping
                             return;
                         }
                     }
+                    return;
                 }
             }
             dIChanges.ElementChangeTypeList.Add(ElementChangeType.HostDestroyedNew4DamperNotFound);
