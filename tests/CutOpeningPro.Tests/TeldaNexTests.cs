@@ -27,7 +27,6 @@ namespace CutOpeningPro.Tests
             _wall = new Wall(_doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), wallType, level, 10);
             _floor = new Floor(_doc, new FloorType(_doc, "Floor", new[] { Layer(0.75), Layer(0.25) }), level, XYZ.Zero, new XYZ(10, 10, 0));
             _pipe = new Pipe(_doc, Line.CreateBound(new XYZ(5, -3, 3), new XYZ(5, 0, 3)), 0.5);
-            _pipe.AddParameter("Size", StorageType.String, BuiltInParameter.RBS_CALCULATED_SIZE).Set("150 mm");
             _pipe.AddParameter("Mark", StorageType.String).Set("P-1");
         }
 
@@ -60,7 +59,7 @@ namespace CutOpeningPro.Tests
             Assert.Equal(new Element[] { _wall }, SelectionUtils.GetElementsFromSelection(uiDoc, new List<int> { (int)BuiltInCategory.OST_Walls }));
 
             List<ElementInfoCS1> infos = SelectionUtils.GetElementsFromSelection(uiDoc).Select(e => new ElementInfoCS1(e, true)).ToList();
-            Assert.Equal("150 mm", infos[0].CalculatedBuildInSize);
+            Assert.Equal("152 mmø", infos[0].CalculatedBuildInSize);
             Assert.Equal(new[] { 0.0, 1.0, 1.0 }, infos.Select(i => i.ElementThickness));
             Assert.Equal(new[] { "Floor", "L1" }, new[] { infos[2].Type, infos[2].Level });
         }
@@ -69,12 +68,12 @@ namespace CutOpeningPro.Tests
         public void Parameters_are_found_by_name_and_by_built_in_id()
         {
             Assert.Equal("P-1", ParameterUtils.GetParameter(_pipe, "Mark").AsString());
-            Assert.Equal("150 mm", _pipe.GetParameter(BuiltInParameter.RBS_CALCULATED_SIZE).AsString());
+            Assert.Equal("152 mmø", _pipe.GetParameter(BuiltInParameter.RBS_CALCULATED_SIZE).AsString());
             Assert.Null(ParameterUtils.GetParameter(_pipe, BuiltInParameter.WALL_ATTR_WIDTH_PARAM));
             Assert.Equal(1.0, ParameterUtils.GetParameter(ElementInfoUtils.GetObjectTypeAsElement(_wall), BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble());
 
             List<ParameterInfo> infos = _pipe.Parameters.Select(p => new ParameterInfo(p, true)).ToList();
-            Assert.Equal("150 mm", ParameterInfo.GetFromList(infos, new ParameterInfo { Name = "other", BuiltinParam = BuiltInParameter.RBS_CALCULATED_SIZE }).Value);
+            Assert.Equal("152 mmø", ParameterInfo.GetFromList(infos, new ParameterInfo { Name = "other", BuiltinParam = BuiltInParameter.RBS_CALCULATED_SIZE }).Value);
             Assert.Equal("P-1", ParameterInfo.GetFromList(infos, new ParameterInfo { Name = "Mark" }).Value);
         }
 

@@ -127,7 +127,8 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
         }
 
         /// <summary>
-        /// Keeps with each pair what its cutting element carries: level, insulation and the values of the parameters read for elements.
+        /// Keeps with each pair what its cutting element carries: level, insulation and the values of the parameters read for elements
+        /// (those it has a value for: a cable tray has no system, the forms show each value kept).
         /// </summary>
         public void GetModelDataForElements()
         {
@@ -148,7 +149,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
                 pair.Main.Parameters = GlobalParametersOpenings.builtinForReadElements.Select(p => new CORvtSelectedGroupParameters
                 {
                     oBuiltInParameter = p, ParameterName = LabelUtils.GetLabelFor(p), ParameterValue = ParameterUtils.GetParameterValueString(element, p)
-                }).ToList();
+                }).Where(p => p.ParameterValue != null).ToList();
             }
         }
 

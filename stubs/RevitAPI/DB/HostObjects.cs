@@ -189,10 +189,13 @@ namespace Autodesk.Revit.DB
 
     public class RoofBase : HostObject
     {
-        /// <summary>Stand-in only: a flat roof over the plan rectangle min..max whose underside lies at its level.</summary>
+        /// <summary>Stand-in only: a flat roof over the plan rectangle min..max whose underside lies at its level; like Revit's, it shows its thickness (read-only).</summary>
         public RoofBase(Document document, RoofType type, Level level, XYZ min, XYZ max) : base(document, type, level)
         {
             SetSlab(min, max, level.Elevation);
+            Parameter thickness = AddParameter("Thickness", StorageType.Double, BuiltInParameter.ROOF_ATTR_THICKNESS_PARAM);
+            thickness.Set(Thickness);
+            thickness.IsReadOnly = true;
         }
 
         public RoofType RoofType => (RoofType)Document.GetElement(GetTypeId());

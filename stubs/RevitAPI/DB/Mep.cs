@@ -62,6 +62,36 @@ namespace Autodesk.Revit.DB
             ConnectorManager = new ConnectorManager(this);
             ConnectorManager.Connectors.Add(new Connector(this, () => ((LocationCurve)Location).Curve.GetEndPoint(0), shape, width, height));
             ConnectorManager.Connectors.Add(new Connector(this, () => ((LocationCurve)Location).Curve.GetEndPoint(1), shape, width, height));
+
+            // Like Revit's, it shows its size (as in a metric model: a pipe's "100 mmø", a duct's "600x300", a cable tray's "300 mmx100 mm"), and a
+            // pipe or duct its system and insulation (a cable tray has neither); the stand-in's are in no system and not insulated.
+            string unit = category == BuiltInCategory.OST_DuctCurves ? string.Empty : " mm";
+            AddReadOnlyParameter(BuiltInParameter.RBS_CALCULATED_SIZE, Mm(width) + unit + (shape == ConnectorProfileType.Round ? "ø" : "x" + Mm(height) + unit));
+            if (category != BuiltInCategory.OST_CableTray)
+            {
+                AddReadOnlyParameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, null);
+                AddReadOnlyParameter(BuiltInParameter.RBS_SYSTEM_NAME_PARAM, null);
+                AddReadOnlyParameter(BuiltInParameter.RBS_REFERENCE_INSULATION_TYPE, null);
+                AddReadOnlyParameter(BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS, 0.0);
+            }
+        }
+
+        /// <summary>Stand-in only: a length in feet as whole millimetres.</summary>
+        private static string Mm(double feet) { return System.Math.Round(feet * 304.8).ToString(System.Globalization.CultureInfo.InvariantCulture); }
+
+        /// <summary>Stand-in only: gives the curve one of Revit's read-only parameters with its value (null: none).</summary>
+        private void AddReadOnlyParameter(BuiltInParameter parameterId, object value)
+        {
+            Parameter parameter = AddParameter(LabelUtils.GetLabelFor(parameterId), value is double ? StorageType.Double : StorageType.String, parameterId);
+            if (value is double number)
+            {
+                parameter.Set(number);
+            }
+            else
+            {
+                parameter.Set((string)value);
+            }
+            parameter.IsReadOnly = true;
         }
 
         public ConnectorManager ConnectorManager { get; }

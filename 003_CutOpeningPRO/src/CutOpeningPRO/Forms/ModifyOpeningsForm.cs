@@ -443,6 +443,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                             cutOutControlShow.checkBoxLockOpeningShape.Checked = true;
                     }
 
+                    _PelreLiaOpenings.CutOuts = _PelreLiaOpenings.CutOuts.OrderBy(o => o.ElementPair.Main.Category.Name).ThenBy(o => o.ElementPair.Main.CutCategoryName).ToList();
                     var query = from o in _PelreLiaOpenings.CutOuts
                                 let categoryName = o.ElementPair.Main.Category.Name
                                 let offset = o.ElementPair.Main.Offset

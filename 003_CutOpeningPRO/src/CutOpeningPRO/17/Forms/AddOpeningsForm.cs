@@ -210,6 +210,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 
         void RefreshData()
         {
+            _cut.Elements = _cut.Elements.OrderBy(o => o.Main.Category.Name).ToList();
             var cut = from o in _cut.Elements
                       let categoryName = o.Main.Category.Name
                       let offset = o.Main.Offset
