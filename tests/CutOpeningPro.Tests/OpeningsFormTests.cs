@@ -45,29 +45,45 @@ namespace CutOpeningPro.Tests
         }
 
         /// <summary>
-        /// Read elements (Core → ReadHtmlManager.ShowForm, modeless): the report's crossings
-        /// are listed with their hosts, grouped by host category in the tree, and saving is enabled.
+        /// Read elements (Core → ReadHtmlManager.ShowForm, modeless) shown at Revit's Idling, the interference report browsed to: the
+        /// report lists the two crossings, a pipe beside the wall that crosses nothing and an id not in the model.
+        /// </summary>
+        private MODIFY2_TEST ReadReport(bool showForm)
+        {
+            ReadHtmlManager manager = new ReadHtmlManager(_uiApp);
+            Pipe astray = new Pipe(_doc, Line.CreateBound(new XYZ(12, 5, 4), new XYZ(18, 5, 4)), 0.3);
+            string row = "<tr><td>1</td><td>{0} : Default : id {1}</td><td>{2} : id {3}</td></tr>";
+            File.WriteAllText(_report, "<html><body><table><tr><td></td><td><b>A</b></td><td><b>B</b></td></tr>"
+                + string.Format(row, "Pipes : Pipe Types", _pipe.Id.IntegerValue, "Walls : Basic Wall : W", _wall.Id.IntegerValue)
+                + string.Format(row, "Ducts : Rectangular Duct", _duct.Id.IntegerValue, "Floors : Floor : F", _floor.Id.IntegerValue)
+                + string.Format(row, "Pipes : Pipe Types", astray.Id.IntegerValue, "Walls : Basic Wall : W", _wall.Id.IntegerValue)
+                + string.Format(row, "Pipes : Pipe Types", 999999, "Walls : Basic Wall : W", _wall.Id.IntegerValue)
+                + "<tr><td>End of Report</td></tr></table></body></html>");
+            Assert.Equal(Result.Succeeded, manager.ShowForm());
+            if (showForm)
+            {
+                manager.modifyFormModless.Show(); // Mono's Form.Show(owner) finds no WinForms control for Revit's window, so the form is shown as the Idling handler would
+            }
+            _uiApp.RaiseIdling();
+            Assert.False(manager.modifyFormModless.buttonOK.Enabled);
+            Assert.Empty(Dialogs.Capture(() => ((BrowseForFileControl)manager.modifyFormModless.FormMultiConfigurationController).buttonBrowseClick(_report, false)));
+            return manager.modifyFormModless;
+        }
+
+        /// <summary>
+        /// Read elements: the report's crossings are listed with their hosts and the pipe's and duct's shape and size, grouped by
+        /// host category in the tree (the pipe that crosses nothing and the unknown id left out), and saved with OK.
         /// </summary>
         [Fact]
         public void ReadElementsListsTheReportsCrossingsGroupedByHost()
         {
-            File.WriteAllText(_report, "<html><body><table><tr><td></td><td><b>A</b></td><td><b>B</b></td></tr>"
-                + $"<tr><td>1</td><td>Pipes : Pipe Types : Default : id {_pipe.Id.IntegerValue}</td><td>Walls : Basic Wall : W : id {_wall.Id.IntegerValue}</td></tr>"
-                + $"<tr><td>2</td><td>Ducts : Rectangular Duct : Default : id {_duct.Id.IntegerValue}</td><td>Floors : Floor : F : id {_floor.Id.IntegerValue}</td></tr>"
-                + "<tr><td>End of Report</td></tr></table></body></html>");
-            ReadHtmlManager manager = new ReadHtmlManager(_uiApp);
-            Assert.Equal(Result.Succeeded, manager.ShowForm());
-            MODIFY2_TEST form = manager.modifyFormModless;
-            form.Show(); // Mono's Form.Show(owner) finds no WinForms control for Revit's window, so the form is shown as the Idling handler would
-            _uiApp.RaiseIdling();
-            Assert.False(form.buttonOK.Enabled);
-            Assert.Empty(Dialogs.Capture(() => ((BrowseForFileControl)form.FormMultiConfigurationController).buttonBrowseClick(_report, false)));
+            MODIFY2_TEST form = ReadReport(true);
 
             List<PelreLiaElementPair> listed = form.elementBrowser._dataTable.Rows.Cast<DataRow>().Select(r => r[GlobalParameters.ElementPairColumnName] as PelreLiaElementPair).Where(p => p != null).ToList();
             Assert.Equal(new[] { (_pipe.Id.IntegerValue, _wall.Id.IntegerValue, "Walls"), (_duct.Id.IntegerValue, _floor.Id.IntegerValue, "Floors") }.OrderBy(t => t.Item1),
                 listed.Select(p => (p.Main.Id, p.Linked.Id, p.Main.CutCategoryName)).OrderBy(t => t.Item1));
             Assert.Equal(new[] { "Floors", "Walls" }, form.elementBrowser.bidBrowser.treeView.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
-            Assert.True(listed.Single(p => p.Main.Id == _pipe.Id.IntegerValue).Main.Dimentions?.Dim1 > 0);
+            Assert.Equal(new[] { "Rectangle opening", "Round opening" }, form.elementBrowser._dataTable.Rows.Cast<DataRow>().Select(r => r[GlobalParameters.OpeningShape_ColumnName] as string).Where(t => t != null).OrderBy(t => t));
 
             Assert.True(form.buttonOK.Enabled);
             string xml = Path.ChangeExtension(_report, ".xml");
@@ -89,7 +105,8 @@ namespace CutOpeningPro.Tests
                 timer.Start();
                 Assert.Single(Dialogs.Capture(() => form.buttonOK.PerformClick()));
             }
-            Assert.Equal(listed.Select(p => p.Main.Id).OrderBy(i => i), ((CORvtCut)WelvoDex.CORvtUtilities.DeserializeXml(typeof(CORvtCut), xml)).Elements.Select(p => p.Main.Id).OrderBy(i => i));
+            Assert.Equal(new[] { (_pipe.Id.IntegerValue, CORvtCutElementForm.Round, 0.5, 0.5), (_duct.Id.IntegerValue, CORvtCutElementForm.Rectangular, 0.5, 1.0) }.OrderBy(t => t.Item1),
+                ((CORvtCut)WelvoDex.CORvtUtilities.DeserializeXml(typeof(CORvtCut), xml)).Elements.Select(p => (p.Main.Id, p.Main.ElementForm, p.Main.Dimentions.Dim1, p.Main.Dimentions.Dim2)).OrderBy(t => t.Item1));
             form.Close();
             File.Delete(_report);
             File.Delete(xml);
@@ -175,7 +192,28 @@ namespace CutOpeningPro.Tests
         [Fact]
         public void InsertOpeningsOnTheCutOutsXmlAddsAnOpeningInEachHostAtTheCrossing()
         {
-            List<string> texts = Insert();
+            AssertOpeningsAtTheCrossings(Insert());
+        }
+
+        /// <summary>
+        /// Insert now (read elements, modeless dialogs): the insert form opens at Revit's Idling on the cut-outs the read wrote; its
+        /// OK inserts an opening of the element's shape and size at each crossing (none for the pipe that crosses nothing).
+        /// </summary>
+        [Fact]
+        public void InsertNowOpensTheInsertFormOnTheReadElements()
+        {
+            AssertOpeningsAtTheCrossings(Modeless(() =>
+            {
+                ReadReport(false).buttonAdjustView.PerformClick();
+                _uiApp.RaiseIdling();
+                _uiApp.RaiseIdling();
+                Application.OpenForms.OfType<MODIFY2_TEST>().Single(f => f.Name == GlobalParameters.FormName_InsertModifyOpeningsModless).buttonOK.PerformClick();
+                _uiApp.RaiseIdling();
+            }));
+        }
+
+        private void AssertOpeningsAtTheCrossings(List<string> texts)
+        {
             List<FamilyInstance> openings = Openings();
             Assert.Equal(new[] { _wall.Id, _floor.Id }.OrderBy(i => i.IntegerValue), openings.Select(o => o.Host.Id).OrderBy(i => i.IntegerValue));
             foreach (FamilyInstance o in openings)

@@ -113,16 +113,16 @@ namespace CutOpeningPro.Tests
         {
             List<Face> faces = null;
             List<XYZ> points = new List<XYZ>();
-            CommonForPROandSimple.FindOpeningInsertionData(_wall, ref faces, Line.CreateBound(new XYZ(25, 5, 3), new XYZ(25, -5, 3)), ref points);
-            Assert.Equal(new[] { new XYZ(25, 0.5, 3), new XYZ(25, -0.5, 3) }.Select(p => p.ToString()), points.Select(p => p.ToString()));
+            CommonForPROandSimple.FindOpeningInsertionData(_wall, ref faces, Line.CreateBound(new XYZ(15, 5, 3), new XYZ(15, -5, 3)), ref points);
+            Assert.Equal(new[] { new XYZ(15, 0.5, 3), new XYZ(15, -0.5, 3) }.Select(p => p.ToString()), points.Select(p => p.ToString()));
             Assert.All(faces.Zip(points, (f, p) => ((PlanarFace)f).Origin.Y - p.Y), d => Assert.Equal(0.0, d, 9));
 
             Floor floor = new Floor(_doc, new FloorType(_doc, "F", new[] { new CompoundStructureLayer(1.0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }), new Level(_doc, 10), XYZ.Zero, new XYZ(10, 10, 0));
-            CommonForPROandSimple.FindOpeningInsertionData(floor, ref faces, Line.CreateBound(new XYZ(12, 5, 0), new XYZ(12, 5, 9.5)), ref points);
+            CommonForPROandSimple.FindOpeningInsertionData(floor, ref faces, Line.CreateBound(new XYZ(8, 5, 0), new XYZ(8, 5, 9.5)), ref points);
             XYZ point = null;
             Face top = CommonForPROandSimple.GetPointAndFaceForRoofFloor(faces, points, ref point);
             Assert.Equal(new[] { 9.0, 10.0 }, points.Select(p => p.Z));
-            Assert.True(((PlanarFace)top).Normal.IsAlmostEqualTo(XYZ.BasisZ) && point.IsAlmostEqualTo(new XYZ(12, 5, 10)));
+            Assert.True(((PlanarFace)top).Normal.IsAlmostEqualTo(XYZ.BasisZ) && point.IsAlmostEqualTo(new XYZ(8, 5, 10)));
 
             // A 1 x 1 ft duct running 1 ft sideways through the 1 ft wall needs an opening widened by its slant and by the run.
             CommonForPROandSimple.GetWHRecalculated(0.5, 0.5, 1.0, 0.0, 1.0, out double width, out double height);

@@ -26,7 +26,8 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
 
         /// <summary>
         /// Insert now (read elements): writes the cut-outs of the rows the grid shows to the tool's file and closes the form
-        /// with OK, so that the insert form opens on that file (ReselectXMlFullFilePath).
+        /// with OK, so that the insert form opens on that file (ReselectXMlFullFilePath): after ShowDialog, or, for the modeless
+        /// form, as its work runs (at Revit's Idling, in a transaction of its own).
         /// </summary>
         private void btInsertNow_Click(object sender, EventArgs e)
         {
@@ -35,6 +36,18 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
             oCut = GetInfoForExport_ReadElements(oCut, true);
             ReselectXMlFullFilePath = ApplicationData.GetFileName(InsertNowFileName, true);
             CORvtUtilities.SerializeXml(oCut, ReselectXMlFullFilePath);
+            if (!Modal)
+            {
+                TaskExecutor.ExecuteTaskModalOrModless(() =>
+                {
+                    using (Transaction transaction = new Transaction(uiApp.ActiveUIDocument.Document, Mui.Localization.GetString("cInsertOpeningsModify2")))
+                    {
+                        transaction.Start(); // the insert form saves the cut-outs it opens on
+                        Core.InsertOpeningsModify2XMl(uiApp, ReselectXMlFullFilePath);
+                        transaction.Commit();
+                    }
+                });
+            }
             DialogResult = DialogResult.OK;
             Close();
         }
@@ -72,6 +85,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
             FormMultiConfigurationController = browseControl;
             browseControl.InitController(ref elementBrowser, true);
             browseControl.buttonBrowseClick = btBrowse_ClickReadElements;
+            browseControl.promptForFile = PromptToOpenHtmlFile;
             elementBrowser.bidBrowser.GenericButton.Click += GenericButtonReadElements_Click;
             buttonOK.Click -= buttonOK_Click;
             buttonOK.Click += btSaveXML_Click;

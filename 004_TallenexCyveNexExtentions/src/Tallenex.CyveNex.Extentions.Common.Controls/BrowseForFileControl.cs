@@ -21,6 +21,9 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         /// <summary>Opens the chosen file (its path; true when it comes straight from the read elements form).</summary>
         public Func<string, bool, bool> buttonBrowseClick;
 
+        /// <summary>Asks for the file to open (its path, empty when none is chosen): a cut-outs XML unless the form asks otherwise.</summary>
+        public Func<string> promptForFile = PromptToOpenXmlFile;
+
         /// <summary>Shows the data again after the configuration changed (the file's path).</summary>
         public Func<string, bool> refreshCallback;
 
@@ -47,12 +50,18 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
 
         private void buttonBrowse_Click(object sender, EventArgs e)
         {
+            string fileName = promptForFile();
+            if (!string.IsNullOrEmpty(fileName) && buttonBrowseClick != null && buttonBrowseClick(fileName, false))
+            {
+                SetSavedConfiguration(fileName, null);
+            }
+        }
+
+        private static string PromptToOpenXmlFile()
+        {
             using (OpenFileDialog dialog = new OpenFileDialog { Filter = "XML (*.xml)|*.xml" })
             {
-                if (dialog.ShowDialog() == DialogResult.OK && buttonBrowseClick != null && buttonBrowseClick(dialog.FileName, false))
-                {
-                    SetSavedConfiguration(dialog.FileName, null);
-                }
+                return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : string.Empty;
             }
         }
 

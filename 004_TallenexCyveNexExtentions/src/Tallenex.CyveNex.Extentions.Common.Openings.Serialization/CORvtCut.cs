@@ -74,16 +74,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
                 }
                 main.LocationLine = ToCutLine(curve);
                 main.uId = element.UniqueId;
-                form = GetShape(element) == ConnectorProfileType.Round ? CORvtCutElementForm.Round : CORvtCutElementForm.Rectangular;
-                if (form == CORvtCutElementForm.Round)
-                {
-                    double diameter = CutOpeningSizes.GetPipeOuterDiameter(element) ?? mepCurve.Diameter;
-                    main.InitDimentions(diameter, diameter, 0);
-                }
-                else
-                {
-                    main.InitDimentions(mepCurve.Height, mepCurve.Width, 0);
-                }
+                form = ReadShapeAndSize(main, mepCurve);
                 if (curve is Line)
                 {
                     InsertElements.InsertElements.MepCurveWHVectors vectors = InsertElements.InsertElements.MepCurveWidthHeightVectors.GetMepCurveWHVectors(mepCurve);
@@ -113,6 +104,22 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
             }
             main.Dimentions.Thickness = crossing[0].DistanceTo(crossing[1]);
             return true;
+        }
+
+        /// <summary>
+        /// The shape of an MEP curve (round or rectangular, as its connectors are) with its size kept on main: the diameter (a
+        /// pipe's outer one), or height and width.
+        /// </summary>
+        internal static CORvtCutElementForm ReadShapeAndSize(PelreLiaCutElement main, MEPCurve mepCurve)
+        {
+            if (GetShape(mepCurve) == ConnectorProfileType.Round)
+            {
+                double diameter = CutOpeningSizes.GetPipeOuterDiameter(mepCurve) ?? mepCurve.Diameter;
+                main.InitDimentions(diameter, diameter, 0);
+                return CORvtCutElementForm.Round;
+            }
+            main.InitDimentions(mepCurve.Height, mepCurve.Width, 0);
+            return CORvtCutElementForm.Rectangular;
         }
 
         private static CORvtCutLine ToCutLine(Curve curve)

@@ -22,12 +22,17 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
         }
 
         /// <summary>
-        /// The pair of an element (an opening made without a cutting element) and its host, under a new pseudo id (the read job's rows find their pairs by it).
+        /// The pair of an element (an opening made without a cutting element) and its host, under a new pseudo id (the read job's rows find their pairs by it);
+        /// an MEP curve gives the pair its shape and size (the read job keeps a shape the pair has).
         /// </summary>
         public PelreLiaElementPair(Element main, Element host)
         {
             PseudoUID = System.Guid.NewGuid().ToString();
             Init(Main, main);
+            if (main is MEPCurve mepCurve)
+            {
+                Main.ElementForm = CORvtCut.ReadShapeAndSize(Main, mepCurve);
+            }
             Init(Linked, host);
             Linked.originalHostId = host.Id.IntegerValue;
         }

@@ -21,7 +21,8 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
 
         /// <summary>
         /// For a line that does not cross the host's solid twice (it ends in the host or passes its edge): the points where it meets
-        /// the planes of the host's two opposite faces that face it most, and those faces, in order along the line.
+        /// the planes of the host's two opposite faces that face it most, and those faces, in order along the line; none when a
+        /// point falls outside its face (the line does not reach the host).
         /// </summary>
         public static void FindOpeningInsertionData(Element host, ref List<Face> faces, Line line, ref List<XYZ> points)
         {
@@ -40,6 +41,10 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings
             List<Tuple<Face, XYZ>> hits = new[] { first, second }
                 .Select(f => new Tuple<Face, XYZ>(f, IntersectionUtils.LinePlaneIntersection(new Plane(f.Normal, f.Origin), line)))
                 .OrderBy(h => (h.Item2 - line.Origin).DotProduct(line.Direction)).ToList();
+            if (hits.Any(h => h.Item1.Project(h.Item2) == null))
+            {
+                return;
+            }
             faces = hits.Select(h => h.Item1).ToList();
             points = hits.Select(h => h.Item2).ToList();
         }
