@@ -223,12 +223,7 @@ namespace CutOpeningPro.Tests
                 cutOuts.CutOuts.Add(new PelreLia_CutOut(opening.UniqueId, opening.Id.IntegerValue, pair));
                 openings.Add(opening);
             }
-            using (Transaction transaction = new Transaction(doc, "save"))
-            {
-                transaction.Start();
-                cutOuts.SerializeShema(doc);
-                transaction.Commit();
-            }
+            cutOuts.SerializeShema(doc);
             ElementTransformUtils.MoveElement(doc, openings[2].Id, new XYZ(0, 0, 1));
             doc.Delete(openings[1].Id);
             InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = uiApp };

@@ -152,12 +152,7 @@ namespace CutOpeningPro.Tests
             InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = _uiApp };
             List<string> texts = Modeless(() =>
             {
-                using (Transaction transaction = new Transaction(_doc, "Core"))
-                {
-                    transaction.Start();
-                    Assert.Equal(Result.Succeeded, manager.ModifyElementsModless(new List<ElementInfoCS>(), "CutOpenig.XML", null, xml, false));
-                    transaction.Commit();
-                }
+                Assert.Equal(Result.Succeeded, manager.ModifyElementsModless(new List<ElementInfoCS>(), "CutOpenig.XML", null, xml, false));
                 _uiApp.RaiseIdling();
                 Assert.True(manager.modifyFormModless.Visible);
                 manager.modifyFormModless.buttonOK.PerformClick();
@@ -228,7 +223,10 @@ namespace CutOpeningPro.Tests
             Assert.Equal(50.0 / 304.8, opening.LookupParameter(Tallenex.Mui.Localization.GetString(GlobalParametersOpenings.ParameterName_CutOffset)).AsDouble(), 9);
         }
 
-        /// <summary>Check for deleted: once the pipe is deleted, its opening is listed as deleted; deleting the listed rows deletes it.</summary>
+        /// <summary>
+        /// Check for deleted: once the pipe is deleted, its opening is listed as deleted; deleting its row deletes it and its saved
+        /// cut-out, and closing the form (no transaction open, as Revit has it between commands) saves and closes it.
+        /// </summary>
         [Fact]
         public void CheckForDeletedListsTheOpeningOfADeletedElement()
         {
@@ -238,12 +236,7 @@ namespace CutOpeningPro.Tests
             InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = _uiApp };
             List<string> texts = Modeless(() =>
             {
-                using (Transaction transaction = new Transaction(_doc, "Core"))
-                {
-                    transaction.Start();
-                    manager.Check4Deleted(new List<ElementInfoCS>(), "CutOpenig.XML", null, "", true);
-                    transaction.Commit();
-                }
+                manager.Check4Deleted(new List<ElementInfoCS>(), "CutOpenig.XML", null, "", true);
                 _uiApp.RaiseIdling();
                 BidBrowserModify2 bid = manager.modifyFormModless.elementBrowser.bidBrowser;
                 TreeNode deleted = bid.treeView.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Deleted");
@@ -251,35 +244,48 @@ namespace CutOpeningPro.Tests
                 bid.dataGridView.ClearSelection();
                 bid.dataGridView.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[GlobalConstantsBid.ColumnName_UNIQUE_ID].Value == orphan.UniqueId).Cells[GlobalConstantsBid.ColumnName_UNIQUE_ID].Selected = true;
                 bid.menuItemDeleteRows.PerformClick();
-                using (Transaction transaction = new Transaction(_doc, "close"))
-                {
-                    transaction.Start();
-                    manager.modifyFormModless.Close();
-                    transaction.Commit();
-                }
+                manager.modifyFormModless.Close();
+                Assert.Empty(Application.OpenForms.OfType<MODIFY2_TEST>());
             });
             Assert.Empty(texts);
             Assert.Null(_doc.GetElement(orphan.Id));
             Assert.Equal(_floor.Id, Openings().Single().Host.Id);
+            Assert.Equal(new[] { Openings().Single().UniqueId }, PelreLia_CutOuts.DeserializeSchema(_doc).CutOuts.Select(c => c.UID));
         }
 
-        /// <summary>Inspect changes: once the wall's opening is moved, the form shown at Revit's Idling lists it (with its host) under ChangePosition.</summary>
+        /// <summary>Inspect changes as Core opens it (modeless): the form, shown at Revit's Idling, and its tree's menu.</summary>
+        private BidBrowserModify2 Inspect(out ToolStripItemCollection treeMenu)
+        {
+            Assert.Equal(Result.Succeeded, new ModlessInsertUpdate(_uiApp) { UseModelessDialog = true }.InspectStructuralOpeningsChanges(false));
+            _uiApp.RaiseIdling();
+            MODIFY2_TEST form = Application.OpenForms.OfType<MODIFY2_TEST>().Single();
+            Assert.True(form.Visible);
+            treeMenu = ((CutOpeningMenuCommandController)form.elementBrowser.controler).menuItemReverseSort.Owner.Items;
+            return form.elementBrowser.bidBrowser;
+        }
+
+        /// <summary>
+        /// Inspect changes: once the wall's opening is moved, the form lists it (with its host) under ChangePosition; "Agree with the
+        /// last changes" on that node saves the opening's state at Revit's Idling, so that a second inspect lists nothing changed.
+        /// </summary>
         [Fact]
-        public void InspectChangesListsAMovedOpeningAsChangePosition()
+        public void InspectChangesListsAMovedOpeningAndAgreeingSavesItsState()
         {
             Insert();
             FamilyInstance moved = Openings().Single(o => o.Host.Id == _wall.Id);
             ElementTransformUtils.MoveElement(_doc, moved.Id, new XYZ(0, 0, 1));
             List<string> texts = Modeless(() =>
             {
-                Assert.Equal(Result.Succeeded, new ModlessInsertUpdate(_uiApp) { UseModelessDialog = true }.InspectStructuralOpeningsChanges(false));
-                _uiApp.RaiseIdling();
-                MODIFY2_TEST form = Application.OpenForms.OfType<MODIFY2_TEST>().Single();
-                Assert.True(form.Visible);
-                BidBrowserModify2 bid = form.elementBrowser.bidBrowser;
+                BidBrowserModify2 bid = Inspect(out ToolStripItemCollection menu);
                 TreeNode changed = bid.treeView.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "ChangePosition");
                 Assert.Equal(new[] { moved.UniqueId, _wall.UniqueId }.OrderBy(u => u), Leaves(changed).SelectMany(n => bid._treeRows.ContainsKey(n) ? bid._treeRows[n] : new List<DataRow>())
                     .Select(r => (string)r[GlobalConstantsBid.ColumnName_UNIQUE_ID]).Distinct().OrderBy(u => u));
+                bid.treeView.SelectedNode = changed;
+                menu["menuItemAgreeWithLastChanges"].PerformClick();
+                _uiApp.RaiseIdling();
+                bid.FindForm().Close();
+                _uiApp.RaiseIdling();
+                Assert.Equal(new[] { "NotChanged" }, Inspect(out menu).treeView.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
             });
             Assert.Empty(texts);
         }

@@ -76,14 +76,7 @@ namespace CutOpeningPro.Tests
             PelreLia_CutOuts cutOuts = PelreLia_CutOuts.DeserializeSchema(_doc);
             Assert.Empty(cutOuts.CutOuts);
             cutOuts.AddCutOut(cutOut);
-            Assert.Throws<Autodesk.Revit.Exceptions.InvalidOperationException>(() => cutOuts.SerializeShema(_doc));
-
-            using (Transaction transaction = new Transaction(_doc, "save"))
-            {
-                transaction.Start();
-                cutOuts.SerializeShema(_doc);
-                transaction.Commit();
-            }
+            cutOuts.SerializeShema(_doc); // with no transaction open, in one of its own
             PelreLia_CutOut read = PelreLia_CutOuts.DeserializeSchema(_doc).CutOuts.Single();
             Assert.Equal(cutOut.UID, read.UID);
             Assert.Equal(ElementChangeType.Unjoin, read.changeType);

@@ -14,11 +14,14 @@ namespace TeldaNex.ElementUtils
         }
 
         /// <summary>
-        /// Regenerates the document and redraws the active view.
+        /// Regenerates the document in an open transaction (a committed one was regenerated on commit) and redraws the active view.
         /// </summary>
         public static void RegenerateWithRefreshActiveView(Document doc)
         {
-            doc.Regenerate();
+            if (doc.IsModifiable)
+            {
+                doc.Regenerate();
+            }
             new UIDocument(doc).RefreshActiveView();
         }
     }

@@ -62,11 +62,11 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             _savedConfigurations[_configurationName] = Tuple.Create(fileName ?? _tbBrowse.Text, showHost ?? _checkBoxShowHideHost.Checked);
         }
 
-        /// <summary>Shows the kept file and show host state in the controls.</summary>
+        /// <summary>Shows the kept file and show host state in the controls, and the data again when they differ from those shown.</summary>
         public void SetConfigurationControls()
         {
             Tuple<string, bool> saved;
-            if (_savedConfigurations.TryGetValue(_configurationName, out saved))
+            if (_savedConfigurations.TryGetValue(_configurationName, out saved) && (saved.Item1 != _tbBrowse.Text || saved.Item2 != _checkBoxShowHideHost.Checked))
             {
                 _tbBrowse.Text = saved.Item1;
                 _checkBoxShowHideHost.Checked = saved.Item2;

@@ -67,11 +67,19 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
             CutOuts.RemoveAll(cutOuts.Contains);
         }
 
-        /// <summary>Removes the cut-outs whose opening the active document no longer holds.</summary>
+        /// <summary>
+        /// Removes the cut-outs whose opening the active document no longer holds, from these and from those it has saved (the
+        /// forms read the saved ones again after deleting rows).
+        /// </summary>
         public static void RemoveNotExistingCutOuts(PelreLia_CutOuts cutOuts, UIApplication uiApp)
         {
             Document doc = uiApp.ActiveUIDocument.Document;
             cutOuts.CutOuts.RemoveAll(c => doc.GetElement(c.UID) == null);
+            PelreLia_CutOuts saved = DeserializeSchema(doc);
+            if (saved.CutOuts.RemoveAll(c => doc.GetElement(c.UID) == null) > 0)
+            {
+                saved.SerializeShema(doc);
+            }
         }
 
         public static PelreLia_CutOuts Clone(PelreLia_CutOuts cutOuts)
@@ -106,7 +114,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
 
         #region Extensible storage
 
-        /// <summary>Saves the cut-outs in the document; needs an open transaction.</summary>
+        /// <summary>Saves the cut-outs in the document, in a transaction of its own when none is open (as the modeless forms call it).</summary>
         public void SerializeShema(Document doc)
         {
             Schema schema = Schema.Lookup(SchemaGuid);
@@ -119,7 +127,10 @@ namespace Tallenex.CyveNex.Extentions.Common.Openings.Serialization
             }
             Entity entity = new Entity(schema);
             entity.Set(FieldName, Serialize());
+            Transaction transaction = doc.IsModifiable ? null : new Transaction(doc, SchemaName);
+            transaction?.Start();
             doc.ProjectInformation.SetEntity(entity);
+            transaction?.Commit();
         }
 
         public void SerializeShema(UIApplication uiApp)

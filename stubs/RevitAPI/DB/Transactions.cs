@@ -1,4 +1,6 @@
-// Stand-in for Autodesk Revit's API: transactions that track their status and hand their failures to a preprocessor.
+// Stand-in for Autodesk Revit's API: transactions that track their status and hand their failures to a preprocessor; as in Revit,
+// only an open transaction (or a sub-transaction, which starts only inside one) makes the document modifiable, a transaction group
+// does not, and neither a transaction nor a group starts inside an open transaction.
 using System;
 
 namespace Autodesk.Revit.DB
@@ -32,7 +34,12 @@ namespace Autodesk.Revit.DB
             {
                 throw new Exceptions.InvalidOperationException("The transaction has already been started.");
             }
-            Document.OpenTransactions++;
+            if (this is SubTransaction ? !Document.IsModifiable : Document.IsModifiable)
+            {
+                throw new Exceptions.InvalidOperationException(this is SubTransaction ? "A sub-transaction can only be active inside an open Transaction."
+                    : "Another transaction already started and has not been completed yet.");
+            }
+            Document.OpenTransactions += this is TransactionGroup ? 0 : 1;
             return _status = TransactionStatus.Started;
         }
 
@@ -45,7 +52,7 @@ namespace Autodesk.Revit.DB
             {
                 throw new Exceptions.InvalidOperationException("The transaction has not been started.");
             }
-            Document.OpenTransactions--;
+            Document.OpenTransactions -= this is TransactionGroup ? 0 : 1;
             return _status = status;
         }
 
