@@ -328,6 +328,28 @@ namespace CutOpeningPro.Tests
             Assert.Empty(texts);
         }
 
+        /// <summary>"Undo last changes" on all the inspected openings moves the moved one back and gives the resized one its saved size, at Revit's Idling.</summary>
+        [Fact]
+        public void UndoLastChangesMovesAMovedOpeningBackAndRestoresAResizedOnesSize()
+        {
+            Insert();
+            FamilyInstance moved = Openings().Single(o => o.Host.Id == _wall.Id), resized = Openings().Single(o => o.Host.Id == _floor.Id);
+            XYZ point = ((LocationPoint)moved.Location).Point;
+            ElementTransformUtils.MoveElement(_doc, moved.Id, new XYZ(0, 0, 1));
+            resized.LookupParameter(GlobalParametersOpenings.b_ParameterName).Set(2.0);
+            List<string> texts = Modeless(() =>
+            {
+                BidBrowserModify2 bid = Inspect(out ToolStripItemCollection menu);
+                Assert.Equal(new[] { "ChangeDimensions", "ChangePosition" }, bid.treeView.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(t => t));
+                bid.treeView.SelectedNode = bid.treeView.Nodes[0];
+                menu["menuItemUndoLastChanges4treeView"].PerformClick();
+                _uiApp.RaiseIdling();
+            });
+            Assert.Empty(texts);
+            Assert.True(((LocationPoint)moved.Location).Point.IsAlmostEqualTo(point));
+            Assert.Equal(1.0, resized.LookupParameter(GlobalParametersOpenings.b_ParameterName).AsDouble());
+        }
+
         /// <summary>Insert/modify openings on a cut-outs XML that does not exist: the wrong-format message; the form opens with no rows, and OK inserts nothing.</summary>
         [Fact]
         public void InsertOpeningsOnAMissingXmlSaysWrongFormatAndInsertsNothing()

@@ -50,7 +50,38 @@ namespace Autodesk.Revit.DB
         {
             ElementId id = new ElementId(_nextId++);
             _elements[id.IntegerValue] = element;
+            Journal(id.IntegerValue, element, true);
             return id;
+        }
+
+        /// <summary>Stand-in only: the elements added and removed inside open transactions, so that a rollback undoes them.</summary>
+        private readonly List<(int Id, Element Element, bool Added)> _journal = new List<(int, Element, bool)>();
+
+        private void Journal(int id, Element element, bool added)
+        {
+            if (IsModifiable)
+            {
+                _journal.Add((id, element, added));
+            }
+        }
+
+        internal int JournalMark => _journal.Count;
+
+        /// <summary>Stand-in only: as Revit's rollback, takes out the elements added since the mark and puts back those removed.</summary>
+        internal void RollBackTo(int mark)
+        {
+            for (int i = _journal.Count - 1; i >= mark; i--)
+            {
+                if (_journal[i].Added)
+                {
+                    _elements.Remove(_journal[i].Id);
+                }
+                else
+                {
+                    _elements[_journal[i].Id] = _journal[i].Element;
+                }
+            }
+            _journal.RemoveRange(mark, _journal.Count - mark);
         }
 
         internal IEnumerable<Element> AllElements => _elements.Values.ToList();
@@ -132,6 +163,7 @@ namespace Autodesk.Revit.DB
             Element element = GetElement(id);
             if (_elements.Remove(id.IntegerValue))
             {
+                Journal(id.IntegerValue, element, false);
                 ConnectorManager manager = (element as MEPCurve)?.ConnectorManager ?? (element as FamilyInstance)?.MEPModel.ConnectorManager;
                 foreach (Connector connector in manager?.Connectors ?? new ConnectorSet())
                 {

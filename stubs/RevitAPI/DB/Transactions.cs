@@ -1,6 +1,6 @@
 // Stand-in for Autodesk Revit's API: transactions that track their status and hand their failures to a preprocessor; as in Revit,
 // only an open transaction (or a sub-transaction, which starts only inside one) makes the document modifiable, a transaction group
-// does not, and neither a transaction nor a group starts inside an open transaction.
+// does not, and neither a transaction nor a group starts inside an open transaction; a rollback undoes the elements added and deleted.
 using System;
 
 namespace Autodesk.Revit.DB
@@ -40,11 +40,21 @@ namespace Autodesk.Revit.DB
                     : "Another transaction already started and has not been completed yet.");
             }
             Document.OpenTransactions += this is TransactionGroup ? 0 : 1;
+            _journalMark = Document.JournalMark;
             return _status = TransactionStatus.Started;
         }
 
+        private int _journalMark;
+
         public virtual TransactionStatus Commit() { return End(TransactionStatus.Committed); }
-        public TransactionStatus RollBack() { return End(TransactionStatus.RolledBack); }
+
+        /// <summary>Ends the transaction; the elements it added are taken out and those it deleted put back.</summary>
+        public TransactionStatus RollBack()
+        {
+            TransactionStatus status = End(TransactionStatus.RolledBack);
+            Document.RollBackTo(_journalMark);
+            return status;
+        }
 
         protected TransactionStatus End(TransactionStatus status)
         {

@@ -313,7 +313,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                 var elementPair = (PelreLiaElementPair)dt.Rows[row][GlobalParameters.ElementPairColumnName];
 
 
-                                if (elementPair != null && elementPair.Main.Category.Name == categoryName && elementPair.Main.CutCategoryName == cutCategoryname && elementPair.Linked.Id == originalHostId && elementPair.Main.Id == cutElementId)
+                                if (elementPair != null && elementPair.Main.Category.Name == categoryName && elementPair.Main.CutCategoryName == cutCategoryname && elementPair.Linked.Id == originalHostId && elementPair.Main.Id == dr.cutObjectId)
                                 {
                                     try
                                     {
