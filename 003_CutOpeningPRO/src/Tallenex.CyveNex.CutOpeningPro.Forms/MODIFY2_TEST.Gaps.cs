@@ -27,7 +27,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
         /// <summary>
         /// Insert now (read elements): writes the cut-outs of the rows the grid shows to the tool's file and closes the form
         /// with OK, so that the insert form opens on that file (ReselectXMlFullFilePath): after ShowDialog, or, for the modeless
-        /// form, as its work runs (at Revit's Idling, in a transaction of its own).
+        /// form, as its work runs (at Revit's Idling).
         /// </summary>
         private void btInsertNow_Click(object sender, EventArgs e)
         {
@@ -38,15 +38,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
             CORvtUtilities.SerializeXml(oCut, ReselectXMlFullFilePath);
             if (!Modal)
             {
-                TaskExecutor.ExecuteTaskModalOrModless(() =>
-                {
-                    using (Transaction transaction = new Transaction(uiApp.ActiveUIDocument.Document, Mui.Localization.GetString("cInsertOpeningsModify2")))
-                    {
-                        transaction.Start(); // the insert form saves the cut-outs it opens on
-                        Core.InsertOpeningsModify2XMl(uiApp, ReselectXMlFullFilePath);
-                        transaction.Commit();
-                    }
-                });
+                TaskExecutor.ExecuteTaskModalOrModless(() => Core.InsertOpeningsModify2XMl(uiApp, ReselectXMlFullFilePath));
             }
             DialogResult = DialogResult.OK;
             Close();
