@@ -225,13 +225,17 @@ namespace CutOpeningPro.Tests
 
         /// <summary>
         /// Insert/modify openings opened with no XML (as Core opens it from the ribbon) lists the model's openings; a cut offset
-        /// changed in the grid (Change value) and applied with OK is set on the wall's opening at Revit's Idling.
+        /// changed in the grid (Change value) and applied with OK is set on the wall's opening at Revit's Idling; the other
+        /// openings (the floor's rectangular one) keep their size.
         /// </summary>
         [Fact]
         public void ModifyOpeningsSetsTheCutOffsetChangedInTheGrid()
         {
             Insert();
             FamilyInstance opening = Openings().Single(o => o.Host.Id == _wall.Id);
+            Func<List<double>> sizes = () => Openings().Where(o => o.Id != opening.Id).SelectMany(o => new[] { GlobalParametersOpenings.b_ParameterName, GlobalParametersOpenings.h_ParameterName, GlobalParametersOpenings.D_ParameterName }
+                .Select(n => o.LookupParameter(n)).Where(p => p != null).Select(p => p.AsDouble())).ToList();
+            List<double> before = sizes();
             InsertModifyOpeningsModless manager = new InsertModifyOpeningsModless { uiApp = _uiApp };
             List<string> texts = Modeless(() =>
             {
@@ -259,6 +263,7 @@ namespace CutOpeningPro.Tests
             });
             Assert.Empty(texts);
             Assert.Equal(50.0 / 304.8, opening.LookupParameter(Tallenex.Mui.Localization.GetString(GlobalParametersOpenings.ParameterName_CutOffset)).AsDouble(), 9);
+            Assert.Equal(before, sizes());
         }
 
         /// <summary>

@@ -132,11 +132,11 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
         #region DIMENSIONS
 
         private double _pointsLineLength = 20;
-        private double _wallThickness = 10;
+        private double _wallThickness = 0;
 
         private double _horizontal_d = 20;
         private double _vertical_d = 10;
-        private double _horizontal_delta = 20;
+        private double _horizontal_delta = 0;
         private double _object_height = 20;
         private double _object_width = 20;
         #endregion DIMENSIONS
