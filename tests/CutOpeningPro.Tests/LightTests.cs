@@ -157,6 +157,18 @@ namespace CutOpeningPro.Tests
         }
 
         [Fact]
+        public void Add_openings_with_a_linked_model_loaded_finds_each_crossing_element_in_the_project()
+        {
+            ReadElements(out _);
+            Document linked = new Document("Structure.rvt", _doc.Application);
+            new RevitLinkInstance(_doc, new RevitLinkType(_doc, "Structure.rvt"), linked);
+            DataTable listed = null;
+            AddOpenings(_file, t => listed = t);
+
+            Assert.All(listed.Rows.Cast<DataRow>(), r => Assert.NotNull(r[GlobalParameters.HostObject_ColumnName] as Element));
+        }
+
+        [Fact]
         public void Show_openings_lists_each_opening_with_its_own_values_and_sets_a_changed_cut_offset()
         {
             ReadElements(out _);

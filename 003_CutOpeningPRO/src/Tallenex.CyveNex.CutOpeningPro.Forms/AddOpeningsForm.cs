@@ -381,7 +381,7 @@ namespace Tallenex.CyveNex.CutOpeningPro.Forms
                                 break;
                             }
                             _dataTable.Rows[i].SetField(GlobalParameters.HostObject_ColumnName, oElement);
-                            break;
+                            continue;
                         }
                     }
                 }
