@@ -45,7 +45,7 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
         }
 
         /// <summary>The value entered: "True"/"False" for a yes/no cell, the text otherwise.</summary>
-        public string ReturnValue
+        public virtual string ReturnValue
         {
             get { return _valueType == typeof(bool) ? checkBoxValue.Checked.ToString() : tbValue.Text; }
         }

@@ -17,6 +17,13 @@ namespace Tallenex.CyveNex.Extentions.Common.Controls
             Controls.Add(comboBoxValues);
             Controls.Add(labelValueSelectComboBox);
             comboBoxValues.BringToFront();
+            labelValue.Visible = tbValue.Visible = checkBoxValue.Visible = false;
+        }
+
+        /// <summary>The item picked.</summary>
+        public override string ReturnValue
+        {
+            get { return comboBoxValues.Text; }
         }
     }
 }
